@@ -1,0 +1,9 @@
+using UnityEngine;
+using Parse;
+
+/// <summary>
+/// Declares no members, so attaching it adds only the component type.
+/// </summary>
+public class GoToSceneButton : MonoBehaviour
+{
+}

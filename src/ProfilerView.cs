@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Declares no members of its own.
+/// </summary>
+public class ProfilerView : MonoBehaviour {	
+}
