@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's scene list, as the build settings hold it: scene name and the code that builds it.
+/// </summary>
+public static class SceneList {
+	public static void RegisterAll() {
+		Engine.RegisterScene(GameData.SCENE_NAME_INIT_LEVEL, InitScene.Build);
+	}
+}

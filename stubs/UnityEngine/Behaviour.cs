@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine's Behaviour: a component that can be enabled and disabled.
+namespace UnityEngine {
+	public class Behaviour : Component {
+		internal bool m_enabled = true;
+
+		public bool enabled {
+			get { return m_enabled; }
+			set {
+				if (m_enabled == value) return;
+				m_enabled = value;
+				Engine.UpdateState(this);
+			}
+		}
+
+		public bool isActiveAndEnabled { get { return m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
+	}
+}

@@ -1,0 +1,469 @@
+// Stand-in for UnityEngine's physics: Rigidbody, box and sphere colliders, triggers, collisions, raycasts, layers.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine {
+	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+	[Flags]
+	public enum RigidbodyConstraints {
+		None = 0,
+		FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
+		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112,
+		FreezeAll = 126
+	}
+
+	public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
+
+	public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+
+	public class Rigidbody : Component {
+		Vector3 m_velocity;
+		Vector3 m_angularVelocity;
+		bool m_sleeping;
+
+		public float mass = 1f;
+		public float drag = 0f;
+		public float angularDrag = 0.05f;
+		public bool useGravity = true;
+		public bool isKinematic;
+		public bool detectCollisions = true;
+		public float maxAngularVelocity = 7f;
+		public RigidbodyConstraints constraints;
+		public CollisionDetectionMode collisionDetectionMode;
+		public RigidbodyInterpolation interpolation;
+		public Quaternion inertiaTensorRotation = Quaternion.identity;
+
+		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; m_sleeping = false; } }
+		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; m_sleeping = false; } }
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public bool freezeRotation {
+			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
+			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
+		}
+
+		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+		public void AddForce(Vector3 force, ForceMode mode) {
+			if (isKinematic) return;
+			m_velocity += Change(force, mode);
+			m_sleeping = false;
+		}
+		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) {
+			if (isKinematic) return;
+			m_angularVelocity += Change(torque, mode);
+			m_sleeping = false;
+		}
+
+		Vector3 Change(Vector3 f, ForceMode mode) {
+			float m = mass > 0f ? mass : 1f;
+			switch (mode) {
+				case ForceMode.Force: return f / m * Time.fixedDeltaTime;
+				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
+				case ForceMode.Impulse: return f / m;
+				default: return f;
+			}
+		}
+
+		public void MovePosition(Vector3 p) { transform.position = p; }
+		public void MoveRotation(Quaternion r) { transform.rotation = r; }
+		public void Sleep() { m_sleeping = true; }
+		public void WakeUp() { m_sleeping = false; }
+		public bool IsSleeping() { return m_sleeping; }
+
+		// One fixed step: gravity, drag, then moving and turning by the velocities.
+		internal void Step(float dt) {
+			if (isKinematic || m_sleeping) return;
+			if (useGravity) m_velocity += Physics.gravity * dt;
+			m_velocity *= Mathf.Clamp01(1f - drag * dt);
+			m_angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
+			if (m_angularVelocity.magnitude > maxAngularVelocity) m_angularVelocity = m_angularVelocity.normalized * maxAngularVelocity;
+			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) m_velocity.x = 0f;
+			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) m_velocity.y = 0f;
+			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) m_velocity.z = 0f;
+			if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) m_angularVelocity.x = 0f;
+			if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) m_angularVelocity.y = 0f;
+			if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) m_angularVelocity.z = 0f;
+			Transform t = transform;
+			if (m_velocity != Vector3.zero) t.position = t.position + m_velocity * dt;
+			float speed = m_angularVelocity.magnitude;
+			if (speed > 0f) t.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, m_angularVelocity / speed) * t.rotation;
+		}
+	}
+
+	public class Collider : Component {
+		bool m_enabled = true;
+		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+		public bool isTrigger;
+		public PhysicMaterial material;
+		public PhysicMaterial sharedMaterial { get { return material; } set { material = value; } }
+
+		public Rigidbody attachedRigidbody {
+			get {
+				for (Transform t = transform; t != null; t = t.parent) {
+					Rigidbody rb = t.GetComponent<Rigidbody>();
+					if (rb != null) return rb;
+				}
+				return null;
+			}
+		}
+
+		// World axis-aligned box around the collider.
+		public Bounds bounds { get { return WorldBounds(); } }
+
+		internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
+
+		// Distance along the ray to the surface, with the surface normal there.
+		internal virtual bool RayHit(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal) {
+			distance = 0f; normal = Vector3.zero;
+			return false;
+		}
+
+		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
+
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) {
+			hitInfo = new RaycastHit();
+			float d; Vector3 n;
+			if (!RayHit(ray.origin, ray.direction, out d, out n) || d > maxDistance) return false;
+			hitInfo = new RaycastHit(this, ray.origin + ray.direction * d, n, d);
+			return true;
+		}
+	}
+
+	public class BoxCollider : Collider {
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+		public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
+
+		internal override Bounds WorldBounds() {
+			Transform t = transform;
+			Vector3 e = size * 0.5f;
+			Bounds b = new Bounds(t.TransformPoint(center - e), Vector3.zero);
+			for (int i = 1; i < 8; i++) {
+				Vector3 c = new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z);
+				b.Encapsulate(t.TransformPoint(center + c));
+			}
+			return b;
+		}
+
+		// Slab test in the box's own space; the ray parameter is the same there as in the world.
+		internal override bool RayHit(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal) {
+			distance = 0f; normal = Vector3.zero;
+			Transform t = transform;
+			Vector3 o = t.InverseTransformPoint(origin) - center;
+			Vector3 d = t.InverseTransformPoint(origin + dir) - center - o;
+			Vector3 e = size * 0.5f;
+			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+			int axis = -1; float sign = 0f;
+			for (int i = 0; i < 3; i++) {
+				if (Mathf.Abs(d[i]) < 1e-12f) {
+					if (o[i] < -e[i] || o[i] > e[i]) return false;
+					continue;
+				}
+				float t1 = (-e[i] - o[i]) / d[i], t2 = (e[i] - o[i]) / d[i];
+				float s = -1f;
+				if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; s = 1f; }
+				if (t1 > tmin) { tmin = t1; axis = i; sign = s; }
+				if (t2 < tmax) tmax = t2;
+				if (tmin > tmax) return false;
+			}
+			if (tmax < 0f || axis < 0) return false;
+			if (tmin < 0f) {
+				// The origin is inside the box: Unity reports no hit.
+				return false;
+			}
+			Vector3 n = Vector3.zero;
+			n[axis] = sign;
+			distance = tmin;
+			normal = t.TransformDirection(n).normalized;
+			return true;
+		}
+	}
+
+	public class SphereCollider : Collider {
+		public Vector3 center;
+		public float radius = 0.5f;
+
+		internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
+		internal float WorldRadius {
+			get {
+				Vector3 s = transform.lossyScale;
+				return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+			}
+		}
+
+		internal override Bounds WorldBounds() {
+			float r = WorldRadius;
+			return new Bounds(WorldCenter, new Vector3(r, r, r) * 2f);
+		}
+
+		internal override bool RayHit(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal) {
+			distance = 0f; normal = Vector3.zero;
+			Vector3 c = WorldCenter;
+			float r = WorldRadius;
+			Vector3 m = origin - c;
+			float b = Vector3.Dot(m, dir);
+			float k = Vector3.Dot(m, m) - r * r;
+			if (k > 0f && b > 0f) return false;
+			float disc = b * b - k;
+			if (disc < 0f || k <= 0f) return false;
+			distance = -b - Mathf.Sqrt(disc);
+			if (distance < 0f) return false;
+			normal = (origin + dir * distance - c).normalized;
+			return true;
+		}
+	}
+
+	public class Collider2D : Behaviour {
+		public bool isTrigger;
+	}
+
+	public class BoxCollider2D : Collider2D {
+		public Vector2 size = Vector2.one;
+		public Vector2 offset;
+	}
+
+	public class PhysicMaterial : Object {
+		public float bounciness;
+		public float dynamicFriction = 0.6f;
+		public float staticFriction = 0.6f;
+	}
+
+	public struct ContactPoint {
+		internal Vector3 m_point, m_normal;
+		internal Collider m_this, m_other;
+		public Vector3 point { get { return m_point; } }
+		public Vector3 normal { get { return m_normal; } }
+		public Collider thisCollider { get { return m_this; } }
+		public Collider otherCollider { get { return m_other; } }
+	}
+
+	// What a receiver learns about the other side of a collision.
+	public class Collision {
+		internal Collider m_collider;
+		internal ContactPoint[] m_contacts;
+		internal Vector3 m_relativeVelocity;
+		public Collider collider { get { return m_collider; } }
+		public GameObject gameObject { get { return m_collider != null ? m_collider.gameObject : null; } }
+		public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
+		public Rigidbody rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
+		public ContactPoint[] contacts { get { return m_contacts; } }
+		public Vector3 relativeVelocity { get { return m_relativeVelocity; } }
+	}
+
+	public struct RaycastHit {
+		Collider m_collider;
+		Vector3 m_point, m_normal;
+		float m_distance;
+
+		internal RaycastHit(Collider c, Vector3 p, Vector3 n, float d) { m_collider = c; m_point = p; m_normal = n; m_distance = d; }
+
+		public Collider collider { get { return m_collider; } }
+		public Vector3 point { get { return m_point; } set { m_point = value; } }
+		public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
+		public float distance { get { return m_distance; } set { m_distance = value; } }
+		public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
+		public Rigidbody rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
+	}
+
+	public struct LayerMask {
+		// Unity's built-in layers, then the layers the game names (its tag manager is not here).
+		static readonly string[] s_names = {
+			"Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
+			"3D_Player", "3D_Player_tutorial", "goalkeeper", "goalie_obstacle", "goal_net_cloth"
+		};
+
+		int m_mask;
+		public int value { get { return m_mask; } set { m_mask = value; } }
+
+		public static implicit operator int(LayerMask mask) { return mask.m_mask; }
+		public static implicit operator LayerMask(int mask) { LayerMask m = new LayerMask(); m.m_mask = mask; return m; }
+
+		public static int NameToLayer(string layerName) {
+			for (int i = 0; i < s_names.Length; i++) if (s_names[i] != null && s_names[i] == layerName) return i;
+			return -1;
+		}
+		public static string LayerToName(int layer) {
+			return layer >= 0 && layer < s_names.Length && s_names[layer] != null ? s_names[layer] : string.Empty;
+		}
+		public static int GetMask(params string[] layerNames) {
+			int mask = 0;
+			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
+			return mask;
+		}
+	}
+
+	public static class Physics {
+		public const int IgnoreRaycastLayer = 4;
+		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+		public const int AllLayers = -1;
+
+		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+
+		static Physics() {
+			Engine.ResetHooks += () => { gravity = new Vector3(0f, -9.81f, 0f); s_touching.Clear(); };
+		}
+
+		// Pairs overlapping after the last step, and whether each one was a trigger pair.
+		static Dictionary<Pair, bool> s_touching = new Dictionary<Pair, bool>();
+
+		struct Pair : IEquatable<Pair> {
+			public Collider a, b;
+			public Pair(Collider a, Collider b) { this.a = a; this.b = b; }
+			public bool Equals(Pair o) {
+				return (ReferenceEquals(a, o.a) && ReferenceEquals(b, o.b)) || (ReferenceEquals(a, o.b) && ReferenceEquals(b, o.a));
+			}
+			public override bool Equals(object o) { return o is Pair && Equals((Pair)o); }
+			public override int GetHashCode() { return RuntimeHelpers.GetHashCode(a) ^ RuntimeHelpers.GetHashCode(b); }
+		}
+
+		static bool Live(Component c) {
+			return c != null && c.gameObject.activeInHierarchy;
+		}
+
+		static List<Collider> LiveColliders() {
+			List<Collider> list = new List<Collider>();
+			foreach (Collider c in Engine.AllObjects<Collider>()) {
+				if (Live(c) && c.enabled) list.Add(c);
+			}
+			return list;
+		}
+
+		// Called by the engine after every FixedUpdate: moves bodies, then raises trigger and collision messages.
+		internal static void Simulate(float dt) {
+			foreach (Rigidbody rb in Engine.AllObjects<Rigidbody>()) {
+				if (Live(rb)) rb.Step(dt);
+			}
+
+			List<Collider> cols = LiveColliders();
+			int n = cols.Count;
+			Bounds[] bounds = new Bounds[n];
+			Rigidbody[] bodies = new Rigidbody[n];
+			for (int i = 0; i < n; i++) {
+				bounds[i] = cols[i].WorldBounds();
+				Rigidbody rb = cols[i].attachedRigidbody;
+				bodies[i] = rb != null && rb.detectCollisions ? rb : null;
+			}
+
+			Dictionary<Pair, bool> now = new Dictionary<Pair, bool>();
+			List<Pair> entered = new List<Pair>();
+			for (int i = 0; i < n; i++) {
+				if (bodies[i] == null) continue;
+				for (int j = 0; j < n; j++) {
+					if (j == i || (bodies[j] != null && j < i)) continue;
+					if (ReferenceEquals(bodies[i], bodies[j])) continue;
+					if (!Overlap(cols[i], bounds[i], cols[j], bounds[j])) continue;
+					bool trigger = cols[i].isTrigger || cols[j].isTrigger;
+					if (!trigger && !Dynamic(bodies[i]) && !Dynamic(bodies[j])) continue;
+					Pair p = new Pair(cols[i], cols[j]);
+					now[p] = trigger;
+					bool was;
+					if (!s_touching.TryGetValue(p, out was) || was != trigger) entered.Add(p);
+				}
+			}
+
+			List<Pair> exited = new List<Pair>();
+			foreach (KeyValuePair<Pair, bool> kv in s_touching) {
+				// Unity sends no exit when a collider is switched off or destroyed; only when it moves apart.
+				if (!kv.Value || now.ContainsKey(kv.Key)) continue;
+				Pair p = kv.Key;
+				if (Live(p.a) && p.a.enabled && Live(p.b) && p.b.enabled && (p.a.isTrigger || p.b.isTrigger)) exited.Add(p);
+			}
+			s_touching = now;
+
+			foreach (Pair p in entered) {
+				if (now[p]) {
+					Send(p.a, "OnTriggerEnter", p.b);
+					Send(p.b, "OnTriggerEnter", p.a);
+				} else {
+					SendCollision(p.a, p.b);
+					SendCollision(p.b, p.a);
+				}
+			}
+			foreach (Pair p in exited) {
+				Send(p.a, "OnTriggerExit", p.b);
+				Send(p.b, "OnTriggerExit", p.a);
+			}
+		}
+
+		static bool Dynamic(Rigidbody rb) { return rb != null && !rb.isKinematic; }
+
+		static bool Overlap(Collider a, Bounds ba, Collider b, Bounds bb) {
+			if (!ba.Intersects(bb)) return false;
+			SphereCollider sa = a as SphereCollider, sb = b as SphereCollider;
+			if (sa != null && sb != null) {
+				float r = sa.WorldRadius + sb.WorldRadius;
+				return (sa.WorldCenter - sb.WorldCenter).sqrMagnitude <= r * r;
+			}
+			if (sa != null) return bb.SqrDistance(sa.WorldCenter) <= sa.WorldRadius * sa.WorldRadius;
+			if (sb != null) return ba.SqrDistance(sb.WorldCenter) <= sb.WorldRadius * sb.WorldRadius;
+			return true;
+		}
+
+		// The message goes to the collider's object and, if it differs, to its rigidbody's object.
+		static void Send(Collider to, string message, object arg) {
+			if (!Live(to)) return;
+			GameObject go = to.gameObject;
+			go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+			Rigidbody rb = to.attachedRigidbody;
+			if (rb != null && rb.gameObject != go && Live(rb)) rb.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+		}
+
+		static void SendCollision(Collider self, Collider other) {
+			if (!Live(self) || !Live(other)) return;
+			Bounds ob = other.WorldBounds();
+			Vector3 c = self.WorldBounds().center;
+			Vector3 point = ob.ClosestPoint(c);
+			Vector3 normal = c - point;
+			if (normal.sqrMagnitude < 1e-12f) normal = c - ob.center;
+			normal = normal.sqrMagnitude < 1e-12f ? Vector3.up : normal.normalized;
+			ContactPoint cp = new ContactPoint();
+			cp.m_point = point; cp.m_normal = normal; cp.m_this = self; cp.m_other = other;
+			Collision col = new Collision();
+			col.m_collider = other;
+			col.m_contacts = new ContactPoint[] { cp };
+			Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
+			col.m_relativeVelocity = (ro != null ? ro.velocity : Vector3.zero) - (rs != null ? rs.velocity : Vector3.zero);
+			Send(self, "OnCollisionEnter", col);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			RaycastHit hit;
+			return Raycast(origin, direction, out hit, maxDistance, layerMask);
+		}
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			RaycastHit[] hits = Cast(origin, direction, maxDistance, layerMask);
+			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
+		}
+		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			RaycastHit hit;
+			return Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
+		}
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
+		}
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			return Cast(ray.origin, ray.direction, maxDistance, layerMask);
+		}
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			return Cast(origin, direction, maxDistance, layerMask);
+		}
+
+		// Every collider on a layer in the mask that the ray meets within maxDistance, nearest first.
+		static RaycastHit[] Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) {
+			List<RaycastHit> hits = new List<RaycastHit>();
+			if (direction.sqrMagnitude < 1e-12f) return hits.ToArray();
+			Vector3 dir = direction.normalized;
+			foreach (Collider c in LiveColliders()) {
+				int layer = c.gameObject.layer;
+				if ((layerMask & (1 << layer)) == 0) continue;
+				float d; Vector3 nrm;
+				if (c.RayHit(origin, dir, out d, out nrm) && d <= maxDistance) hits.Add(new RaycastHit(c, origin + dir * d, nrm, d));
+			}
+			hits.Sort((x, y) => x.distance.CompareTo(y.distance));
+			return hits.ToArray();
+		}
+	}
+}

@@ -1,0 +1,55 @@
+// Stand-in for UnityEngine's Screen: a 1280x720 display at 326 dpi; SetResolution changes width and height.
+namespace UnityEngine {
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+
+	public struct Resolution {
+		public int width { get; set; }
+		public int height { get; set; }
+		public int refreshRate { get; set; }
+		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
+	}
+
+	public sealed class SleepTimeout {
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public static class Screen {
+		const int NativeWidth = 1280, NativeHeight = 720;
+
+		internal static void Reset() {
+			width = NativeWidth;
+			height = NativeHeight;
+			fullScreen = true;
+			sleepTimeout = SleepTimeout.SystemSetting;
+			orientation = ScreenOrientation.LandscapeLeft;
+		}
+
+		static Screen() { Reset(); }
+
+		public static int width { get; private set; }
+		public static int height { get; private set; }
+		public static float dpi { get { return 326f; } }
+		public static bool fullScreen { get; set; }
+		public static int sleepTimeout { get; set; }
+		public static ScreenOrientation orientation { get; set; }
+
+		public static Resolution currentResolution {
+			get {
+				Resolution r = new Resolution();
+				r.width = NativeWidth;
+				r.height = NativeHeight;
+				r.refreshRate = 60;
+				return r;
+			}
+		}
+
+		public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
+
+		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) {
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
+		}
+	}
+}

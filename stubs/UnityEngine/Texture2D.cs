@@ -1,0 +1,141 @@
+// Stand-in for UnityEngine's Texture2D: real 8-bit RGBA pixels (row 0 at the bottom), PNG load and encode.
+using System;
+using System.IO;
+using StbImageSharp;
+using StbImageWriteSharp;
+
+namespace UnityEngine {
+	public class Texture2D : Texture {
+		Color32[] m_pixels;
+		int m_width, m_height;
+		TextureFormat m_format;
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height, format, mipmap, false) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) {
+			m_format = format;
+			Allocate(width, height);
+		}
+
+		void Allocate(int w, int h) {
+			m_width = Math.Max(0, w);
+			m_height = Math.Max(0, h);
+			m_pixels = new Color32[m_width * m_height];
+		}
+
+		public override int width { get { return m_width; } set { } }
+		public override int height { get { return m_height; } set { } }
+		public TextureFormat format { get { return m_format; } }
+		public int mipmapCount { get { return 1; } }
+
+		// Coordinates outside the texture wrap or clamp by wrapMode, as Unity's GetPixel does.
+		int Index(int x, int y) {
+			if (wrapMode == TextureWrapMode.Repeat) {
+				x = ((x % m_width) + m_width) % m_width;
+				y = ((y % m_height) + m_height) % m_height;
+			} else {
+				x = Mathf.Clamp(x, 0, m_width - 1);
+				y = Mathf.Clamp(y, 0, m_height - 1);
+			}
+			return y * m_width + x;
+		}
+
+		Color32 Store(Color c) {
+			Color32 p = c;
+			if (m_format == TextureFormat.RGB24 || m_format == TextureFormat.RGB565) p.a = 255;
+			return p;
+		}
+
+		public Color GetPixel(int x, int y) {
+			if (m_pixels.Length == 0) return Color.clear;
+			return m_pixels[Index(x, y)];
+		}
+
+		public void SetPixel(int x, int y, Color color) {
+			if (x < 0 || y < 0 || x >= m_width || y >= m_height) return;
+			m_pixels[y * m_width + x] = Store(color);
+		}
+
+		public Color[] GetPixels() { return GetPixels(0, 0, m_width, m_height); }
+
+		// A block, row by row from its bottom row.
+		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) {
+			if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > m_width || y + blockHeight > m_height)
+				throw new ArgumentException("Texture rectangle is out of bounds");
+			Color[] result = new Color[blockWidth * blockHeight];
+			for (int j = 0; j < blockHeight; j++)
+				for (int i = 0; i < blockWidth; i++)
+					result[j * blockWidth + i] = m_pixels[(y + j) * m_width + x + i];
+			return result;
+		}
+
+		public void SetPixels(Color[] colors) { SetPixels(0, 0, m_width, m_height, colors); }
+
+		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) {
+			if (colors == null || colors.Length < blockWidth * blockHeight)
+				throw new ArgumentException("Array size must be at least width*height");
+			for (int j = 0; j < blockHeight; j++)
+				for (int i = 0; i < blockWidth; i++)
+					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+		}
+
+		public Color32[] GetPixels32() { return (Color32[])m_pixels.Clone(); }
+
+		public void SetPixels32(Color32[] colors) {
+			if (colors == null || colors.Length < m_pixels.Length)
+				throw new ArgumentException("Array size must be at least width*height");
+			for (int i = 0; i < m_pixels.Length; i++) m_pixels[i] = Store(colors[i]);
+		}
+
+		public void Apply() { }
+		public void Apply(bool updateMipmaps) { }
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+
+		// As in Unity, the pixels are undefined after a resize (here: cleared).
+		public bool Resize(int width, int height) {
+			Allocate(width, height);
+			return true;
+		}
+		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) {
+			m_format = format;
+			Allocate(width, height);
+			return true;
+		}
+
+		// Decodes PNG or JPG bytes; the texture takes the image's size and RGBA32.
+		public bool LoadImage(byte[] data) {
+			if (data == null || data.Length == 0) return false;
+			ImageResult img;
+			try {
+				img = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+			} catch (Exception) {
+				return false;
+			}
+			if (img == null || img.Data == null) return false;
+			m_format = TextureFormat.RGBA32;
+			Allocate(img.Width, img.Height);
+			byte[] d = img.Data;
+			for (int y = 0; y < m_height; y++) {
+				int src = (m_height - 1 - y) * m_width * 4;
+				for (int x = 0; x < m_width; x++, src += 4)
+					m_pixels[y * m_width + x] = new Color32(d[src], d[src + 1], d[src + 2], d[src + 3]);
+			}
+			return true;
+		}
+
+		public byte[] EncodeToPNG() {
+			byte[] d = new byte[m_width * m_height * 4];
+			for (int y = 0; y < m_height; y++) {
+				int dst = (m_height - 1 - y) * m_width * 4;
+				for (int x = 0; x < m_width; x++, dst += 4) {
+					Color32 p = m_pixels[y * m_width + x];
+					d[dst] = p.r; d[dst + 1] = p.g; d[dst + 2] = p.b; d[dst + 3] = p.a;
+				}
+			}
+			using (MemoryStream ms = new MemoryStream()) {
+				new ImageWriter().WritePng(d, m_width, m_height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+				return ms.ToArray();
+			}
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using Parse;
+using Xunit;
+
+public class InitTests : GameTest {
+	[Fact]
+	public void StartShowsVersionEnvironmentAndLoginButtons() {
+		Start();
+		string screen = Screen();
+		Assert.Contains("Version ID : 2.7.9", screen);
+		Assert.Contains("DB Env : Staging", screen);
+		Assert.Contains("m_nativeLoginButton", screen);
+		Assert.Contains("m_FBLoginButton", screen);
+		Assert.DoesNotContain("ERROR", screen);
+	}
+
+	[Fact]
+	public void NoNetworkShowsRetryUntilConnected() {
+		Start(network: false);
+		Assert.Contains("Not Connected To Internet", Screen());
+		Assert.Contains("button  InitView/m_helpButton", Screen());
+		Assert.DoesNotContain("m_nativeLoginButton", Screen());
+
+		Game.Do("network on");
+		Game.Do("wait 2");
+		Assert.Contains("m_nativeLoginButton", Screen());
+	}
+
+	[Fact]
+	public void MaintenanceModeStopsPlayers() {
+		Prepare();
+		ParseServerSettings.Override("isMaintenanceModeEnabled", true);
+		Start();
+		Assert.Contains("App is in maintenance mode", Screen());
+		Assert.DoesNotContain("m_nativeLoginButton", Screen());
+	}
+
+	[Fact]
+	public void MaintenanceModeLetsAdministratorsThrough() {
+		Prepare();
+		ParseUser admin = new ParseUser() { Username = "admin", Password = "admin" };
+		Assert.True(admin.SignUpAsync().IsCompletedSuccessfully);
+		ParseServerStore.Put("_Role", new Dictionary<string, object> {
+			{ "name", "Administrator" },
+			{ "users", new List<object> { admin } }
+		});
+		ParseServerSettings.Override("isMaintenanceModeEnabled", true);
+		Start();
+		Assert.DoesNotContain("maintenance", Screen());
+		Assert.Contains("m_nativeLoginButton", Screen());
+	}
+
+	[Fact]
+	public void NewerServerVersionAsksForUpdate() {
+		Prepare();
+		ParseServerSettings.Override("versionID", "2.8.0");
+		Start();
+		Assert.Contains("Update required. Please update to v2.8.0", Screen());
+	}
+
+	[Fact]
+	public void NativeLoginWithoutAccountAsksForSignUp() {
+		Start();
+		Game.Do("tap m_nativeLoginButton");
+		Assert.Contains("Get Ready to Create a New Team", Screen());
+		Assert.Contains("SignUp", Output.ToString());
+	}
+}
