@@ -60,6 +60,13 @@ public class GameConsole {
 					UICamera.SimulateDragAndDrop(from, to);
 				}
 				break;
+			case "slide":
+				GameObject sliderObject = Find(arg);
+				UIProgressBar slider = sliderObject != null ? sliderObject.GetComponent<UIProgressBar>() : null;
+				if (slider != null && words.Length > 2) {
+					slider.value = float.Parse(words[2], CultureInfo.InvariantCulture);
+				}
+				break;
 			case "wait":
 				Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
 				return;

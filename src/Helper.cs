@@ -42,6 +42,17 @@ public static class Helper {
 
 	#endregion
 
+	#region Easing
+
+	/// <summary>
+	/// Eased progress for a linear progress t, by TextFx's curves.
+	/// </summary>
+	public static float GetEaseProgress(EasingEquation equation, float t) {
+		return EasingManager.GetEaseProgress(equation, t);
+	}
+
+	#endregion
+
 	#region JSON
 
 	public static JSONValue ToJSON(this Vector3 v) {

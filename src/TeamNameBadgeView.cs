@@ -65,7 +65,7 @@ public class TeamNameBadgeView : MonoBehaviour
         else if(Application.loadedLevelName == "SignUp" && m_currentlySelectedSprite == null)
         {
             // It's a new team! Display the badges in a random order
-            Helper.Shuffle(m_badges);
+            ArrayShuffle.Shuffle(m_badges);
 
             // Place them all along the scroll absolute
             float minVal = (m_badges.Length - 1) * 175;

@@ -62,7 +62,7 @@ public class InitTests : GameTest {
 	public void NativeLoginWithoutAccountAsksForSignUp() {
 		Start();
 		Game.Do("tap m_nativeLoginButton");
-		Assert.Contains("Get Ready to Create a New Team", Screen());
-		Assert.Contains("SignUp", Output.ToString());
+		Assert.Contains("CREATE YOUR TEAM", Screen());
+		Assert.Contains("SignUpTeamNameBadgeView/m_teamName", Screen());
 	}
 }

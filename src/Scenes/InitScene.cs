@@ -23,6 +23,11 @@ public static class InitScene {
 		managers.AddComponent<ConfigData>();
 		managers.AddComponent<TeamManager>();
 		managers.AddComponent<GameData>();
+		managers.AddComponent<PlayerManager>();
+		AnalyticsManager analytics = managers.AddComponent<AnalyticsManager>();
+		SceneBuilder.Set(analytics, "m_stagingKey", "staging-analytics-key");
+		SceneBuilder.Set(analytics, "m_betaKey", "beta-analytics-key");
+		SceneBuilder.Set(analytics, "m_liveKey", "live-analytics-key");
 
 		InitView initView = BuildInitView();
 		SceneBuilder.Set(parseManager, "m_initView", initView);

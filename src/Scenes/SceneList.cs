@@ -6,5 +6,7 @@ using UnityEngine;
 public static class SceneList {
 	public static void RegisterAll() {
 		Engine.RegisterScene(GameData.SCENE_NAME_INIT_LEVEL, InitScene.Build);
+		Engine.RegisterScene("SignUp", SignUpScene.Build);
+		Prefabs.RegisterAll();
 	}
 }

@@ -18,6 +18,17 @@ public class UICamera : MonoBehaviour {
 	public static GameObject hoveredObject;
 	public static bool isDragging;
 
+	// The event state belongs to the objects Engine.Reset throws away.
+	static UICamera() {
+		Engine.ResetHooks += () => {
+			list.Clear();
+			lastTouchPosition = Vector2.zero;
+			currentTouch = null;
+			hoveredObject = null;
+			isDragging = false;
+		};
+	}
+
 	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
 
 	void Awake() { list.Add(this); }

@@ -32,17 +32,18 @@ public class UIInput : MonoBehaviour {
 		}
 	}
 
-	void Awake() { Init(); }
+	void Start() { Init(); }
 
+	// Reads the default text from the label once one is set (scenes set the label after adding the input).
 	void Init() {
-		if (mInit) return;
+		if (mInit || label == null) return;
 		mInit = true;
-		mDefaultText = label != null ? label.text : "";
+		mDefaultText = label.text;
 		if (!string.IsNullOrEmpty(mValue)) UpdateLabel();
 	}
 
 	void UpdateLabel() {
-		if (label != null) label.text = string.IsNullOrEmpty(mValue) ? mDefaultText : mValue;
+		if (label != null) label.text = string.IsNullOrEmpty(mValue) ? (mDefaultText ?? "") : mValue;
 	}
 
 	// Runs onSubmit (as the return key does in NGUI); the host's `type` command calls it after setting value.

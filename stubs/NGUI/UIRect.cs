@@ -6,8 +6,6 @@ public abstract class UIRect : MonoBehaviour {
 	// One side's anchor as set in the inspector; held, no layout is computed from it.
 	[Serializable]
 	public class AnchorPoint {
-		public Transform target;
-		public float relative = 0f;
 		public int absolute = 0;
 	}
 

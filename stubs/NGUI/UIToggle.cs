@@ -24,6 +24,8 @@ public class UIToggle : MonoBehaviour {
 		}
 	}
 
+	static UIToggle() { Engine.ResetHooks += () => list.Clear(); }
+
 	void Awake() { list.Add(this); }
 	void OnDestroy() { list.Remove(this); }
 

@@ -19,7 +19,7 @@ public class UIWidget : UIRect {
 	public Vector2 localSize { get { return new Vector2(width, height); } }
 
 	// Where the pivot sits inside the rectangle: (0,0) bottom-left .. (1,1) top-right.
-	public Vector2 pivotOffset {
+	Vector2 pivotOffset {
 		get {
 			int i = (int)mPivot;
 			return new Vector2((i % 3) * 0.5f, 1f - (i / 3) * 0.5f);

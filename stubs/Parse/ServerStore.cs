@@ -14,6 +14,7 @@ namespace Parse {
 		static DateTime s_clockStart;
 		static float s_clockStartEngineTime;
 		static bool s_holdWrites;
+		static DateTime s_lastStamp;
 
 		static ParseServer() {
 			Engine.ResetHooks += () => { s_classes = null; };
@@ -31,6 +32,17 @@ namespace Parse {
 			}
 		}
 
+		// createdAt/updatedAt: the clock, at least a millisecond after the last stamp, so that rows
+		// written within one frame still sort in the order they were written.
+		static Dictionary<string, object> Stamp() {
+			DateTime now = Now;
+			if (now <= s_lastStamp) {
+				now = s_lastStamp.AddMilliseconds(1);
+			}
+			s_lastStamp = now;
+			return ParseWire.Date(now);
+		}
+
 		// Read when first needed after an engine reset; an empty store is seeded.
 		static void Open() {
 			if (s_classes != null) {
@@ -40,6 +52,7 @@ namespace Parse {
 			s_serial = 0;
 			s_clockStart = DateTime.UtcNow;
 			s_clockStartEngineTime = Time.realtimeSinceStartup;
+			s_lastStamp = DateTime.MinValue;
 			if (File.Exists(FilePath)) {
 				var file = (Dictionary<string, object>)ParseWire.FromJson(File.ReadAllText(FilePath));
 				s_serial = Convert.ToInt64(file["serial"]);
@@ -135,11 +148,11 @@ namespace Parse {
 			Open();
 			object id;
 			fields.TryGetValue("objectId", out id);
-			var now = ParseWire.Date(Now);
+			var now = Stamp();
 			var row = new Dictionary<string, object> {
 				{ "objectId", id as string ?? NewId() },
 				{ "createdAt", now },
-				{ "updatedAt", now }
+				{ "updatedAt", ParseWire.Copy(now) }
 			};
 			foreach (var entry in fields) {
 				if (entry.Key != "objectId") {
@@ -152,7 +165,7 @@ namespace Parse {
 		}
 
 		internal static void Changed(Dictionary<string, object> row) {
-			row["updatedAt"] = ParseWire.Date(Now);
+			row["updatedAt"] = Stamp();
 			Write();
 		}
 
@@ -188,7 +201,7 @@ namespace Parse {
 					row[entry.Key] = entry.Value;
 				}
 				if (!wire.ContainsKey("updatedAt")) {
-					row["updatedAt"] = ParseWire.Date(Now);
+					row["updatedAt"] = Stamp();
 				}
 				Write();
 			}

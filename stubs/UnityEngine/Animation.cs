@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public float length { get; set; }
 		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 
 		public void SampleAnimation(GameObject go, float time) { }
 	}
@@ -58,7 +57,6 @@ namespace UnityEngine {
 		}
 
 		public void AddMixingTransform(Transform mix, bool recursive = true) { }
-		public void RemoveMixingTransform(Transform mix) { }
 
 		internal void FadeTo(float target, float fadeLength, bool stopWhenFaded) {
 			m_fadeTarget = target;
@@ -94,7 +92,6 @@ namespace UnityEngine {
 
 		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool animatePhysics;
 
 		// The default clip; it gets a state of its own, as the editor's list always holds it.
 		public AnimationClip clip {
@@ -129,11 +126,6 @@ namespace UnityEngine {
 			AnimationState old = Find(newName);
 			if (old != null) m_states.Remove(old);
 			m_states.Add(new AnimationState(clip, newName, clip.wrapMode));
-		}
-
-		public void RemoveClip(string clipName) {
-			AnimationState s = Find(clipName);
-			if (s != null) m_states.Remove(s);
 		}
 
 		public AnimationClip GetClip(string name) {
@@ -232,7 +224,11 @@ namespace UnityEngine {
 
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states).GetEnumerator(); }
 
-		void Start() {
+		// Play Automatically: on enable, and at Start for clips set after the component was added.
+		void OnEnable() { AutoPlay(); }
+		void Start() { AutoPlay(); }
+
+		void AutoPlay() {
 			if (playAutomatically && m_clip != null && !isPlaying) Play();
 		}
 

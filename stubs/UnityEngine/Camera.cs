@@ -41,8 +41,6 @@ namespace UnityEngine {
 				return new Rect(x0 * w, y0 * h, (x1 - x0) * w, (y1 - y0) * h);
 			}
 		}
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
 
 		// The first enabled camera tagged MainCamera on an active object.
 		public static Camera main {
@@ -54,8 +52,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static Camera current { get { return null; } }
-
 		public static Camera[] allCameras {
 			get {
 				List<Camera> list = new List<Camera>();
@@ -63,7 +59,6 @@ namespace UnityEngine {
 				return list.ToArray();
 			}
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		static bool Usable(Camera c) { return c != null && c.enabled && c.gameObject.activeInHierarchy; }
 
@@ -112,7 +107,5 @@ namespace UnityEngine {
 		}
 
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-
-		public void Render() { }
 	}
 }

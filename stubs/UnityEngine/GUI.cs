@@ -11,10 +11,7 @@ namespace UnityEngine {
 	}
 
 	[Serializable]
-	public class GUIStyle {
-		public string name = string.Empty;
-		public int fontSize;
-	}
+	public class GUIStyle { }
 
 	// An immediate-mode GUI event; the game only declares a field of this type.
 	public class Event { }
@@ -28,7 +25,6 @@ namespace UnityEngine {
 		public static void DrawRay(Vector3 from, Vector3 direction) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 

@@ -91,6 +91,7 @@ namespace UnityEngine {
 	internal static class Serializer {
 		static readonly Dictionary<Type, FieldInfo[]> s_serialized = new Dictionary<Type, FieldInfo[]>();
 		static readonly Dictionary<Type, FieldInfo[]> s_all = new Dictionary<Type, FieldInfo[]>();
+		static readonly Dictionary<Type, bool> s_hasRefs = new Dictionary<Type, bool>();
 		static readonly HashSet<string> s_unityClasses = new HashSet<string> { "AnimationCurve", "Gradient", "RectOffset", "GUIStyle" };
 		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -100,6 +101,18 @@ namespace UnityEngine {
 
 		static bool IsSystem(Type t) {
 			return t.Assembly == typeof(object).Assembly || (t.Namespace != null && t.Namespace.StartsWith("System"));
+		}
+
+		// False for primitives, enums and structs made only of them: those copy as they are.
+		static bool HasRefs(Type t) {
+			if (t.IsPrimitive || t.IsEnum || t.IsPointer) return false;
+			if (!t.IsValueType) return true;
+			bool refs;
+			if (s_hasRefs.TryGetValue(t, out refs)) return refs;
+			s_hasRefs[t] = false;
+			refs = false;
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) refs |= HasRefs(f.FieldType);
+			return s_hasRefs[t] = refs;
 		}
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
@@ -238,13 +251,13 @@ namespace UnityEngine {
 			return g;
 		}
 
-		// Game scripts: serialized fields only, by value, as Unity's Instantiate does. Stand-ins of the engine
-		// and plug-ins (this assembly): every field, object graphs copied, references into the clone remapped.
+		// Scripts (MonoBehaviours): serialized fields only, by value, as Unity's Instantiate does; the others keep
+		// their initial values. Built-in components (Rigidbody, Camera, Animation...): every field, object graphs
+		// copied. References to objects of the clone are remapped to the clone's.
 		static void CopyComponent(Component src, Component dst, Dictionary<object, object> map) {
 			if (src is Behaviour) ((Behaviour)dst).m_enabled = ((Behaviour)src).m_enabled;
-			foreach (FieldInfo f in AllFields(src.GetType())) {
-				bool script = f.DeclaringType.Assembly != typeof(Object).Assembly;
-				if (script && !Array.Exists(SerializedFields(f.DeclaringType), x => x == f)) continue;
+			bool script = src is MonoBehaviour;
+			foreach (FieldInfo f in script ? SerializedFields(src.GetType()) : AllFields(src.GetType())) {
 				f.SetValue(dst, Copy(f.GetValue(src), map, script));
 			}
 		}
@@ -254,13 +267,13 @@ namespace UnityEngine {
 			object mapped;
 			if (v is Object) return map.TryGetValue(v, out mapped) ? mapped : v;
 			Type t = v.GetType();
-			if (t.IsPrimitive || t.IsEnum || v is string || v is Type || v is Delegate || v is Pointer) return v;
+			if (!HasRefs(t) || v is string || v is Type || v is Delegate || v is Pointer) return v;
 			if (t.Namespace == "UnityEngine") byValue = false;
 			if (!byValue && map.TryGetValue(v, out mapped)) return mapped;
 			if (v is Array) {
 				Array a = (Array)((Array)v).Clone();
 				if (!byValue) map[v] = a;
-				if (a.Rank == 1 && !t.GetElementType().IsPrimitive) {
+				if (a.Rank == 1 && HasRefs(t.GetElementType())) {
 					for (int i = 0; i < a.Length; i++) a.SetValue(Copy(a.GetValue(i), map, byValue), i);
 				}
 				return a;

@@ -64,19 +64,11 @@ namespace UnityEngine {
 
 	public class ParticleSystemRenderer : Renderer { }
 
-	// Unity 4's legacy emitter: holds its switches and a particle count.
+	// Unity 4's legacy emitter: holds its switches.
 	public class ParticleEmitter : Component {
 		bool m_enabled = true;
-		int m_count;
 
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public bool emit = true;
-		public float minSize = 0.1f;
-		public float maxSize = 0.1f;
-		public int particleCount { get { return m_count; } }
-
-		public void Emit() { m_count++; }
-		public void Emit(int count) { m_count += count; }
-		public void ClearParticles() { m_count = 0; }
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine {
 
 	public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
 
-	public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-
 	public class Rigidbody : Component {
 		Vector3 m_velocity;
 		Vector3 m_angularVelocity;
@@ -28,31 +26,20 @@ namespace UnityEngine {
 		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic;
-		public bool detectCollisions = true;
 		public float maxAngularVelocity = 7f;
 		public RigidbodyConstraints constraints;
 		public CollisionDetectionMode collisionDetectionMode;
-		public RigidbodyInterpolation interpolation;
 		public Quaternion inertiaTensorRotation = Quaternion.identity;
 
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; m_sleeping = false; } }
 		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; m_sleeping = false; } }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public bool freezeRotation {
-			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
-		}
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode) {
 			if (isKinematic) return;
 			m_velocity += Change(force, mode);
-			m_sleeping = false;
-		}
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) {
-			if (isKinematic) return;
-			m_angularVelocity += Change(torque, mode);
 			m_sleeping = false;
 		}
 
@@ -67,7 +54,6 @@ namespace UnityEngine {
 		}
 
 		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
 		public void Sleep() { m_sleeping = true; }
 		public void WakeUp() { m_sleeping = false; }
 		public bool IsSleeping() { return m_sleeping; }
@@ -96,8 +82,6 @@ namespace UnityEngine {
 		bool m_enabled = true;
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public bool isTrigger;
-		public PhysicMaterial material;
-		public PhysicMaterial sharedMaterial { get { return material; } set { material = value; } }
 
 		public Rigidbody attachedRigidbody {
 			get {
@@ -119,22 +103,11 @@ namespace UnityEngine {
 			distance = 0f; normal = Vector3.zero;
 			return false;
 		}
-
-		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) {
-			hitInfo = new RaycastHit();
-			float d; Vector3 n;
-			if (!RayHit(ray.origin, ray.direction, out d, out n) || d > maxDistance) return false;
-			hitInfo = new RaycastHit(this, ray.origin + ray.direction * d, n, d);
-			return true;
-		}
 	}
 
 	public class BoxCollider : Collider {
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
-		public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
 
 		internal override Bounds WorldBounds() {
 			Transform t = transform;
@@ -224,12 +197,6 @@ namespace UnityEngine {
 		public Vector2 offset;
 	}
 
-	public class PhysicMaterial : Object {
-		public float bounciness;
-		public float dynamicFriction = 0.6f;
-		public float staticFriction = 0.6f;
-	}
-
 	public struct ContactPoint {
 		internal Vector3 m_point, m_normal;
 		internal Collider m_this, m_other;
@@ -243,13 +210,11 @@ namespace UnityEngine {
 	public class Collision {
 		internal Collider m_collider;
 		internal ContactPoint[] m_contacts;
-		internal Vector3 m_relativeVelocity;
 		public Collider collider { get { return m_collider; } }
 		public GameObject gameObject { get { return m_collider != null ? m_collider.gameObject : null; } }
 		public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
 		public Rigidbody rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
-		public Vector3 relativeVelocity { get { return m_relativeVelocity; } }
 	}
 
 	public struct RaycastHit {
@@ -283,14 +248,6 @@ namespace UnityEngine {
 		public static int NameToLayer(string layerName) {
 			for (int i = 0; i < s_names.Length; i++) if (s_names[i] != null && s_names[i] == layerName) return i;
 			return -1;
-		}
-		public static string LayerToName(int layer) {
-			return layer >= 0 && layer < s_names.Length && s_names[layer] != null ? s_names[layer] : string.Empty;
-		}
-		public static int GetMask(params string[] layerNames) {
-			int mask = 0;
-			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-			return mask;
 		}
 	}
 
@@ -342,8 +299,7 @@ namespace UnityEngine {
 			Rigidbody[] bodies = new Rigidbody[n];
 			for (int i = 0; i < n; i++) {
 				bounds[i] = cols[i].WorldBounds();
-				Rigidbody rb = cols[i].attachedRigidbody;
-				bodies[i] = rb != null && rb.detectCollisions ? rb : null;
+				bodies[i] = cols[i].attachedRigidbody;
 			}
 
 			Dictionary<Pair, bool> now = new Dictionary<Pair, bool>();
@@ -423,8 +379,6 @@ namespace UnityEngine {
 			Collision col = new Collision();
 			col.m_collider = other;
 			col.m_contacts = new ContactPoint[] { cp };
-			Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
-			col.m_relativeVelocity = (ro != null ? ro.velocity : Vector3.zero) - (rs != null ? rs.velocity : Vector3.zero);
 			Send(self, "OnCollisionEnter", col);
 		}
 

@@ -12,17 +12,12 @@ namespace UnityEngine {
 		public virtual int height { get; set; }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public int anisoLevel = 1;
-		public float mipMapBias;
 	}
 
 	public class RenderTexture : Texture {
 		public int depth;
 
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public class Shader : Object {
@@ -173,18 +168,9 @@ namespace UnityEngine {
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer {
-		public Mesh sharedMesh;
-		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
-	}
+	public class SkinnedMeshRenderer : Renderer { }
 
-	public class TrailRenderer : Renderer {
-		public float time = 5f;
-		public float startWidth = 1f;
-		public float endWidth = 1f;
-		public bool autodestruct;
-	}
+	public class TrailRenderer : Renderer { }
 
 	public class Mesh : Object {
 		Vector3[] m_vertices = new Vector3[0];
@@ -258,8 +244,6 @@ namespace UnityEngine {
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			m_normals = n;
 		}
-
-		public void MarkDynamic() { }
 	}
 
 	public class MeshFilter : Component {

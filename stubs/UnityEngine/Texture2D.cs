@@ -6,7 +6,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine {
 	public class Texture2D : Texture {
-		Color32[] m_pixels;
+		byte[] m_data;	// RGBA, 4 bytes a pixel, rows from the bottom
 		int m_width, m_height;
 		TextureFormat m_format;
 
@@ -20,13 +20,11 @@ namespace UnityEngine {
 		void Allocate(int w, int h) {
 			m_width = Math.Max(0, w);
 			m_height = Math.Max(0, h);
-			m_pixels = new Color32[m_width * m_height];
+			m_data = new byte[m_width * m_height * 4];
 		}
 
 		public override int width { get { return m_width; } set { } }
 		public override int height { get { return m_height; } set { } }
-		public TextureFormat format { get { return m_format; } }
-		public int mipmapCount { get { return 1; } }
 
 		// Coordinates outside the texture wrap or clamp by wrapMode, as Unity's GetPixel does.
 		int Index(int x, int y) {
@@ -40,20 +38,25 @@ namespace UnityEngine {
 			return y * m_width + x;
 		}
 
-		Color32 Store(Color c) {
-			Color32 p = c;
-			if (m_format == TextureFormat.RGB24 || m_format == TextureFormat.RGB565) p.a = 255;
-			return p;
+		Color32 Read(int i) {
+			i *= 4;
+			return new Color32(m_data[i], m_data[i + 1], m_data[i + 2], m_data[i + 3]);
+		}
+
+		void Write(int i, Color32 p) {
+			i *= 4;
+			bool opaque = m_format == TextureFormat.RGB24 || m_format == TextureFormat.RGB565;
+			m_data[i] = p.r; m_data[i + 1] = p.g; m_data[i + 2] = p.b; m_data[i + 3] = opaque ? (byte)255 : p.a;
 		}
 
 		public Color GetPixel(int x, int y) {
-			if (m_pixels.Length == 0) return Color.clear;
-			return m_pixels[Index(x, y)];
+			if (m_data.Length == 0) return Color.clear;
+			return Read(Index(x, y));
 		}
 
 		public void SetPixel(int x, int y, Color color) {
 			if (x < 0 || y < 0 || x >= m_width || y >= m_height) return;
-			m_pixels[y * m_width + x] = Store(color);
+			Write(y * m_width + x, color);
 		}
 
 		public Color[] GetPixels() { return GetPixels(0, 0, m_width, m_height); }
@@ -65,7 +68,7 @@ namespace UnityEngine {
 			Color[] result = new Color[blockWidth * blockHeight];
 			for (int j = 0; j < blockHeight; j++)
 				for (int i = 0; i < blockWidth; i++)
-					result[j * blockWidth + i] = m_pixels[(y + j) * m_width + x + i];
+					result[j * blockWidth + i] = Read((y + j) * m_width + x + i);
 			return result;
 		}
 
@@ -79,12 +82,17 @@ namespace UnityEngine {
 					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
 		}
 
-		public Color32[] GetPixels32() { return (Color32[])m_pixels.Clone(); }
+		public Color32[] GetPixels32() {
+			Color32[] result = new Color32[m_width * m_height];
+			for (int i = 0; i < result.Length; i++) result[i] = Read(i);
+			return result;
+		}
 
 		public void SetPixels32(Color32[] colors) {
-			if (colors == null || colors.Length < m_pixels.Length)
+			int n = m_width * m_height;
+			if (colors == null || colors.Length < n)
 				throw new ArgumentException("Array size must be at least width*height");
-			for (int i = 0; i < m_pixels.Length; i++) m_pixels[i] = Store(colors[i]);
+			for (int i = 0; i < n; i++) Write(i, colors[i]);
 		}
 
 		public void Apply() { }
@@ -114,24 +122,15 @@ namespace UnityEngine {
 			if (img == null || img.Data == null) return false;
 			m_format = TextureFormat.RGBA32;
 			Allocate(img.Width, img.Height);
-			byte[] d = img.Data;
-			for (int y = 0; y < m_height; y++) {
-				int src = (m_height - 1 - y) * m_width * 4;
-				for (int x = 0; x < m_width; x++, src += 4)
-					m_pixels[y * m_width + x] = new Color32(d[src], d[src + 1], d[src + 2], d[src + 3]);
-			}
+			int row = m_width * 4;
+			for (int y = 0; y < m_height; y++) Buffer.BlockCopy(img.Data, (m_height - 1 - y) * row, m_data, y * row, row);
 			return true;
 		}
 
 		public byte[] EncodeToPNG() {
-			byte[] d = new byte[m_width * m_height * 4];
-			for (int y = 0; y < m_height; y++) {
-				int dst = (m_height - 1 - y) * m_width * 4;
-				for (int x = 0; x < m_width; x++, dst += 4) {
-					Color32 p = m_pixels[y * m_width + x];
-					d[dst] = p.r; d[dst + 1] = p.g; d[dst + 2] = p.b; d[dst + 3] = p.a;
-				}
-			}
+			byte[] d = new byte[m_data.Length];
+			int row = m_width * 4;
+			for (int y = 0; y < m_height; y++) Buffer.BlockCopy(m_data, y * row, d, (m_height - 1 - y) * row, row);
 			using (MemoryStream ms = new MemoryStream()) {
 				new ImageWriter().WritePng(d, m_width, m_height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
 				return ms.ToArray();

@@ -14,7 +14,7 @@ namespace UnityEngine {
 
 		internal Transform() { }
 
-		public bool hasChanged { get; set; }
+		public bool hasChanged { get; set; } = true;
 
 		public Vector3 localPosition {
 			get { return m_localPosition; }
