@@ -67,6 +67,14 @@ public class GameConsole {
 					slider.value = float.Parse(words[2], CultureInfo.InvariantCulture);
 				}
 				break;
+			case "press":
+				GameObject held = Find(arg);
+				if (held != null) {
+					held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+					Engine.Run(words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f);
+					held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				}
+				break;
 			case "wait":
 				Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
 				return;
@@ -119,9 +127,18 @@ public class GameConsole {
 	}
 
 	/// <summary>
-	/// A GameObject by its hierarchy path or its unique name; active ones first.
+	/// A GameObject by its hierarchy path or its unique name; active ones first. PATH#N takes the
+	/// Nth of the objects on that path (a list's rows share one), in the order `screen` prints them.
 	/// </summary>
 	public GameObject Find(string pathOrName) {
+		int nth;
+		int hash = pathOrName.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(pathOrName.Substring(hash + 1), out nth) && nth > 0) {
+			pathOrName = pathOrName.Substring(0, hash);
+		}
+		else {
+			nth = 1;
+		}
 		List<GameObject> matches = Engine.AllObjects<GameObject>()
 			.Where(go => PathOf(go.transform) == pathOrName || go.name == pathOrName)
 			.OrderBy(go => go.activeInHierarchy ? 0 : 1)
@@ -133,6 +150,14 @@ public class GameConsole {
 		if (!matches[0].activeInHierarchy) {
 			m_output("not active: " + pathOrName);
 			return null;
+		}
+		if (nth > 1) {
+			matches = matches.Where(go => go.activeInHierarchy).ToList();
+			if (nth > matches.Count) {
+				m_output("not found: " + pathOrName + "#" + nth);
+				return null;
+			}
+			return matches[nth - 1];
 		}
 		return matches[0];
 	}

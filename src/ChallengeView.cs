@@ -104,7 +104,7 @@ public class ChallengeView : MonoBehaviour
 	private void LoadPassiveTeam()
 	{
 		// If it's a ladder match
-		if (GameData.Instance.CurrentMatchType == MatchPlayManager.MatchPlayType.Ladder)
+		if (GameData.Instance.CurrentMatchType == GameData.MatchType.Ladder)
 		{
 			// If the active team already has an opponent saved to bundle
 			if (TeamManager.ActiveTeam.Opposition != null)
@@ -193,7 +193,7 @@ public class ChallengeView : MonoBehaviour
 			// Make sure the game isn't in debug mode
 			GameData.IsDebugMode = false;	
 
-			if (GameData.Instance.CurrentMatchType == MatchPlayManager.MatchPlayType.Ladder)
+			if (GameData.Instance.CurrentMatchType == GameData.MatchType.Ladder)
 			{	
 				// "Ladder Match" Tracking
 				string customEvent = "startLadderMatch";
@@ -267,7 +267,7 @@ public class ChallengeView : MonoBehaviour
 		}
 		else
 		{
-			GenericPopUpView.Show("Insufficient funds");
+			GenericPopUpView.Show("Insufficient funds", true);
 		}
 	}
 

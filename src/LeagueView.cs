@@ -150,11 +150,9 @@ public class LeagueView : HubListView
                 // Calculate the nearest bucket index.
                 int nearestBucketIndex = (int)(Mathf.Floor(t1.Result / (float)m_bucketSize) * (float)m_bucketSize);
 
-                /// This is so we do not skip any teams from the list if there are 100 teams in the comp
-                /// then all the teams in the league will be 5 teams higher than they should be.
-                /// We need to compensate for the fact that the first bucket we get will be for teams 0-50 
-                /// where we should be getting teams 50 - 100, so we make sure to 'Skip' 0.                  
-                int numberToSkip = (t1.Result > nearestBucketIndex) ? nearestBucketIndex : 0;
+                /// When the count is a whole number of buckets (e.g. 100) the active team is the last
+                /// of the previous bucket (teams 50 - 100), so that bucket is the one skipped to.
+                int numberToSkip = (t1.Result > nearestBucketIndex) ? nearestBucketIndex : Mathf.Max(0, nearestBucketIndex - m_bucketSize);
 
                 ParseQuery<Team> queryGetTeamsInBucket = new ParseQuery<Team>("Team")
                     .OrderByDescending("reputation")

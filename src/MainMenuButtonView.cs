@@ -3,7 +3,7 @@ using UnityEngine;
 public class MainMenuButtonView : MonoBehaviour 
 {
     #region Serialized variables
-    [SerializeField] MainMenuManager.MainMenuScreens m_screenToShow = MainMenuManager.MainMenuScreens.MAIN_MENU;
+    [SerializeField] MainMenuManager.MainMenuScreens m_screenToShow = MainMenuManager.MainMenuScreens.Team;
     [SerializeField] UIButton m_button = null;
     [SerializeField] bool m_disableOnStart = false;
     [SerializeField] bool m_isShadedWhenNotSelected = false;

@@ -40,8 +40,8 @@ public class MatchResultEntryView : MonoBehaviour {
 		m_homeTeamIDView.Init(matchResult.Get<Team>("homeTeam"));
 		m_awayTeamIDView.Init(matchResult.Get<Team>("awayTeam"));
 
-		int homeScore = ParseManager.GetParseObjectData<int>(matchResult, "homeTeamScore");
-		int awayScore = ParseManager.GetParseObjectData<int>(matchResult, "awayTeamScore");
+		int homeScore = ParseManager.GetParseObjectData<int>(matchResult, "homeTeamScore", 0);
+		int awayScore = ParseManager.GetParseObjectData<int>(matchResult, "awayTeamScore", 0);
 
 		m_homeScore.text = homeScore.ToString();
 		m_awayScore.text = awayScore.ToString();

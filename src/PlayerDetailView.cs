@@ -335,7 +335,7 @@ public class PlayerDetailView : MonoSingleton<PlayerDetailView>
                 }
                 else
                 {
-                    GenericPopUpView.Show("You have reached the max team size of " + maxPlayers + " players");
+                    GenericPopUpView.Show("You have reached the max team size of " + maxPlayers + " players", true);
                 }
             }
         }

@@ -15,7 +15,7 @@ public class ReputationView : MonoBehaviour {
 	{
 		if (MonoSingleton<TeamManager>.IsInitialized)
 		{
-			if (m_teamID == TeamManager.TeamID.ActiveTeam)
+			if (m_teamID == TeamManager.TeamID.Active)
 			{			
 				SetReputation(TeamManager.ActiveTeam);
 			}

@@ -66,7 +66,7 @@ public class TeamView : MonoBehaviour
     void Start()
     {
         // Attach callbacks for server time changed [ My Team ]
-        if (ParseManager.IsInitialized && m_teamID == TeamManager.TeamID.MyTeam)
+        if (ParseManager.IsInitialized && m_teamID == TeamManager.TeamID.Active)
         {
             // Only the user's team listens for server time, since only it resolves healing timers.
             ParseManager.Instance.CurrentServerTimeRefreshed += ResolveTimers;
@@ -96,7 +96,7 @@ public class TeamView : MonoBehaviour
     void OnDestroy()
     {
         // Detach callbacks for server time changed
-        if (ParseManager.IsInitialized && m_teamID == TeamManager.TeamID.MyTeam)
+        if (ParseManager.IsInitialized && m_teamID == TeamManager.TeamID.Active)
         {
             ParseManager.Instance.CurrentServerTimeRefreshed -= ResolveTimers;
         }
@@ -125,7 +125,7 @@ public class TeamView : MonoBehaviour
     public IEnumerator InitPlayerViews()
     {
         // Cache which team to get player from
-        m_team = m_teamID == TeamManager.TeamID.MyTeam ? TeamManager.ActiveTeam : TeamManager.PassiveTeam;
+        m_team = m_teamID == TeamManager.TeamID.Active ? TeamManager.ActiveTeam : TeamManager.PassiveTeam;
 
         // GetPlayerModel below needs the models, so setup waits frame by frame until they have
         // loaded.
@@ -136,13 +136,13 @@ public class TeamView : MonoBehaviour
 
         // A one-time kit rebake per device. Only the key's presence matters; the stored 0 is never
         // read here.
-        if (m_teamID == TeamManager.TeamID.MyTeam && !PlayerPrefs.HasKey("ForceRebakeKit"))
+        if (m_teamID == TeamManager.TeamID.Active && !PlayerPrefs.HasKey("ForceRebakeKit"))
         {
             MonoSingleton<MainMenuManager>.Instance.FitnessView.RefreshKits(true);
             PlayerPrefs.SetInt("ForceRebakeKit", 0);
         }
 
-        int[] formationArray = m_teamID == TeamManager.TeamID.MyTeam ? 
+        int[] formationArray = m_teamID == TeamManager.TeamID.Active ? 
         TeamManager.ActiveTeam.GetCurrentFormationAsArray() : TeamManager.PassiveTeam.GetCurrentFormationAsArray();
 
         // First set the captain in his position
@@ -437,7 +437,7 @@ public class TeamView : MonoBehaviour
     private void HandleFormationChanged(string formation)
     {
         // Move the player models
-        if (m_teamID == TeamManager.TeamID.MyTeam)
+        if (m_teamID == TeamManager.TeamID.Active)
         {
             // Only the user's team reacts. Views are rebuilt into the grids for the new formation.
             playerModelTeamView.PositionPlayers(true, true);

@@ -25,7 +25,7 @@ public class SignUpTests : GameTest {
 		Game.Do("tap m_nextButton");
 		Game.Do("wait 3");
 
-		Assert.Contains("Scene 'MainMenu' couldn't be loaded", Output.ToString());
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Equal("Real F.C.", TeamManager.ActiveTeam.Name);
 		Assert.Contains("Analytics: createTeam", Output.ToString());
 		Dictionary<string, object> team = ParseServerStore.Objects("Team").Single(t => (string)t["name"] == "Real F.C.");
@@ -93,7 +93,7 @@ public class SignUpTests : GameTest {
 		Assert.Contains("Parse: Successfully loaded team", log);
 		Assert.Contains("Parse: Successfully simulated incomplete match", log);
 		Assert.DoesNotContain("migrated user", log);
-		Assert.Contains("Scene 'MainMenu' couldn't be loaded", Output.ToString());
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Equal("Home Town", TeamManager.ActiveTeam.Name);
 		Assert.False(ParseServerStore.Objects("Team").Single(t => (string)t["objectId"] == teamID).ContainsKey("incompleteMatch"));
 		Assert.Contains(ParseServerStore.Objects("MatchResult"), r => ((Dictionary<string, object>)r["homeTeam"])["objectId"].Equals(teamID) && (long)r["homeTeamScore"] == 2);
@@ -108,7 +108,7 @@ public class SignUpTests : GameTest {
 		Assert.Contains("Parse: Successfully migrated user", log);
 		Assert.True(log.IndexOf("migrated user") < log.IndexOf("Successfully loaded team"));
 		Assert.Equal((long)ParseManager.m_migrationVersion, ParseServerStore.Objects("_User").Single()["migrationVersion"]);
-		Assert.Contains("Scene 'MainMenu' couldn't be loaded", Output.ToString());
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
 	/// <summary>

@@ -13,6 +13,7 @@ public static class Prefabs {
 			Engine.RegisterPrefab("players FE/" + playerID, () => FrontEndPlayer(playerID));
 			Engine.RegisterPrefab("players match/" + playerID, () => MatchPlayer(playerID));
 		}
+		HubListsScene.RegisterPrefabs();
 	}
 
 	/// <summary>

@@ -64,7 +64,7 @@ public static class SceneBuilder {
 				if (field.IsStatic || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)) {
 					continue;
 				}
-				if ((UnityEngine.Object)field.GetValue(view) != null) {
+				if (field.GetValue(view) as UnityEngine.Object != null) {
 					continue;
 				}
 				if (field.FieldType == typeof(GameObject)) {

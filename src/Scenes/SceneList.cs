@@ -7,6 +7,7 @@ public static class SceneList {
 	public static void RegisterAll() {
 		Engine.RegisterScene(GameData.SCENE_NAME_INIT_LEVEL, InitScene.Build);
 		Engine.RegisterScene("SignUp", SignUpScene.Build);
+		Engine.RegisterScene(GameData.SCENE_NAME_MAIN_LEVEL, MainMenuScene.Build);
 		Prefabs.RegisterAll();
 	}
 }

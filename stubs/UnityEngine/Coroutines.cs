@@ -116,7 +116,7 @@ namespace UnityEngine {
 			c.m_frame = Time.frameCount + 1;
 			if (y is WaitForSeconds) {
 				c.m_wait = Coroutine.Wait.Seconds;
-				c.m_until = Time.time + ((WaitForSeconds)y).m_seconds;
+				c.m_until = Time.Now + ((WaitForSeconds)y).m_seconds;
 			}
 			else if (y is WaitForEndOfFrame) {
 				c.m_wait = Coroutine.Wait.EndOfFrame;
@@ -154,7 +154,7 @@ namespace UnityEngine {
 				bool due;
 				switch (c.m_wait) {
 					case Coroutine.Wait.Frame: due = phase == Engine.Phase.Update && Time.frameCount >= c.m_frame; break;
-					case Coroutine.Wait.Seconds: due = phase == Engine.Phase.Update && Time.frameCount >= c.m_frame && Time.time >= c.m_until; break;
+					case Coroutine.Wait.Seconds: due = phase == Engine.Phase.Update && Time.frameCount >= c.m_frame && Time.Now >= c.m_until; break;
 					case Coroutine.Wait.Async: due = phase == Engine.Phase.Update && ((AsyncOperation)c.m_on).m_done; break;
 					case Coroutine.Wait.EndOfFrame: due = phase == Engine.Phase.EndOfFrame && Time.frameCount >= c.m_frame; break;
 					case Coroutine.Wait.Fixed: due = phase == Engine.Phase.Fixed && Engine.s_fixedSteps >= c.m_fixedStep; break;
@@ -171,12 +171,12 @@ namespace UnityEngine {
 				Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
 				return;
 			}
-			s_invokes.Add(new Invocation { owner = owner, method = method, time = Time.time + Math.Max(0f, time), rate = rate, frame = Time.frameCount });
+			s_invokes.Add(new Invocation { owner = owner, method = method, time = Time.Now + Math.Max(0f, time), rate = rate, frame = Time.frameCount });
 		}
 
 		static void RunInvokes() {
 			foreach (Invocation i in s_invokes.ToArray()) {
-				for (int n = 0; n < 100 && !i.cancelled && Time.frameCount > i.frame && Time.time >= i.time; n++) {
+				for (int n = 0; n < 100 && !i.cancelled && Time.frameCount > i.frame && Time.Now >= i.time; n++) {
 					if (Object.IsNull(i.owner)) {
 						i.cancelled = true;
 						break;

@@ -132,7 +132,7 @@ namespace UnityEngine {
 			if (s_serialized.TryGetValue(type, out fields)) return fields;
 			List<FieldInfo> list = new List<FieldInfo>();
 			foreach (FieldInfo f in AllFields(type)) {
-				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+				if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
 				if (IsSerializableType(f.FieldType)) list.Add(f);
 			}
 			return s_serialized[type] = list.ToArray();
@@ -144,7 +144,7 @@ namespace UnityEngine {
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.Namespace == "UnityEngine") return t.IsValueType || s_unityClasses.Contains(t.Name);
 			if (t.IsGenericType || t.IsInterface || t.IsAbstract || IsSystem(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
-			return (t.Attributes & TypeAttributes.Serializable) != 0;
+			return t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static bool IsElement(Type t) { return !t.IsArray && !IsList(t) && IsSerializableType(t); }

@@ -18,7 +18,9 @@ namespace UnityEngine {
 			captureFramerate = 0;
 		}
 
-		public static float time { get { return (float)(s_inFixed ? s_fixedTime : s_time); } }
+		internal static double Now { get { return s_inFixed ? s_fixedTime : s_time; } }
+
+		public static float time { get { return (float)Now; } }
 		public static float deltaTime { get { return s_inFixed ? s_fixedDeltaTime : s_deltaTime; } }
 		public static float unscaledTime { get { return (float)s_unscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }

@@ -1,0 +1,242 @@
+using System.Collections.Generic;
+using System.Linq;
+using Parse;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+
+public class MainMenuTests : GameTest {
+	static readonly Color Selected = new Color(125f / 255f, 117f / 255f, 21f / 255f);
+
+	/// <summary>
+	/// Creates the account on the server as sign-up does, then starts the program, which logs in
+	/// and opens MainMenu with the new team.
+	/// </summary>
+	void StartWithNewTeam(int coins = -1) {
+		Prepare();
+		new ParseUser() { Username = "manager", Password = "manager" }.SignUpAsync().Wait();
+		Dictionary<string, object> result = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("game_InitialiseUser", new Dictionary<string, object> {
+			{ "teamName", "Rovers" },
+			{ "badge", new Dictionary<string, object> { { "id", "badge_01" }, { "color", Color.red.ToString() }, { "colorSliderValue", 0f } } },
+			{ "kit", new Dictionary<string, object> {
+				{ "shirtColor", Color.red.ToString() }, { "shirtSecondColor", Color.white.ToString() }, { "shortsColor", Color.white.ToString() },
+				{ "socksColor", Color.red.ToString() }, { "numberColor", Color.black.ToString() }, { "patternIndex", 0 },
+				{ "colorSliderValues", new List<float> { 0f, 0f, 0f, 0f, 0f } } } },
+			{ "captain", new Dictionary<string, object> { { "name", "Bobby" }, { "model", "player_01" } } },
+			{ "migrationVersion", 1 }
+		}).Result;
+		if (coins >= 0) {
+			ParseServerStore.Put("Team", new Dictionary<string, object> { { "objectId", ((ParseObject)result["team"]).ObjectId }, { "coins", coins } });
+		}
+		Start();
+		Game.Do("wait 1");
+	}
+
+	/// <summary>
+	/// Quits and starts the program again on the same data folder.
+	/// </summary>
+	void Restart() {
+		Game.Do("quit");
+		Game = null;
+		Start();
+		Game.Do("wait 1");
+	}
+
+	static List<Player> Eleven {
+		get { return TeamManager.ActiveTeam.MatchDayPlayers; }
+	}
+
+	int FirstUnfit() {
+		return Eleven.FindIndex(p => p.CurrentFitnessState != Player.FitnessState.InForm);
+	}
+
+	Color ButtonColor(string name) {
+		return Game.Find(name).GetComponent<UISprite>().color;
+	}
+
+	[Fact]
+	public void TeamScreenShowsTheElevenTheirFitnessAndTheTeamsNumbers() {
+		StartWithNewTeam();
+		string screen = Screen();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		for (int i = 0; i < 11; i++) {
+			Assert.Contains("PlayerView" + i + "/Name: " + Eleven[i].Name, screen);
+		}
+		Assert.Contains("PlayerView" + FirstUnfit() + "/Timer: ", screen);
+		Assert.Contains("Coins/Amount: 1000", screen);
+		Assert.Contains("Diamonds/Amount: 50", screen);
+		Assert.Contains("Reputation/Label: Reputation : " + TeamManager.ActiveTeam.Reputation, screen);
+		Assert.Contains("NewsText: " + ConfigData.GetConfigData<string>("newsTickertape", null), screen);
+		Assert.Contains("button  UIRoot/HealAllButton", screen);
+		Assert.Equal(Selected, ButtonColor("TeamButton"));
+	}
+
+	[Fact]
+	public void SwitchingScreensHighlightsOneButtonAndFiresTheChange() {
+		StartWithNewTeam();
+		List<string> changes = new List<string>();
+		MainMenuManager.Instance.MainMenuScreenChanged += (from, to) => changes.Add(from + ">" + to);
+
+		Game.Do("tap HubButton");
+		Assert.Equal(MainMenuManager.MainMenuScreens.HubView, MainMenuManager.Instance.CurrentScreen);
+		Assert.Contains("HubExitButton", Screen());
+		Assert.DoesNotContain("PlayerButton", Screen());
+		Assert.DoesNotContain("HealAllButton", Screen());
+		Assert.DoesNotContain("SideMenu", Screen());
+		Assert.Equal(Selected, MainMenuManager.Instance.GetMainMenuButtonView(MainMenuManager.MainMenuScreens.HubView).GetComponent<UISprite>().color);
+		Assert.NotEqual(Selected, MainMenuManager.Instance.GetMainMenuButtonView(MainMenuManager.MainMenuScreens.Team).GetComponent<UISprite>().color);
+
+		Game.Do("tap HubExitButton");
+		Assert.Equal(new[] { "Team>HubView", "HubView>Team" }, changes);
+		Assert.Contains("PlayerButton10", Screen());
+		Assert.Contains("HealAllButton", Screen());
+		Assert.Equal(Selected, ButtonColor("TeamButton"));
+		Assert.NotEqual(Selected, ButtonColor("HubButton"));
+	}
+
+	[Fact]
+	public void TheShownScreenOrOneAskedForDuringASwapChangesNothing() {
+		StartWithNewTeam();
+		List<string> changes = new List<string>();
+		MainMenuManager.Instance.MainMenuScreenChanged += (from, to) => changes.Add(from + ">" + to);
+
+		Game.Do("tap TeamButton");
+		Game.Do("drag PlayerButton1 PlayerButton9");
+		Assert.True(MainMenuManager.Instance.FitnessView.IsSwapping);
+		Game.Do("tap HubButton");
+		Assert.Empty(changes);
+		Assert.Equal(MainMenuManager.MainMenuScreens.Team, MainMenuManager.Instance.CurrentScreen);
+		Assert.Equal(Selected, ButtonColor("TeamButton"));
+	}
+
+	[Fact]
+	public void FormationScrollRepositionsTheLineUp() {
+		StartWithNewTeam();
+		Game.Do("tap ScrollUp");
+		Assert.Contains("Formation: 4-3-3", Screen());
+		Assert.Equal("4-3-3", TeamManager.ActiveTeam.CurrentFormation);
+		Assert.Equal(3, Game.Find("UIRoot/TeamView/Forwards").transform.childCount);
+		Assert.Equal(3, Game.Find("3D/ActiveTeamModels/Forwards").transform.childCount);
+
+		Game.Do("tap ScrollDown");
+		Game.Do("tap ScrollDown");
+		Assert.Contains("Formation: 3-5-2", Screen());
+		Assert.Equal(3, Game.Find("UIRoot/TeamView/Defenders").transform.childCount);
+		Assert.Equal(5, Game.Find("3D/ActiveTeamModels/Midfielders").transform.childCount);
+	}
+
+	[Fact]
+	public void TappingATiredPlayerHealsHimForTenCoinsALevel() {
+		StartWithNewTeam();
+		int index = FirstUnfit();
+		int levels = Eleven[index].NumLevelsTillFullyFit;
+		Game.Do("tap PlayerButton" + index);
+		Assert.Equal(Player.FitnessState.InForm, Eleven[index].CurrentFitnessState);
+		Assert.Equal(1000 - 10 * levels, TeamManager.ActiveTeam.Coins);
+		Assert.Contains("Coins/Amount: " + (1000 - 10 * levels), Screen());
+		Assert.DoesNotContain("PlayerView" + index + "/Timer", Screen());
+	}
+
+	[Fact]
+	public void HealingBuysALevelPerTwentyCoinsHeldAndNeedsTwenty() {
+		StartWithNewTeam(50);
+		List<int> unfit = Enumerable.Range(0, 11).Where(i => Eleven[i].NumLevelsTillFullyFit > 0).ToList();
+		int first = unfit[0], second = unfit[1];
+		Player.FitnessState firstBefore = Eleven[first].CurrentFitnessState;
+		Player.FitnessState secondBefore = Eleven[second].CurrentFitnessState;
+
+		// 50 coins buy two levels at ten each.
+		Game.Do("tap PlayerButton" + first);
+		Assert.Equal(firstBefore + 2, Eleven[first].CurrentFitnessState);
+		Assert.Equal(30, TeamManager.ActiveTeam.Coins);
+
+		// 30 coins buy one.
+		Game.Do("tap PlayerButton" + second);
+		Assert.Equal(secondBefore + 1, Eleven[second].CurrentFitnessState);
+		Assert.Equal(20, TeamManager.ActiveTeam.Coins);
+		Game.Do("tap PlayerButton" + second);
+		Assert.Equal(10, TeamManager.ActiveTeam.Coins);
+
+		// Under 20 nothing changes.
+		Game.Do("tap PlayerButton" + second);
+		Assert.Equal(secondBefore + 2, Eleven[second].CurrentFitnessState);
+		Assert.Equal(10, TeamManager.ActiveTeam.Coins);
+		Assert.Contains("Message: Insufficient funds", Screen());
+	}
+
+	[Fact]
+	public void DraggingOneCardOntoAnotherSwapsTheirPlaces() {
+		StartWithNewTeam();
+		string first = Eleven[1].Name, second = Eleven[9].Name;
+		Game.Do("drag PlayerButton1 PlayerButton9");
+		Game.Do("wait 4");
+		Assert.Equal(second, Eleven[1].Name);
+		Assert.Equal(first, Eleven[9].Name);
+		Assert.Contains("PlayerView1/Name: " + second, Screen());
+		Assert.Contains("PlayerView9/Name: " + first, Screen());
+		Assert.False(MainMenuManager.Instance.FitnessView.IsSwapping);
+	}
+
+	[Fact]
+	public void AFinishedAdHealsTheWholeTeam() {
+		StartWithNewTeam();
+		Game.Do("tap HealAllButton");
+		Assert.True(TeamManager.ActiveTeam.AreAllMatchDayPlayersFullyFit);
+		Assert.Equal(1000, TeamManager.ActiveTeam.Coins);
+		Assert.DoesNotContain("HealAllButton", Screen());
+		Assert.DoesNotContain("/Timer", Screen());
+		Assert.Contains("unityAds {\"adFinished\":true}", Output.ToString());
+	}
+
+	[Fact]
+	public void ASkippedAdHealsNobody() {
+		StartWithNewTeam();
+		Advertisement.StandInResult = ShowResult.Skipped;
+		Game.Do("tap HealAllButton");
+		Assert.False(TeamManager.ActiveTeam.AreAllMatchDayPlayersFullyFit);
+		Assert.Contains("HealAllButton", Screen());
+	}
+
+	[Fact]
+	public void TutorialsAdvanceEndAndAreStoredAsDone() {
+		StartWithNewTeam();
+		Assert.Contains("Title: WELCOME, MANAGER", Screen());
+		Game.Do("tap ContinueButton");
+		Assert.Contains("Title: SWAP PLAYERS", Screen());
+		Game.Do("drag PlayerButton5 PlayerButton9");
+		Game.Do("wait 4");
+		Assert.Contains("Title: FITNESS", Screen());
+		Game.Do("tap ContinueButton");
+		Assert.Contains("Title: READY TO PLAY", Screen());
+		Game.Do("tap ContinueButton");
+		Assert.DoesNotContain("TutorialUIView", Screen());
+
+		// Next start: the intro is done, so the heal tutorial points at a tired player.
+		Restart();
+		Assert.DoesNotContain("WELCOME", Screen());
+		Assert.Contains("Title: HEAL A PLAYER", Screen());
+		Player tired = Eleven.First(p => p.TeamIndex > 5 && p.CurrentFitnessState != Player.FitnessState.InForm);
+		Game.Do("tap PlayerButton" + tired.TeamIndex);
+		Assert.DoesNotContain("TutorialUIView", Screen());
+		Assert.Equal(1, PlayerPrefs.GetInt("heal"));
+	}
+
+	[Fact]
+	public void QuittingATutorialDoesNotStoreItAsDone() {
+		StartWithNewTeam();
+		Game.Do("tap QuitButton");
+		Assert.DoesNotContain("TutorialUIView", Screen());
+		Restart();
+		Assert.Contains("Title: WELCOME, MANAGER", Screen());
+	}
+
+	[Fact]
+	public void LosingFocusSchedulesTheTeamHealedNotificationAtTheLatestFitTime() {
+		StartWithNewTeam();
+		Engine.Pause(true);
+		AndroidNotificationBuilder healed = AndroidNotificationManager.ScheduledNotifications.Single(n => n.Title == "Team healed");
+		double latest = (Eleven.Max(p => p.TimeWhenFullyFit) - ParseServerStore.Now).TotalSeconds;
+		Assert.InRange(healed.Time, latest - 5, latest + 5);
+		Assert.True(latest > 30 * 60);
+	}
+}
