@@ -491,6 +491,8 @@ public class ParseManager : MonoSingleton<ParseManager> {
 					if (taskSuccessful != null) {
 						print("Parse: Successfully got team with Facebook ID");
 						m_recoveredTeam = getTeam.Result;
+						m_recoveredTeam.Coins = m_recoveredTeam.Get<int>("coins");
+						m_recoveredTeam.Diamonds = m_recoveredTeam.Get<int>("diamonds");
 
 						taskSuccessful.Invoke(!getTeam.IsFaulted && !getTeam.IsCanceled && getTeam.Result != null, getTeam.Result);
 					}

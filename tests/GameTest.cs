@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using Parse;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -30,6 +33,26 @@ public abstract class GameTest : IDisposable {
 	/// </summary>
 	protected void Prepare(bool network = true) {
 		Game = new GameConsole(DataPath, network, line => Output.AppendLine(line));
+	}
+
+	/// <summary>
+	/// Creates the account on the server as sign-up does (a user, then game_InitialiseUser), so the
+	/// program's start logs in and opens MainMenu with the new team. Returns the team's id.
+	/// </summary>
+	protected string CreateTeam(string teamName = "Rovers") {
+		Prepare();
+		new ParseUser() { Username = "manager", Password = "manager" }.SignUpAsync().Wait();
+		Dictionary<string, object> result = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("game_InitialiseUser", new Dictionary<string, object> {
+			{ "teamName", teamName },
+			{ "badge", new Dictionary<string, object> { { "id", "badge_01" }, { "color", Color.red.ToString() }, { "colorSliderValue", 0f } } },
+			{ "kit", new Dictionary<string, object> {
+				{ "shirtColor", Color.red.ToString() }, { "shirtSecondColor", Color.white.ToString() }, { "shortsColor", Color.white.ToString() },
+				{ "socksColor", Color.red.ToString() }, { "numberColor", Color.black.ToString() }, { "patternIndex", 0 },
+				{ "colorSliderValues", new List<float> { 0f, 0f, 0f, 0f, 0f } } } },
+			{ "captain", new Dictionary<string, object> { { "name", "Bobby" }, { "model", "player_01" } } },
+			{ "migrationVersion", 1 }
+		}).Result;
+		return ((ParseObject)result["team"]).ObjectId;
 	}
 
 	protected string Screen() {

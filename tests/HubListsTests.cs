@@ -13,19 +13,7 @@ public class HubListsTests : GameTest {
 	/// MainMenu with the new team (reputation 100, a welcome message and a cup fixture).
 	/// </summary>
 	void NewTeam() {
-		Prepare();
-		new ParseUser() { Username = "manager", Password = "manager" }.SignUpAsync().Wait();
-		Dictionary<string, object> result = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("game_InitialiseUser", new Dictionary<string, object> {
-			{ "teamName", "Hub Testers" },
-			{ "badge", new Dictionary<string, object> { { "id", "badge_01" }, { "color", Color.red.ToString() }, { "colorSliderValue", 0f } } },
-			{ "kit", new Dictionary<string, object> {
-				{ "shirtColor", Color.red.ToString() }, { "shirtSecondColor", Color.white.ToString() }, { "shortsColor", Color.white.ToString() },
-				{ "socksColor", Color.red.ToString() }, { "numberColor", Color.black.ToString() }, { "patternIndex", 0 },
-				{ "colorSliderValues", new List<float> { 0f, 0f, 0f, 0f, 0f } } } },
-			{ "captain", new Dictionary<string, object> { { "name", "Bobby" }, { "model", "player_01" } } },
-			{ "migrationVersion", 1 }
-		}).Result;
-		m_teamID = ((ParseObject)result["team"]).ObjectId;
+		m_teamID = CreateTeam("Hub Testers");
 	}
 
 	/// <summary>

@@ -13,20 +13,9 @@ public class MainMenuTests : GameTest {
 	/// and opens MainMenu with the new team.
 	/// </summary>
 	void StartWithNewTeam(int coins = -1) {
-		Prepare();
-		new ParseUser() { Username = "manager", Password = "manager" }.SignUpAsync().Wait();
-		Dictionary<string, object> result = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("game_InitialiseUser", new Dictionary<string, object> {
-			{ "teamName", "Rovers" },
-			{ "badge", new Dictionary<string, object> { { "id", "badge_01" }, { "color", Color.red.ToString() }, { "colorSliderValue", 0f } } },
-			{ "kit", new Dictionary<string, object> {
-				{ "shirtColor", Color.red.ToString() }, { "shirtSecondColor", Color.white.ToString() }, { "shortsColor", Color.white.ToString() },
-				{ "socksColor", Color.red.ToString() }, { "numberColor", Color.black.ToString() }, { "patternIndex", 0 },
-				{ "colorSliderValues", new List<float> { 0f, 0f, 0f, 0f, 0f } } } },
-			{ "captain", new Dictionary<string, object> { { "name", "Bobby" }, { "model", "player_01" } } },
-			{ "migrationVersion", 1 }
-		}).Result;
+		string teamID = CreateTeam();
 		if (coins >= 0) {
-			ParseServerStore.Put("Team", new Dictionary<string, object> { { "objectId", ((ParseObject)result["team"]).ObjectId }, { "coins", coins } });
+			ParseServerStore.Put("Team", new Dictionary<string, object> { { "objectId", teamID }, { "coins", coins } });
 		}
 		Start();
 		Game.Do("wait 1");

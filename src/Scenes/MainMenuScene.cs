@@ -53,6 +53,7 @@ public static class MainMenuScene {
 		SceneBuilder.Set(hubView, "m_hubToggleButtons", new UIButton[] { hubButton.GetComponent<UIButton>() });
 		UIButton debugButton = SceneBuilder.Button("DebugButton", sideMenu.transform, "Debug");
 		UIButton healAllButton = SceneBuilder.Button("HealAllButton", ui.transform, "Heal All");
+		DebugPanelScene.Build(ui.transform, debugButton);
 
 		ScreenView teamScreen = BuildScreen("TeamScreen", ui.transform, MainMenuManager.MainMenuScreens.Team,
 			teamView.gameObject, activeModels.gameObject, formationSelector.gameObject);
