@@ -53,6 +53,21 @@ public static class Helper {
 
 	#endregion
 
+	#region Maths
+
+	/// <summary>
+	/// The multiple of interval nearest to value: 260 to the nearest 25 is 250. An interval of 0
+	/// leaves the value as it is.
+	/// </summary>
+	public static int RoundToNearestInterval(int value, int interval) {
+		if (interval == 0) {
+			return value;
+		}
+		return Mathf.RoundToInt((float)value / interval) * interval;
+	}
+
+	#endregion
+
 	#region JSON
 
 	public static JSONValue ToJSON(this Vector3 v) {

@@ -149,7 +149,7 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
                 foreach (var p in results)
                 {
                     //For coins currencies check skill so that it's comparable to the user
-                    if (p.Currency == "coins" && (p.Skill - Mathf.Abs((27 - p.Age)) <= TeamManager.ActiveTeam.AveragePlayerSkill()))
+                    if (p.Currency == "coins" && (p.Skill - Mathf.Abs((27 - p.Age)) <= TeamManager.ActiveTeam.AveragePlayerSkill(false, true)))
                     {
                         m_queriedPlayers.Add(p);
                     }

@@ -44,6 +44,7 @@ public static class MainMenuScene {
 		ChallengeView challengeView = BuildChallengeView(ui.transform, passiveModels);
 		HubView hubView = BuildHubView(ui.transform);
 		HubListsScene.Build(hubView);
+		SquadTransferScene.Build(hubView, teamView, tutorials.transform);
 
 		GameObject sideMenu = SceneBuilder.Create("SideMenu", ui.transform);
 		MainMenuButtonView teamButton = BuildMainMenuButton("TeamButton", sideMenu.transform, "Team", MainMenuManager.MainMenuScreens.Team, true);

@@ -14,6 +14,7 @@ public static class Prefabs {
 			Engine.RegisterPrefab("players match/" + playerID, () => MatchPlayer(playerID));
 		}
 		HubListsScene.RegisterPrefabs();
+		SquadTransferScene.RegisterPrefabs();
 	}
 
 	/// <summary>
