@@ -72,6 +72,16 @@ public class KitSetupScreenView : MonoBehaviour
         // Replacing the whole keyword array leaves exactly one pattern keyword enabled on the kit
         // material.
         m_kitPreviewManager.KitMat.shaderKeywords = new string[] { m_pattern_keywords[m_pattern_idx] };
+        EventDelegate.Add(m_shirtSectionButton.onClick, HandleShirtSectionButtonClicked);
+        EventDelegate.Add(m_shortsSectionButton.onClick, HandleShortSectionButtonClicked);
+        EventDelegate.Add(m_socksSectionButton.onClick, HandleSocksSectionButtonClicked);
+        EventDelegate.Add(m_discardButton.onClick, DiscardButtonPressed);
+        EventDelegate.Add(m_saveButton.onClick, SaveButtonPressed);
+        EventDelegate.Add(m_patternLeftButton.onClick, PatternLeft);
+        EventDelegate.Add(m_patternRightButton.onClick, PatternRight);
+        EventDelegate.Add(m_shirtColourButton.onClick, ShirtColourButtonPressed);
+        EventDelegate.Add(m_shirtSecondColourButton.onClick, ShirtSecondColourButtonPressed);
+        EventDelegate.Add(m_numberColourButton.onClick, NumberColourButtonPressed);
     }
 
     private void OnDestroy()

@@ -79,6 +79,7 @@ public static class MainMenuScene {
 		SceneBuilder.Set(manager, "m_activeTeamReputationView", reputationView);
 		SceneBuilder.Set(manager, "m_UICamera", uiCamera);
 		SceneBuilder.Set(manager, "m_healAllPlayersButton", healAllButton);
+		ShopTeamEditScene.Build(manager, sideMenu.transform);
 
 		BuildTutorialStates(tutorials.transform, tutorialManager, tutorialViewManager, teamView);
 
@@ -352,7 +353,7 @@ public static class MainMenuScene {
 		SceneBuilder.Set(view, "m_contentContainer", content);
 		SceneBuilder.Set(view, "m_message", SceneBuilder.Label("Message", content.transform));
 		SceneBuilder.Set(view, "m_acceptButton", accept);
-		SceneBuilder.Set(view, "m_acceptButtonLabel", accept.GetComponentInChildren<UILabel>());
+		SceneBuilder.Set(view, "m_acceptButtonLabel", accept.GetComponentInChildren<UILabel>(true));
 		SceneBuilder.Set(view, "m_cancelButton", SceneBuilder.Button("CancelButton", content.transform, "Cancel"));
 		SceneBuilder.Set(view, "m_mainWidget", widget);
 		content.SetActive(false);

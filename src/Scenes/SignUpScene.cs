@@ -59,7 +59,7 @@ public static class SignUpScene {
 	/// <summary>
 	/// White, the colours of the spectrum, then black: the badge and kit colour sliders pick from it.
 	/// </summary>
-	static Gradient ColourGradient() {
+	public static Gradient ColourGradient() {
 		Gradient gradient = new Gradient();
 		gradient.SetKeys(new GradientColorKey[] {
 			new GradientColorKey(Color.white, 0f),
@@ -150,7 +150,7 @@ public static class SignUpScene {
 	/// Seven thumbnails in a scroll view, one per pattern keyword; the last (no pattern) has no second
 	/// colour.
 	/// </summary>
-	static KitPatternPickerView BuildKitPatternPicker(Transform parent, Material kitMaterial) {
+	public static KitPatternPickerView BuildKitPatternPicker(Transform parent, Material kitMaterial) {
 		KitPatternPickerView picker = SceneBuilder.Add<KitPatternPickerView>("KitPatternPickerView", parent);
 		UIScrollView scrollView = SceneBuilder.Add<UIScrollView>("PatternScrollView", picker.transform);
 		scrollView.gameObject.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 400f, 300f);
