@@ -75,11 +75,33 @@ public class GameConsole {
 					held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 				}
 				break;
+			case "flick":
+				string[] values = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (values.Length < 6) {
+					m_output("flick X1 Y1 X2 Y2 SECONDS");
+					return;
+				}
+				Flick(new Vector2(Number(values[1]), Number(values[2])), new Vector2(Number(values[3]), Number(values[4])), Number(values[5]));
+				break;
 			case "wait":
 				Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
 				return;
 			case "network":
 				Engine.SetNetwork(arg != "off");
+				break;
+			case "key":
+				KeyCode key;
+				if (!Enum.TryParse(arg, true, out key)) {
+					m_output("unknown key: " + arg);
+					return;
+				}
+				Engine.PressKey(key);
+				break;
+			case "pause":
+				Engine.Pause(true);
+				break;
+			case "resume":
+				Engine.Pause(false);
 				break;
 			case "quit":
 				Engine.Quit();
@@ -93,7 +115,25 @@ public class GameConsole {
 	}
 
 	/// <summary>
-	/// Every active label's text, and every active button, toggle, input and slider, with its path.
+	/// A touch swipe in screen pixels over the frames of its duration: Began at the start, Moved
+	/// along the straight line, Ended at the end (one touch a frame).
+	/// </summary>
+	public void Flick(Vector2 from, Vector2 to, float seconds) {
+		int frames = Math.Max(2, (int)Math.Round(seconds * 60f));
+		for (int i = 0; i < frames; i++) {
+			TouchPhase phase = i == 0 ? TouchPhase.Began : i == frames - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+			Engine.Touch(Vector2.Lerp(from, to, (float)i / (frames - 1)), phase);
+		}
+		Engine.Run(frames / 60f);
+	}
+
+	static float Number(string text) {
+		return float.Parse(text, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>
+	/// Every active label's and animated text's text, and every active button, toggle, input and
+	/// slider, with its path.
 	/// </summary>
 	public string Screen() {
 		List<string> lines = new List<string>();
@@ -121,6 +161,10 @@ public class GameConsole {
 			UIProgressBar slider = go.GetComponent<UIProgressBar>();
 			if (slider != null) {
 				lines.Add("slider  " + path + ": " + slider.value.ToString("0.00", CultureInfo.InvariantCulture));
+			}
+			EffectManager effect = go.GetComponent<EffectManager>();
+			if (effect != null && effect.Text.Length > 0) {
+				lines.Add("text    " + path + ": " + effect.Text);
 			}
 		}
 		return string.Join("\n", lines);

@@ -132,7 +132,7 @@ public class BallManager : MonoBehaviour {
 		this.CalculateShootWindowTimings();
 
 		//Doing this at the end of the chance anyway, just being careful
-		Helper.SetTimeScale(1.0f);
+		GameData.SetTimeScale(1.0f);
 
 		m_state_index = 0;
 		if (m_path.Count > 0) {
@@ -240,7 +240,7 @@ public class BallManager : MonoBehaviour {
 	// After entering shooting window phase
 	private void EnteredShootWindowPhase() {
 		// This scale is held for the whole window, 0.02 game seconds.
-		Helper.SetTimeScale(m_shoot_window_time_scale);
+		GameData.SetTimeScale(m_shoot_window_time_scale);
 		if (ShootingWindowEnteredEvent != null) {
 			ShootingWindowEnteredEvent(this.m_shoot_window_duration_real_time);
 		}
@@ -254,7 +254,7 @@ public class BallManager : MonoBehaviour {
 			// side along z.
 			FlickControlSystemTom.Instance.PlayerKickOverride(GameData.GOAL_CENTER_BASE +
 				new Vector3(0.0f, 0.2f, (((Random.value < 0.5f) ? (-1) : 1) * 4.5f)), -1.0f, -1.0f);
-			Helper.SetTimeScale(1.0f);
+			GameData.SetTimeScale(1.0f);
 		}
 	}
 
@@ -264,7 +264,7 @@ public class BallManager : MonoBehaviour {
 		// below the window scale.
 		float lead_in_f = (m_total_timer - (
 			this.m_shoot_window_start_time - m_shoot_window_lead_in_duration_game_time)) / m_shoot_window_lead_in_duration_game_time;
-		Helper.SetTimeScale(Mathf.Lerp(1.0f, m_shoot_window_time_scale, lead_in_f));
+		GameData.SetTimeScale(Mathf.Lerp(1.0f, m_shoot_window_time_scale, lead_in_f));
 	}
 
 	// Update of shooting window phase (during shoot window)
@@ -273,7 +273,7 @@ public class BallManager : MonoBehaviour {
 	}
 
 	private void ShootWindowClosed() {
-		Helper.SetTimeScale(1.0f);
+		GameData.SetTimeScale(1.0f);
 	}
 
 	/// <summary>

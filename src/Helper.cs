@@ -66,6 +66,76 @@ public static class Helper {
 		return Mathf.RoundToInt((float)value / interval) * interval;
 	}
 
+
+	/// <summary>
+	/// Each component of v clamped between the same components of min and max.
+	/// </summary>
+	public static Vector3 Vector3Clamp(Vector3 v, Vector3 min, Vector3 max) {
+		return new Vector3(Mathf.Clamp(v.x, min.x, max.x), Mathf.Clamp(v.y, min.y, max.y), Mathf.Clamp(v.z, min.z, max.z));
+	}
+
+	/// <summary>
+	/// The angle in degrees from a to b, counter-clockwise positive (-180 to 180); its size only
+	/// when absolute is set.
+	/// </summary>
+	public static float AngleDiff(Vector2 a, Vector2 b, bool absolute) {
+		float angle = Mathf.Atan2(a.x * b.y - a.y * b.x, a.x * b.x + a.y * b.y) * Mathf.Rad2Deg;
+		return absolute ? Mathf.Abs(angle) : angle;
+	}
+
+	#endregion
+
+	#region Match
+
+	/// <summary>
+	/// In the second half the teams change ends: positions and facings turn 180 degrees about the
+	/// pitch centre. In the first half they are left as they are.
+	/// </summary>
+	public static void HalfTimeRotation(Transform transform, bool second_half) {
+		if (second_half) {
+			transform.position = HalfTimeRotation(transform.position, true);
+			transform.rotation = Quaternion.Euler(0f, 180f, 0f) * transform.rotation;
+		}
+	}
+
+	public static Vector3 HalfTimeRotation(Vector3 position, bool second_half) {
+		return second_half ? Quaternion.Euler(0f, 180f, 0f) * position : position;
+	}
+
+	/// <summary>
+	/// Stops the body: no velocity, no spin, awake for the next kick.
+	/// </summary>
+	public static void ResetPhysics(Rigidbody rigidbody) {
+		rigidbody.velocity = Vector3.zero;
+		rigidbody.angularVelocity = Vector3.zero;
+		rigidbody.WakeUp();
+	}
+
+	public static void SetPhysicsState(Rigidbody rigidbody, RigidbodyPhysicsState state) {
+		rigidbody.mass = state.m_mass;
+		rigidbody.drag = state.m_drag;
+		rigidbody.angularDrag = state.m_angular_drag;
+		rigidbody.useGravity = state.m_use_gravity;
+	}
+
+	/// <summary>
+	/// After delay real seconds, slows game time to GameData's slow-motion scale, or restores it.
+	/// </summary>
+	public static IEnumerator EnableSlowMotion(float delay, bool enable) {
+		float end_time = Time.realtimeSinceStartup + delay;
+		while (Time.realtimeSinceStartup < end_time) {
+			yield return null;
+		}
+		GameData.SetTimeScale(enable ? GameData.SLOW_MOTION_TIME_SCALE : 1.0f);
+	}
+
+	/// <summary>
+	/// Whether Everyplay can record the match on this device.
+	/// </summary>
+	public static bool IsDeviceSupportedByEveryplay() {
+		return Everyplay.IsSupported() && Everyplay.IsRecordingSupported();
+	}
+
 	#endregion
 
 	#region JSON
@@ -94,6 +164,22 @@ public static class Helper {
 
 	public static Quaternion JSONtoQuaternion(JSONObject json) {
 		return new Quaternion((float)json["x"].Number, (float)json["y"].Number, (float)json["z"].Number, (float)json["w"].Number);
+	}
+
+
+	/// <summary>
+	/// A curve from an array of keys, each {"time", "value"} with optional "inTangent" and
+	/// "outTangent" (flat when left out).
+	/// </summary>
+	public static AnimationCurve ToAnimationCurve(JSONArray json) {
+		AnimationCurve curve = new AnimationCurve();
+		foreach (JSONValue key in json) {
+			JSONObject obj = key.Obj;
+			float inTangent = obj.Has("inTangent") ? (float)obj["inTangent"].Number : 0f;
+			float outTangent = obj.Has("outTangent") ? (float)obj["outTangent"].Number : 0f;
+			curve.AddKey(new Keyframe((float)obj["time"].Number, (float)obj["value"].Number, inTangent, outTangent));
+		}
+		return curve;
 	}
 
 	#endregion

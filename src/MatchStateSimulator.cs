@@ -36,7 +36,7 @@ public class MatchStateSimulator : MonoSingleton<MatchStateSimulator>
 				// active-team cards use the attack table, all others the defend table.
 				float goalDraw = Random.Range(0.0f, 100.0f);
 							
-				if(goalDraw < MatchChanceOrganizer.Instance.GetNextChanceByDifficultyTier(card.m_difficultyIndex, (card.m_affectedTeam == activeTeam) ? MatchChanceOrganizer.ChanceTableType.MatchChanceType : MatchChanceOrganizer.ChanceTableType.MatchDefendType).Value)				
+				if(goalDraw < MatchChanceOrganizer.Instance.GetNextChanceByDifficultyTier(card.m_difficultyIndex, (card.m_affectedTeam == activeTeam) ? MatchChanceOrganizer.ChanceTableType.ActiveTeam : MatchChanceOrganizer.ChanceTableType.PassiveTeam).Value)				
 				{
 					if(card.m_affectedTeam == activeTeam)
 					{

@@ -166,7 +166,7 @@ public class MatchTeam
         if (team_data != null)
         {
             // The kit chosen depends only on whether this team is the active team.
-            m_kit_texture = KitManager.LoadKit(TeamManager.ActiveTeam == team_data);
+            m_kit_texture = KitManager.LoadKit(TeamManager.ActiveTeam == team_data, true);
             m_kit_number_colour = team_data.KitNumberColor;
 
             // Setup the positions

@@ -149,6 +149,16 @@ public static class Prefabs {
 	static readonly string[] MatchPlayerIdles = {
 		"idle_06", "idle_alert", "defensive-idle-alert", "defence-idle-stationary_LT_WZ", "defence-idle-stationary_RT_WZ"
 	};
+	/// <summary>
+	/// The movement cycles of a chance's paths and the keeper's shuffles (looping), and the keeper's
+	/// save animations, left and right (ChanceScenes sets them up).
+	/// </summary>
+	static readonly string[] MatchPlayerCycles = {
+		"walk_01", "jog_01", "run_01", "gk_shuffle_forward", "gk_shuffle_sideways", "gk_idle"
+	};
+	static readonly string[] MatchPlayerSaves = {
+		"gk_catch_chest_left", "gk_catch_chest_right", "gk_dive_low_left", "gk_dive_low_right", "gk_dive_high_left", "gk_dive_high_right"
+	};
 
 	/// <summary>
 	/// A match player as PlayerManager.LoadMatchPlayer loads it: PlayerModelReferences with the clips,
@@ -166,6 +176,12 @@ public static class Prefabs {
 		foreach (string clip in MatchPlayerClips) {
 			refs.m_animation.AddClip(Clip(clip, 3f, WrapMode.Once), clip);
 		}
+		foreach (string clip in MatchPlayerCycles) {
+			refs.m_animation.AddClip(Clip(clip, 0.8f, WrapMode.Loop), clip);
+		}
+		foreach (string clip in MatchPlayerSaves) {
+			refs.m_animation.AddClip(Clip(clip, 1.2f, WrapMode.Once), clip);
+		}
 		refs.m_model_base_transform = root;
 		refs.m_model_base_gameobject = refs.gameObject;
 		refs.m_model_rigidbody = refs.gameObject.AddComponent<Rigidbody>();
@@ -175,6 +191,8 @@ public static class Prefabs {
 		bodyCollider.size = new Vector3(0.5f, 1.8f, 0.4f);
 		refs.m_player_colliders.Add(bodyCollider);
 
+		// The hips the keeper's model is re-centred on after a dive.
+		SceneBuilder.Create("Bip", root);
 		refs.m_upper_body_spine_bone = SceneBuilder.Create("Spine", root).transform;
 		refs.m_head_bone = SceneBuilder.Create("Head", refs.m_upper_body_spine_bone).transform;
 		refs.m_head_camera_anchor = SceneBuilder.Create("HeadCameraAnchor", refs.m_head_bone).transform;
@@ -190,7 +208,10 @@ public static class Prefabs {
 		refs.m_skin_material_reference = BlankMaterial("skin");
 		SkinnedMeshRenderer body = SceneBuilder.Add<SkinnedMeshRenderer>("Body", root);
 		body.sharedMaterials = new Material[] { BlankMaterial("kit"), refs.m_skin_material_reference };
-		refs.m_body_mesh_renderers = new SkinnedMeshRenderer[] { body };
+		// Two body parts: MatchPlayer.SetPlayerVisiblity switches both.
+		SkinnedMeshRenderer legs = SceneBuilder.Add<SkinnedMeshRenderer>("Legs", root);
+		legs.sharedMaterials = new Material[] { BlankMaterial("kit"), refs.m_skin_material_reference };
+		refs.m_body_mesh_renderers = new SkinnedMeshRenderer[] { body, legs };
 		refs.m_invisible_body_mesh_renderer = SceneBuilder.Add<SkinnedMeshRenderer>("InvisibleBody", root);
 		refs.m_head_mesh_renderer = SceneBuilder.Add<SkinnedMeshRenderer>("HeadMesh", refs.m_head_bone);
 		refs.m_head_mesh_renderer.sharedMaterial = refs.m_skin_material_reference;
