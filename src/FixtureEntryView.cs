@@ -78,6 +78,7 @@ public class FixtureEntryView : MonoBehaviour
     {
         // Disabled to stop repeat presses. If the fixture is not playable, it stays disabled.
         m_playFixtureButton.isEnabled = false;
+        GameData.Instance.CurrentMatchType = IsLadder ? GameData.MatchType.Ladder : GameData.MatchType.Cup;
 
         if (IsLadder)
         {
@@ -91,8 +92,6 @@ public class FixtureEntryView : MonoBehaviour
                 MonoSingleton<MainMenuManager>.Instance.SwitchToChallengeScreen(IsLadder, m_fixture);
             }
         }
-
-        GameData.Instance.CurrentMatchType = IsLadder ? GameData.MatchType.Ladder : GameData.MatchType.Cup;
     }
 
     private void HandleTimerChanged(string time)

@@ -26,6 +26,7 @@ public static class ChanceScenes {
 		uiCamera.gameObject.AddComponent<Camera>();
 		BuildDebugMenu(ui.transform, manager);
 		BuildBackgroundMask(ui.transform);
+		DebugOverlays.Build(ui.transform);
 
 		SceneBuilder.Activate(manager.gameObject, ui);
 	}
@@ -151,6 +152,7 @@ public static class ChanceScenes {
 		EndShotTrigger("OverTheBar", endShot, new Vector3(58f, 8.3f, 0f), new Vector3(12f, 11f, 8f));
 
 		SceneBuilder.Add<CrowdSoundManager>("CrowdSoundManager", root);
+		StadiumDressing.Build(root, night);
 		SceneBuilder.Activate(stadium);
 	}
 
@@ -313,6 +315,7 @@ public static class ChanceScenes {
 		GameObject keeper = goalie.gameObject;
 		keeper.transform.position = new Vector3(51f, 0f, 0f);
 		keeper.transform.rotation = Quaternion.Euler(0f, 270f, 0f);
+		keeper.AddComponent<EditorPositionUpdateCheck>();
 		GoalieShuffleControl shuffle = keeper.AddComponent<GoalieShuffleControl>();
 		shuffle.m_forward_anim = Clip("gk_shuffle_forward", 0.8f, WrapMode.Loop);
 		shuffle.m_sideways_anim = Clip("gk_shuffle_sideways", 0.8f, WrapMode.Loop);
@@ -425,6 +428,32 @@ public static class ChanceScenes {
 
 	static PlayerModelReferences Model(string id) {
 		return ((GameObject)Object.Instantiate(Resources.Load<GameObject>("players match/" + id))).GetComponent<PlayerModelReferences>();
+	}
+
+	/// <summary>
+	/// The chance's overlay: the letterbox boxes (saved apart, each tween from together to apart,
+	/// switched off until the view plays them) and the goal text.
+	/// </summary>
+	public static MatchChanceView BuildMatchChanceView(Transform parent) {
+		MatchChanceView view = SceneBuilder.Add<MatchChanceView>("MatchChanceView", parent);
+		LetterboxView letterbox = SceneBuilder.Add<LetterboxView>("LetterboxView", view.transform);
+		SceneBuilder.Set(letterbox, "m_topBoxTween", LetterboxBox("TopBox", letterbox.transform, 1f));
+		SceneBuilder.Set(letterbox, "m_bottomBoxTween", LetterboxBox("BottomBox", letterbox.transform, -1f));
+		SceneBuilder.Set(view, "m_letterBoxView", letterbox);
+		SceneBuilder.Set(view, "m_goal_scored_text", SceneBuilder.Add<EffectManager>("GoalScoredText", view.transform));
+		return view;
+	}
+
+	static TweenPosition LetterboxBox(string name, Transform parent, float side) {
+		UISprite box = SceneBuilder.Add<UISprite>(name, parent);
+		box.color = Color.black;
+		TweenPosition tween = box.gameObject.AddComponent<TweenPosition>();
+		tween.from = new Vector3(0f, side * 260f, 0f);
+		tween.to = new Vector3(0f, side * 420f, 0f);
+		tween.duration = 0.5f;
+		tween.enabled = false;
+		box.transform.localPosition = tween.to;
+		return tween;
 	}
 
 	#endregion

@@ -5,6 +5,11 @@ using UnityEngine;
 /// The scene Init: the managers kept across loads and the login screen.
 /// </summary>
 public static class InitScene {
+	/// <summary>
+	/// The database the build is made for, as ParseManager's inspector field is saved.
+	/// </summary>
+	public static ParseManager.DatabaseEnvironment DatabaseEnvironment = ParseManager.DatabaseEnvironment.Staging;
+
 	public static void Build() {
 		if (!FB.IsInitialized) {
 			FB.Init(() => Debug.Log("Facebook initialised"));
@@ -19,7 +24,7 @@ public static class InitScene {
 		SetKeys(parseManager, "m_stagingKeys", "staging");
 		SetKeys(parseManager, "m_betaKeys", "beta");
 		SetKeys(parseManager, "m_liveKeys", "live");
-		SceneBuilder.Set(parseManager, "m_databaseEnvironment", ParseManager.DatabaseEnvironment.Staging);
+		SceneBuilder.Set(parseManager, "m_databaseEnvironment", DatabaseEnvironment);
 		managers.AddComponent<ConfigData>();
 		managers.AddComponent<TeamManager>();
 		managers.AddComponent<GameData>();
@@ -28,6 +33,14 @@ public static class InitScene {
 		SceneBuilder.Set(analytics, "m_stagingKey", "staging-analytics-key");
 		SceneBuilder.Set(analytics, "m_betaKey", "beta-analytics-key");
 		SceneBuilder.Set(analytics, "m_liveKey", "live-analytics-key");
+		UnityCrashReporter crashReporter = managers.AddComponent<UnityCrashReporter>();
+		SceneBuilder.Set(crashReporter, "m_stagingKey", "staging-crash-key");
+		SceneBuilder.Set(crashReporter, "m_betaKey", "beta-crash-key");
+		SceneBuilder.Set(crashReporter, "m_liveKey", "live-crash-key");
+		managers.AddComponent<AndroidManager>();
+		AppHandler appHandler = managers.AddComponent<AppHandler>();
+		SceneBuilder.Set(appHandler, "m_networkCheckMinutesInterval", 1f);
+		SceneBuilder.Set(appHandler, "m_checkClientValidMinutesInterval", 5f);
 
 		InitView initView = BuildInitView();
 		SceneBuilder.Set(parseManager, "m_initView", initView);

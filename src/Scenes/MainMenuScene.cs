@@ -65,6 +65,7 @@ public static class MainMenuScene {
 
 		BuildGenericPopUp(ui.transform);
 		BuildBackgroundMask(ui.transform);
+		DebugOverlays.Build(ui.transform);
 
 		// The manager last, so the cards are set up when its server time arrives.
 		MainMenuManager manager = SceneBuilder.Add<MainMenuManager>("MainMenuManager", ui.transform);
@@ -92,7 +93,7 @@ public static class MainMenuScene {
 
 	#region 3D
 
-	static PlayerModelTeamView BuildPlayerModels(string name, Transform parent, TeamManager.TeamID teamID, TutorialMainMenuViewManager tutorials) {
+	internal static PlayerModelTeamView BuildPlayerModels(string name, Transform parent, TeamManager.TeamID teamID, TutorialMainMenuViewManager tutorials) {
 		PlayerModelTeamView view = SceneBuilder.Add<PlayerModelTeamView>(name, parent);
 		Transform root = view.transform;
 		Transform goalkeeper = SceneBuilder.Create("GoalkeeperSpot", root).transform;
@@ -377,7 +378,7 @@ public static class MainMenuScene {
 	/// <summary>
 	/// The panel a tutorial step shows on, saved hidden.
 	/// </summary>
-	static TutorialUIView BuildTutorialView(Transform parent) {
+	internal static TutorialUIView BuildTutorialView(Transform parent) {
 		TutorialUIView view = SceneBuilder.Add<TutorialUIView>("TutorialUIView", parent);
 		Transform root = view.transform;
 		view.m_mainPanel = view.gameObject.AddComponent<UIPanel>();

@@ -15,6 +15,7 @@ public static class Prefabs {
 		}
 		HubListsScene.RegisterPrefabs();
 		SquadTransferScene.RegisterPrefabs();
+		MatchScenes.RegisterPrefabs();
 	}
 
 	/// <summary>

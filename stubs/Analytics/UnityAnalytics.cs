@@ -1,9 +1,11 @@
-// Stand-in for Unity Analytics (UnityEngine.Cloud.Analytics): each custom event is written to the log as JSON.
+// Stand-in for Unity Analytics (UnityEngine.Cloud.Analytics): its start and each custom event (as JSON) are written to the log.
 using System.Collections.Generic;
 
 namespace UnityEngine.Cloud.Analytics {
 	public static class UnityAnalytics {
+		// Logs "Analytics: started <app id>".
 		public static void StartSDK(string appId) {
+			Debug.Log("Analytics: started " + appId);
 		}
 
 		// Logs "Analytics: <event name> <params as JSON>".

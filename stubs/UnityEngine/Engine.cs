@@ -136,6 +136,12 @@ namespace UnityEngine {
 			for (int i = 0; i < frames; i++) Step();
 		}
 
+		// The device hangs: real time passes with no frame run (game time stands still).
+		public static void Stall(float seconds) {
+			Time.s_realtime += seconds;
+			Time.s_unscaledTime += seconds;
+		}
+
 		public static void SetNetwork(bool reachable) {
 			Application.s_reachability = reachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 		}
