@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Parse;
 using UnityEngine;
@@ -33,6 +34,9 @@ public abstract class GameTest : IDisposable {
 	/// </summary>
 	protected void Prepare(bool network = true) {
 		Game = new GameConsole(DataPath, network, line => Output.AppendLine(line));
+		// The engine's Random starts from one seed each reset; the game's own shuffle does too, so a
+		// test plays the same card deck every run.
+		typeof(ArrayShuffle).GetField("_random", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Random(0));
 	}
 
 	/// <summary>
