@@ -1083,7 +1083,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 	private void StartReactionAnimation()
 	{
 		// Tutorial chances play no reaction.
-		if(MatchChanceManager.Instance.m_is_tutorial)
+		if(MatchChanceManager.Instance && MatchChanceManager.Instance.m_is_tutorial)
 			return;
 
 		if (m_goalie_state != GOALIE_STATE.POST_SAVE_REACTION)

@@ -61,6 +61,15 @@ public class FlickTestController : MonoBehaviour
         m_goalie.AddResetCallbackEvent(ref m_chance_reset_event);
 		
 		m_shoot_target.OnTargetHit += TargetHit;
+
+        m_balls = new SoccerBall[NUM_BALLS_IN_SCENE];
+        for (int i = 0; i < NUM_BALLS_IN_SCENE; ++i)
+        {
+            m_balls[i] = (SoccerBall)Instantiate(m_ball_prefab);
+        }
+        m_flick_controller.m_OnShootEvent += ShotFired;
+        m_flick_controller.m_OnShootTimerEnded += OnShootTimerEnded;
+        StartCoroutine(SetupNextBall());
     }
 
     private void Update()
@@ -81,6 +90,7 @@ public class FlickTestController : MonoBehaviour
     private void OnShootTimerEnded()
     {
         StartCoroutine(Helper.EnableSlowMotion(0, false));
+        StartCoroutine(SetupNextBall());
     }
 
     private IEnumerator SetupNextBall(float delay = 0)
@@ -157,6 +167,7 @@ public class FlickTestController : MonoBehaviour
         }
 
         StartCoroutine(Helper.EnableSlowMotion(0, false));
+        StartCoroutine(SetupNextBall(2));
     }
 
     #region Off parabola

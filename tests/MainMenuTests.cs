@@ -211,6 +211,29 @@ public class MainMenuTests : GameTest {
 	}
 
 	[Fact]
+	public void SquadTutorialAdvancesOnTheRaisedToggleAndIsStoredAsDone() {
+		StartWithNewTeam();
+		Game.Do("tap QuitButton");
+		Game.Do("tap HubButton");
+		Game.Do("tap SquadButton");
+		Assert.Contains("Title: CHANGE YOUR SQUAD", Screen());
+		// Another row's toggle does not move it on; the one raised above the panel does.
+		Game.Do("slide UIRoot/Hub/HubTabs/SquadView/ScrollView/Grid/SquadEntryView(Clone)/m_inTeamToggle 0");
+		Assert.Contains("Title: CHANGE YOUR SQUAD", Screen());
+		Game.Do("slide TutorialManager/TutorialUIView/m_inTeamToggle 0");
+		Assert.Contains("Title: UPDATE THE SQUAD", Screen());
+		Assert.DoesNotContain("TutorialManager/TutorialUIView/m_inTeamToggle", Screen());
+		Game.Do("tap ContinueButton");
+		Assert.DoesNotContain("TutorialUIView", Screen());
+		Assert.Equal(1, PlayerPrefs.GetInt("squad_change"));
+
+		Game.Do("tap HubExitButton");
+		Game.Do("tap HubButton");
+		Game.Do("tap SquadButton");
+		Assert.DoesNotContain("CHANGE YOUR SQUAD", Screen());
+	}
+
+	[Fact]
 	public void QuittingATutorialDoesNotStoreItAsDone() {
 		StartWithNewTeam();
 		Game.Do("tap QuitButton");

@@ -44,7 +44,7 @@ public static class MainMenuScene {
 		ChallengeView challengeView = BuildChallengeView(ui.transform, passiveModels);
 		HubView hubView = BuildHubView(ui.transform);
 		HubListsScene.Build(hubView);
-		SquadTransferScene.Build(hubView, teamView, tutorials.transform);
+		SquadView squadView = SquadTransferScene.Build(hubView, teamView, tutorials.transform);
 
 		GameObject sideMenu = SceneBuilder.Create("SideMenu", ui.transform);
 		MainMenuButtonView teamButton = BuildMainMenuButton("TeamButton", sideMenu.transform, "Team", MainMenuManager.MainMenuScreens.Team, true);
@@ -83,6 +83,7 @@ public static class MainMenuScene {
 		ShopTeamEditScene.Build(manager, sideMenu.transform);
 
 		BuildTutorialStates(tutorials.transform, tutorialManager, tutorialViewManager, teamView);
+		BuildSquadTutorial(tutorials.transform, squadView);
 
 		GameObject services = SceneBuilder.Create("Services");
 		BuildNotificationManager(services.transform);
@@ -441,6 +442,22 @@ public static class MainMenuScene {
 		SceneBuilder.Set(viewManager, "m_tutorial_pre_match", preMatch);
 		SceneBuilder.Set(viewManager, "m_tutorial_heal", heal);
 		SceneBuilder.Set(viewManager, "m_manager", manager);
+	}
+
+	/// <summary>
+	/// Shown by the squad list when it opens until done: sliding an in-team toggle (the first row's,
+	/// brought above the panel) moves it on.
+	/// </summary>
+	static void BuildSquadTutorial(Transform parent, SquadView squadView) {
+		TutorialState squadChange = State("SquadChange", "squad_change", parent);
+		TutorialTriggerSquadChange trigger = SceneBuilder.Add<TutorialTriggerSquadChange>("SquadChangeTrigger", squadChange.transform);
+		trigger.m_squadView = squadView;
+		trigger.index = 0;
+		squadChange.m_tutorial_steps = new TutorialStep[] {
+			Step("CHANGE YOUR SQUAD", "Slide a player's toggle to take him out of the eleven or bring him in.", trigger),
+			Step("UPDATE THE SQUAD", "With exactly eleven players picked, tap Update to save your line-up.")
+		};
+		SceneBuilder.Set(squadView, "m_squadTutorial", squadChange);
 	}
 
 	static TutorialState State(string name, string key, Transform parent) {

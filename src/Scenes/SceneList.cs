@@ -12,6 +12,8 @@ public static class SceneList {
 		Engine.RegisterScene(GameData.SCENE_NAME_DEBUG, ChanceScenes.BuildDebugTestScene);
 		Engine.RegisterScene(GameData.SCENE_NAME_DAY_STADIUM_LEVEL, () => ChanceScenes.BuildStadium(false));
 		Engine.RegisterScene("RP_home_Night", () => ChanceScenes.BuildStadium(true));
+		Engine.RegisterScene(GameData.SCENE_NAME_TUTORIAL, PracticeScenes.BuildTutorialChanceScene);
+		Engine.RegisterScene(GameData.SCENE_NAME_FLICK_TEST_LEVEL, PracticeScenes.BuildFlickTestScene);
 		Engine.RegisterScene(GameData.SCENE_NAME_MATCHCHANCE_LEVEL, MatchScenes.BuildMatchChanceScene);
 		Engine.RegisterScene("MatchStateTester", MatchScenes.BuildMatchStateTester);
 		Prefabs.RegisterAll();
