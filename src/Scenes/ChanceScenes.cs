@@ -25,7 +25,7 @@ public static class ChanceScenes {
 		UICamera uiCamera = SceneBuilder.Add<UICamera>("Camera", ui.transform);
 		uiCamera.gameObject.AddComponent<Camera>();
 		BuildDebugMenu(ui.transform, manager);
-		BuildBackgroundMask(ui.transform);
+		SceneBuilder.BuildBackgroundMask(ui.transform);
 		DebugOverlays.Build(ui.transform);
 
 		SceneBuilder.Activate(manager.gameObject, ui);
@@ -110,14 +110,6 @@ public static class ChanceScenes {
 		SceneBuilder.Set(stat, "m_min_value", min);
 		SceneBuilder.Set(stat, "m_max_value", max);
 		return stat;
-	}
-
-	static void BuildBackgroundMask(Transform parent) {
-		BackgroundMask mask = SceneBuilder.Add<BackgroundMask>("BackgroundMask", parent);
-		UISprite sprite = mask.gameObject.AddComponent<UISprite>();
-		sprite.color = Color.black;
-		SceneBuilder.Set(mask, "m_bgSprite", sprite);
-		SceneBuilder.Set(mask, "m_collider", mask.gameObject.AddComponent<BoxCollider2D>());
 	}
 
 	#endregion

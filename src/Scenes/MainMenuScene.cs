@@ -64,7 +64,7 @@ public static class MainMenuScene {
 			challengeView.gameObject);
 
 		BuildGenericPopUp(ui.transform);
-		BuildBackgroundMask(ui.transform);
+		SceneBuilder.BuildBackgroundMask(ui.transform);
 		DebugOverlays.Build(ui.transform);
 
 		// The manager last, so the cards are set up when its server time arrives.
@@ -359,17 +359,6 @@ public static class MainMenuScene {
 		SceneBuilder.Set(view, "m_cancelButton", SceneBuilder.Button("CancelButton", content.transform, "Cancel"));
 		SceneBuilder.Set(view, "m_mainWidget", widget);
 		content.SetActive(false);
-	}
-
-	/// <summary>
-	/// Masked when the scene opens; MainMenuManager unmasks it once the server time is asked for.
-	/// </summary>
-	static void BuildBackgroundMask(Transform parent) {
-		BackgroundMask mask = SceneBuilder.Add<BackgroundMask>("BackgroundMask", parent);
-		UISprite sprite = mask.gameObject.AddComponent<UISprite>();
-		sprite.color = Color.black;
-		SceneBuilder.Set(mask, "m_bgSprite", sprite);
-		SceneBuilder.Set(mask, "m_collider", mask.gameObject.AddComponent<BoxCollider2D>());
 	}
 
 	#endregion

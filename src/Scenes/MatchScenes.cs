@@ -45,7 +45,7 @@ public static class MatchScenes {
 		GameObject stateView;
 		CommentaryView commentaryView = BuildMatchViews(ui.transform, cameras.Find("EyeInTheSkyCamera").GetComponent<Camera>(), out timeView, out stateView);
 		BuildResultView(ui.transform, timeView, stateView);
-		BuildBackgroundMask(ui.transform);
+		SceneBuilder.BuildBackgroundMask(ui.transform);
 		SceneBuilder.Add<MatchDataDebugView>("MatchDataDebugView", ui.transform).gameObject.SetActive(false);
 		ChanceScenes.BuildMatchChanceView(ui.transform);
 		DebugOverlays.BuildDebugView(ui.transform);
@@ -306,14 +306,6 @@ public static class MatchScenes {
 		SceneBuilder.Set(view, "m_badge", SceneBuilder.Add<UISprite>("Badge", view.transform));
 		SceneBuilder.Set(view, "m_teamID", teamID);
 		return view;
-	}
-
-	static void BuildBackgroundMask(Transform parent) {
-		BackgroundMask mask = SceneBuilder.Add<BackgroundMask>("BackgroundMask", parent);
-		UISprite sprite = mask.gameObject.AddComponent<UISprite>();
-		sprite.color = Color.black;
-		SceneBuilder.Set(mask, "m_bgSprite", sprite);
-		SceneBuilder.Set(mask, "m_collider", mask.gameObject.AddComponent<BoxCollider2D>());
 	}
 
 	#endregion

@@ -46,7 +46,7 @@ public static class PracticeScenes {
 			Step("PICK YOUR SPOT", "Aim for the corners: the keeper saves what comes straight at him.")));
 		SceneBuilder.Set(viewManager, "m_tutorial_more_kicks", State("MoreKicks", "tutorial_more_kicks", tutorials.transform,
 			Step("MORE KICKS", "Keep practising: continue for three more kicks.")));
-		BuildBackgroundMask(ui.transform);
+		SceneBuilder.BuildBackgroundMask(ui.transform);
 
 		PracticeSceneStart start = SceneBuilder.Add<PracticeSceneStart>("PracticeSceneStart");
 		start.m_roots = new GameObject[] { tutorials, chance.gameObject, ui };
@@ -174,13 +174,6 @@ public static class PracticeScenes {
 		return managers;
 	}
 
-	static void BuildBackgroundMask(Transform parent) {
-		BackgroundMask mask = SceneBuilder.Add<BackgroundMask>("BackgroundMask", parent);
-		UISprite sprite = mask.gameObject.AddComponent<UISprite>();
-		sprite.color = Color.black;
-		SceneBuilder.Set(mask, "m_bgSprite", sprite);
-		SceneBuilder.Set(mask, "m_collider", mask.gameObject.AddComponent<BoxCollider2D>());
-	}
 }
 
 /// <summary>

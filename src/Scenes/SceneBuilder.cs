@@ -92,4 +92,15 @@ public static class SceneBuilder {
 		Label("Label", button.transform, text);
 		return button;
 	}
+
+	/// <summary>
+	/// The full-screen sprite that fades a scene in, and the collider that blocks touches meanwhile.
+	/// </summary>
+	public static void BuildBackgroundMask(Transform parent) {
+		BackgroundMask mask = Add<BackgroundMask>("BackgroundMask", parent);
+		UISprite sprite = mask.gameObject.AddComponent<UISprite>();
+		sprite.color = Color.black;
+		Set(mask, "m_bgSprite", sprite);
+		Set(mask, "m_collider", mask.gameObject.AddComponent<BoxCollider2D>());
+	}
 }

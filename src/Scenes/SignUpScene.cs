@@ -36,7 +36,7 @@ public static class SignUpScene {
 		};
 		screens[1].gameObject.SetActive(false);
 		screens[2].gameObject.SetActive(false);
-		BuildBackgroundMask(root);
+		SceneBuilder.BuildBackgroundMask(root);
 
 		Camera playerCamera = SceneBuilder.Add<Camera>("PlayerCamera");
 		MeshRenderer maskRenderer = SceneBuilder.Add<MeshRenderer>("BackgroundMaskQuad", playerCamera.transform);
@@ -178,15 +178,4 @@ public static class SignUpScene {
 		return screen;
 	}
 
-	/// <summary>
-	/// The full-screen sprite that fades the scene in, and the collider that blocks touches meanwhile.
-	/// </summary>
-	static void BuildBackgroundMask(Transform root) {
-		BackgroundMask mask = SceneBuilder.Add<BackgroundMask>("BackgroundMask", root);
-		UISprite sprite = mask.gameObject.AddComponent<UISprite>();
-		sprite.color = Color.black;
-		BoxCollider2D blocker = mask.gameObject.AddComponent<BoxCollider2D>();
-		SceneBuilder.Set(mask, "m_bgSprite", sprite);
-		SceneBuilder.Set(mask, "m_collider", blocker);
-	}
 }
