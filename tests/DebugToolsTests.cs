@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -102,9 +101,6 @@ public class DebugToolsTests : GameTest {
 	/// </summary>
 	[Fact]
 	public void DebugViewInAMatchTogglesTheChanceNameAndGoesBackToTheMainMenu() {
-		// Handlers a previous match test left on the game's static events (Engine.Reset skips OnDestroy).
-		typeof(MatchStateController).GetField("MatchEventOccured", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		ScoreboardVideoView.ScoreboardEndedCallback = null;
 		StartWithNewTeam();
 		Game.Do("tap HubButton");
 		Game.Do("tap FixturesButton");

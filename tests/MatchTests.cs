@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -15,15 +14,6 @@ public class MatchTests : GameTest {
 	const string Score = "UIRoot/MatchChanceViewManager/ScoreBoard/ScoreView/";
 	const string Result = "UIRoot/MatchResultView/";
 	string m_teamID;
-
-	/// <summary>
-	/// Engine.Reset drops the last test's objects without their OnDestroy, so their handlers on the
-	/// game's static events would outlive them; a new start of the program has none.
-	/// </summary>
-	public MatchTests() {
-		typeof(MatchStateController).GetField("MatchEventOccured", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		ScoreboardVideoView.ScoreboardEndedCallback = null;
-	}
 
 	static Dictionary<string, object> Team(string id) {
 		return ParseServerStore.Objects("Team").Single(t => (string)t["objectId"] == id);
