@@ -27,10 +27,6 @@ namespace Boomlagoon.JSON {
 			this[key] = value;
 		}
 
-		public void Remove(string key) {
-			if (m_values.Remove(key)) m_keys.Remove(key);
-		}
-
 		public bool ContainsKey(string key) {
 			return m_values.ContainsKey(key);
 		}
@@ -56,11 +52,6 @@ namespace Boomlagoon.JSON {
 		public bool GetBoolean(string key) {
 			JSONValue value = this[key];
 			return value != null && value.Boolean;
-		}
-
-		public JSONObject GetObject(string key) {
-			JSONValue value = this[key];
-			return value == null ? null : value.Obj;
 		}
 
 		public JSONArray GetArray(string key) {

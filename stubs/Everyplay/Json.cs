@@ -1,4 +1,4 @@
-// Stand-in for Everyplay's bundled MiniJSON (EveryplayMiniJSON.Json): plain objects to and from JSON text.
+// Stand-in for Everyplay's bundled MiniJSON (EveryplayMiniJSON.Json): plain objects to JSON text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,33 +14,6 @@ namespace EveryplayMiniJSON {
 			StringBuilder sb = new StringBuilder();
 			Write(obj, sb);
 			return sb.ToString();
-		}
-
-		// Objects become Dictionary<string, object>, arrays List<object>, integers long, other numbers
-		// double; null when the text is not JSON.
-		public static object Deserialize(string json) {
-			JSONValue value = JSONReader.Read(json, null);
-			return value == null ? null : ToPlain(value);
-		}
-
-		private static object ToPlain(JSONValue value) {
-			switch (value.Type) {
-			case JSONValueType.String: return value.Str;
-			case JSONValueType.Boolean: return value.Boolean;
-			case JSONValueType.Number:
-				if (value.Number == Math.Floor(value.Number) && Math.Abs(value.Number) < 9e15) return (long)value.Number;
-				return value.Number;
-			case JSONValueType.Object:
-				Dictionary<string, object> dict = new Dictionary<string, object>();
-				foreach (KeyValuePair<string, JSONValue> pair in value.Obj) dict[pair.Key] = ToPlain(pair.Value);
-				return dict;
-			case JSONValueType.Array:
-				List<object> list = new List<object>();
-				foreach (JSONValue item in value.Array) list.Add(ToPlain(item));
-				return list;
-			default:
-				return null;
-			}
 		}
 
 		private static void Write(object obj, StringBuilder sb) {
