@@ -64,7 +64,7 @@ public static class HubListsScene {
 	/// <summary>
 	/// The tab button, black until its list is shown, in a row along the top of the hub.
 	/// </summary>
-	static void Join(HubView hubView, HubListView list, string buttonName, string text, Transform tabs) {
+	internal static void Join(HubView hubView, HubListView list, string buttonName, string text, Transform tabs) {
 		HubListView[] lists = (HubListView[])SceneBuilder.Get(hubView, "m_hubListViews");
 		UIButton[] buttons = (UIButton[])SceneBuilder.Get(hubView, "m_hubListButtons");
 		UIButton button = SceneBuilder.Button(buttonName, tabs, text);

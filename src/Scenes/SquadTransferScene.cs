@@ -8,7 +8,6 @@ using UnityEngine;
 public static class SquadTransferScene {
 	const string SquadEntryPath = "SquadTransfer/SquadEntryView";
 	const string TransferMarketEntryPath = "SquadTransfer/TransferMarketPlayerEntryView";
-	const float ButtonSpacing = 160f;
 	static readonly Color SelectedColor = new Color(125f / 255f, 117f / 255f, 21f / 255f);
 	static readonly Color InTeamColor = new Color(0.2f, 0.7f, 0.2f);
 	static readonly Color OutOfTeamColor = new Color(0.4f, 0.4f, 0.4f);
@@ -31,8 +30,8 @@ public static class SquadTransferScene {
 		BuildPlayerDetailView(ui);
 
 		SquadView squad = BuildSquadView(tabs, hubView.transform, teamView);
-		Join(hubView, squad, "SquadButton", "Squad", tabs);
-		Join(hubView, BuildTransferMarket(tabs, tutorials), "TransferMarketButton", "Transfers", tabs);
+		HubListsScene.Join(hubView, squad, "SquadButton", "Squad", tabs);
+		HubListsScene.Join(hubView, BuildTransferMarket(tabs, tutorials), "TransferMarketButton", "Transfers", tabs);
 		return squad;
 	}
 
@@ -75,27 +74,6 @@ public static class SquadTransferScene {
 			buttons[i].defaultColor = Color.black;
 		}
 		return buttons;
-	}
-
-	/// <summary>
-	/// The tab button, black until its list is shown, in the row along the top of the hub.
-	/// </summary>
-	static void Join(HubView hubView, HubListView list, string buttonName, string text, Transform tabs) {
-		HubListView[] lists = (HubListView[])SceneBuilder.Get(hubView, "m_hubListViews");
-		UIButton[] buttons = (UIButton[])SceneBuilder.Get(hubView, "m_hubListButtons");
-		UIButton button = SceneBuilder.Button(buttonName, tabs, text);
-		button.gameObject.AddComponent<UISprite>();
-		button.defaultColor = Color.black;
-		button.transform.localPosition = new Vector3(-400f + ButtonSpacing * buttons.Length, 305f, 0f);
-		SceneBuilder.Set(hubView, "m_hubListViews", Append(lists, list));
-		SceneBuilder.Set(hubView, "m_hubListButtons", Append(buttons, button));
-	}
-
-	static T[] Append<T>(T[] array, T item) {
-		T[] longer = new T[array.Length + 1];
-		array.CopyTo(longer, 0);
-		longer[array.Length] = item;
-		return longer;
 	}
 
 	static UISprite[] Stars(Transform parent) {
