@@ -37,10 +37,11 @@ public abstract class GameTest : IDisposable {
 		// The engine's Random starts from one seed each reset; the game's own shuffle does too, so a
 		// test plays the same card deck every run.
 		typeof(ArrayShuffle).GetField("_random", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Random(0));
-		// Handlers that an earlier test's objects left on the game's static events (the engine's reset
-		// throws objects away without OnDestroy); a new start of the program has none.
+		// What an earlier test left in the game's statics (the engine's reset throws objects away
+		// without OnDestroy): handlers on its match events, a paused chance. A new start has none.
 		typeof(MatchStateController).GetField("MatchEventOccured", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		ScoreboardVideoView.ScoreboardEndedCallback = null;
+		GameData.isChancePaused = false;
 	}
 
 	/// <summary>

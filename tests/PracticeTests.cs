@@ -46,6 +46,17 @@ public class PracticeTests : GameTest {
 	static readonly Vector3 Wide = GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 1f, 8f);
 
 	[Fact]
+	public void StrikerStepShowsTheEleventhPlayersStarsUntilItEnds() {
+		CreateTeam();
+		Start(GameData.SCENE_NAME_TUTORIAL);
+		Game.Do("tap ContinueButton");
+		Assert.Contains("TutorialUIView/Title: YOUR STRIKER", Screen());
+		Assert.Contains("UIRoot/ShootingPlayerView/Name: " + TeamManager.ActiveTeam.MatchDayPlayers[10].Name, Screen());
+		Game.Do("tap ContinueButton");
+		Assert.DoesNotContain("ShootingPlayerView", Screen());
+	}
+
+	[Fact]
 	public void TutorialChanceTeachesTheShotTakesThreePenaltiesAndShowsTheStats() {
 		CreateTeam();
 		Start(GameData.SCENE_NAME_TUTORIAL);

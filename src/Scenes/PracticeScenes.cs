@@ -33,9 +33,12 @@ public static class PracticeScenes {
 		TutorialChanceViewManager viewManager = SceneBuilder.Add<TutorialChanceViewManager>("TutorialChanceViewManager", ui.transform);
 		SceneBuilder.Set(viewManager, "m_matchChanceManager", chance);
 		SceneBuilder.Set(viewManager, "m_viewStats", BuildStatsView(ui.transform, viewManager));
+		TutorialTriggerPlayerStars stars = SceneBuilder.Add<TutorialTriggerPlayerStars>("PlayerStarsTrigger", tutorials.transform);
+		ShootingPlayerView shooter = BuildShootingPlayerView(ui.transform);
+		SceneBuilder.Set(stars, "m_shootingPlayerView", shooter);
 		SceneBuilder.Set(viewManager, "m_tutorial_warmup", State("Warmup", "tutorial_warmup", tutorials.transform,
 			Step("WARM-UP", "Take three penalties to warm up. The keeper gets better as you score."),
-			Step("YOUR STRIKER", "Your striker runs up to the ball. Get ready to shoot.")));
+			Step("YOUR STRIKER", "Your striker runs up to the ball. Get ready to shoot.", stars, shooter.gameObject)));
 		SceneBuilder.Set(viewManager, "m_tutorial_window", State("Window", "tutorial_window", tutorials.transform,
 			Step("THE SHOOTING WINDOW", "When your striker reaches the ball, time slows down: that is your moment to shoot.")));
 		SceneBuilder.Set(viewManager, "m_tutorial_flick", State("Flick", "tutorial_flick", tutorials.transform,
@@ -80,11 +83,31 @@ public static class PracticeScenes {
 		return state;
 	}
 
-	static TutorialStep Step(string title, string copy) {
+	static TutorialStep Step(string title, string copy, TutorialCustomTrigger trigger = null, GameObject art = null) {
 		TutorialStep step = new TutorialStep();
 		step.default_title = title;
 		step.default_copy = copy;
+		step.trigger = trigger;
+		step.art_panel = art;
 		return step;
+	}
+
+	/// <summary>
+	/// The striker's name and skill stars, saved switched off: the player-stars step shows it as its
+	/// art.
+	/// </summary>
+	static ShootingPlayerView BuildShootingPlayerView(Transform parent) {
+		ShootingPlayerView view = SceneBuilder.Add<ShootingPlayerView>("ShootingPlayerView", parent);
+		SceneBuilder.Set(view, "m_name", SceneBuilder.Label("Name", view.transform));
+		GameObject stars = SceneBuilder.Create("Stars", view.transform);
+		UISprite[] starSprites = new UISprite[5];
+		for (int i = 0; i < starSprites.Length; i++) {
+			starSprites[i] = SceneBuilder.Add<UISprite>("Star" + i, stars.transform);
+		}
+		SceneBuilder.Set(view, "m_starContainer", stars);
+		SceneBuilder.Set(view, "m_starSprites", starSprites);
+		view.gameObject.SetActive(false);
+		return view;
 	}
 
 	#endregion
