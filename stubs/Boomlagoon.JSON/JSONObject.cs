@@ -23,10 +23,6 @@ namespace Boomlagoon.JSON {
 			}
 		}
 
-		public void Add(string key, JSONValue value) {
-			this[key] = value;
-		}
-
 		public bool ContainsKey(string key) {
 			return m_values.ContainsKey(key);
 		}

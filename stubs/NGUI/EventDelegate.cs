@@ -16,22 +16,13 @@ public class EventDelegate {
 
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { Set(call); }
-	public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
 
-	public MonoBehaviour target { get { return mTarget; } }
-	public string methodName { get { return mMethodName; } }
 	public bool isValid { get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); } }
 
 	public void Set(Callback call) {
 		mCallback = call;
 		mTarget = call != null ? call.Target as MonoBehaviour : null;
 		mMethodName = call != null ? call.Method.Name : null;
-	}
-
-	public void Set(MonoBehaviour target, string methodName) {
-		mCallback = null;
-		mTarget = target;
-		mMethodName = methodName;
 	}
 
 	// Runs the callback; a target + method name (as set in a scene) is found by reflection, private methods too.
@@ -92,25 +83,12 @@ public class EventDelegate {
 		}
 	}
 
-	public static bool IsValid(List<EventDelegate> list) {
-		if (list == null) return false;
-		foreach (EventDelegate del in list)
-			if (del != null && del.isValid) return true;
-		return false;
-	}
-
 	public static EventDelegate Set(List<EventDelegate> list, Callback callback) {
 		if (list == null) return null;
 		EventDelegate del = new EventDelegate(callback);
 		list.Clear();
 		list.Add(del);
 		return del;
-	}
-
-	public static void Set(List<EventDelegate> list, EventDelegate del) {
-		if (list == null) return;
-		list.Clear();
-		list.Add(del);
 	}
 
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
@@ -124,8 +102,6 @@ public class EventDelegate {
 		list.Add(del);
 		return del;
 	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev.oneShot); }
 
 	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot) {
 		if (list == null) return;

@@ -2,10 +2,6 @@
 using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour {
-	[System.NonSerialized] GameObject mCenteredObject;
-
-	public GameObject centeredObject { get { return mCenteredObject; } }
-
 	// Moves at once (NGUI springs there over a few frames).
 	public void CenterOn(Transform target) {
 		UIScrollView sv = NGUITools.FindInParents<UIScrollView>(gameObject);
@@ -18,6 +14,5 @@ public class UICenterOnChild : MonoBehaviour {
 		if (!sv.canMoveHorizontally) offset.x = 0f;
 		if (!sv.canMoveVertically) offset.y = 0f;
 		sv.MoveRelative(-offset);
-		mCenteredObject = target.gameObject;
 	}
 }

@@ -25,8 +25,6 @@ public abstract class UITweener : MonoBehaviour {
 	// Fraction of the way per second, its sign the direction of play.
 	public float amountPerDelta { get { return mDirection * (duration > 0f ? 1f / duration : 1000f); } }
 
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
-
 	// Advances by this frame's time (unscaled with ignoreTimeScale) once the delay has passed.
 	void Update() {
 		float delta = ignoreTimeScale ? RealTime.deltaTime : Time.deltaTime;

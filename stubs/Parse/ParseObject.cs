@@ -52,14 +52,6 @@ namespace Parse {
 
 		public DateTime? UpdatedAt { get; internal set; }
 
-		public bool IsDataAvailable {
-			get { return m_dataAvailable; }
-		}
-
-		public IEnumerable<string> Keys {
-			get { return m_data.Keys.ToList(); }
-		}
-
 		public object this[string key] {
 			get {
 				object value;
@@ -95,21 +87,11 @@ namespace Parse {
 			return m_data.ContainsKey(key);
 		}
 
-		public void Remove(string key) {
-			m_data.Remove(key);
-			m_setKeys.Add(key);
-			m_increments.Remove(key);
-		}
-
 		public void Increment(string key) {
 			Increment(key, 1L);
 		}
 
 		public void Increment(string key, long amount) {
-			AddIncrement(key, amount);
-		}
-
-		public void Increment(string key, double amount) {
 			AddIncrement(key, amount);
 		}
 
@@ -202,14 +184,6 @@ namespace Parse {
 
 		public static Task SaveAllAsync<T>(IEnumerable<T> objects) where T : ParseObject {
 			return ParseClient.Run(() => SaveWithChildren(objects.Cast<ParseObject>()));
-		}
-
-		public Task DeleteAsync() {
-			return ParseClient.Run(() => {
-				if (ObjectId != null) {
-					ParseServer.Delete(ClassName, ObjectId, ParseClient.SessionToken);
-				}
-			});
 		}
 
 		public static Task<IEnumerable<T>> FetchAllAsync<T>(IEnumerable<T> objects) where T : ParseObject {
@@ -417,13 +391,6 @@ namespace Parse {
 				obj.FetchNow();
 				return obj;
 			});
-		}
-
-		public static Task<T> FetchIfNeededAsync<T>(this T obj) where T : ParseObject {
-			if (obj.IsDataAvailable) {
-				return Task.FromResult(obj);
-			}
-			return obj.FetchAsync();
 		}
 	}
 }

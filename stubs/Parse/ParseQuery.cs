@@ -64,10 +64,6 @@ namespace Parse {
 			return WithCondition(key, "$gte", value);
 		}
 
-		public ParseQuery<T> WhereLessThan(string key, object value) {
-			return WithCondition(key, "$lt", value);
-		}
-
 		public ParseQuery<T> WhereLessThanOrEqualTo(string key, object value) {
 			return WithCondition(key, "$lte", value);
 		}
@@ -83,12 +79,6 @@ namespace Parse {
 		public ParseQuery<T> Include(string path) {
 			var query = Copy();
 			query.m_includes.Add(path);
-			return query;
-		}
-
-		public ParseQuery<T> OrderBy(string key) {
-			var query = Copy();
-			query.m_order = new List<string> { key };
 			return query;
 		}
 

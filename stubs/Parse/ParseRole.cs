@@ -1,8 +1,5 @@
-// Stand-in for Parse's ParseRole: the _Role class (a name and the users in it) as query results.
+// Stand-in for Parse's ParseRole: the _Role class, as query results.
 namespace Parse {
 	[ParseClassName("_Role")]
-	public class ParseRole : ParseObject {
-		public ParseRole() {
-		}
-	}
+	public class ParseRole : ParseObject { }
 }

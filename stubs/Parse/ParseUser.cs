@@ -21,16 +21,11 @@ namespace Parse {
 		}
 
 		public string Password {
-			internal get { return m_password; }
 			set { m_password = value; }
 		}
 
 		public static ParseUser CurrentUser {
 			get { return ParseClient.CurrentUser; }
-		}
-
-		public static ParseQuery<ParseUser> Query {
-			get { return new ParseQuery<ParseUser>(); }
 		}
 
 		public Task SignUpAsync() {

@@ -42,11 +42,6 @@ namespace Parse {
 			}
 		}
 
-		internal static object Get(string key) {
-			object value;
-			return Current.TryGetValue(key, out value) ? value : null;
-		}
-
 		// A number under a path of keys, e.g. Number(0, "transaction", "items", "NewOpposition", "price", "coins").
 		internal static long Number(long fallback, params string[] path) {
 			object value = Current;

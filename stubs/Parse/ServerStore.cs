@@ -298,14 +298,6 @@ namespace Parse {
 			return ParseServerQuery.Expand(className, row, null);
 		}
 
-		internal static void Delete(string className, string objectId, string sessionToken) {
-			UserForSession(sessionToken);
-			if (Get(className, objectId) == null) {
-				throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "Object not found.");
-			}
-			Remove(className, objectId);
-		}
-
 		internal static List<object> Find(string className, Dictionary<string, object> where, List<string> order, int skip, int limit, List<string> includes) {
 			var rows = ParseServerQuery.Run(Rows(className), where, order, skip, limit < 0 ? 100 : limit);
 			return rows.Select(row => (object)ParseServerQuery.Expand(className, row, includes)).ToList();

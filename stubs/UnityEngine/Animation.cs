@@ -4,14 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
 	// Placeholder clips have no curves: only a name, a length and a wrap mode.
 	// Non-Unity convenience: length is settable, e.g. new AnimationClip { name = "run", length = 0.8f }.
 	public class AnimationClip : Object {
 		public float length { get; set; }
-		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
 
 		public void SampleAnimation(GameObject go, float time) { }
@@ -36,7 +33,6 @@ namespace UnityEngine {
 		public float weight { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public int layer { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
 		public float length { get { return m_clip != null ? m_clip.length : 0f; } }
 
 		public bool enabled {
@@ -50,10 +46,6 @@ namespace UnityEngine {
 		public float normalizedTime {
 			get { return length > 0f ? time / length : 0f; }
 			set { time = value * length; }
-		}
-		public float normalizedSpeed {
-			get { return length > 0f ? speed / length : 0f; }
-			set { speed = value * length; }
 		}
 
 		public void AddMixingTransform(Transform mix, bool recursive = true) { }
@@ -81,14 +73,7 @@ namespace UnityEngine {
 
 	public class Animation : Behaviour, IEnumerable {
 		List<AnimationState> m_states = new List<AnimationState>();
-		List<Queued> m_queue = new List<Queued>();
 		AnimationClip m_clip;
-
-		struct Queued {
-			public AnimationState state;
-			public float fade;
-			public PlayMode mode;
-		}
 
 		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
@@ -111,11 +96,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public bool IsPlaying(string name) {
-			AnimationState s = Find(name);
-			return s != null && s.enabled;
-		}
-
 		AnimationState Find(string name) {
 			foreach (AnimationState s in m_states) if (s.name == name) return s;
 			return null;
@@ -132,8 +112,6 @@ namespace UnityEngine {
 			AnimationState s = Find(name);
 			return s != null ? s.clip : null;
 		}
-
-		public int GetClipCount() { return m_states.Count; }
 
 		public bool Play() { return Play(PlayMode.StopSameLayer); }
 		public bool Play(PlayMode mode) {
@@ -170,54 +148,13 @@ namespace UnityEngine {
 			target.FadeTo(1f, fadeLength, false);
 		}
 
-		public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) {
-			AnimationState target = Find(animation);
-			if (target == null) return;
-			target.enabled = true;
-			target.FadeTo(targetWeight, fadeLength, false);
-		}
-
-		public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) {
-			return Enqueue(animation, 0f, queue, mode);
-		}
-
-		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) {
-			return Enqueue(animation, fadeLength, queue, mode);
-		}
-
-		AnimationState Enqueue(string animation, float fade, QueueMode queue, PlayMode mode) {
-			AnimationState target = Find(animation);
-			if (target == null) return null;
-			if (queue == QueueMode.PlayNow || !isPlaying) {
-				Begin(target, fade, mode);
-			} else {
-				Queued q = new Queued();
-				q.state = target; q.fade = fade; q.mode = mode;
-				m_queue.Add(q);
-			}
-			return target;
-		}
-
-		void Begin(AnimationState s, float fade, PlayMode mode) {
-			s.time = 0f;
-			if (fade > 0f) CrossFade(s.name, fade, mode);
-			else Play(s.name, mode);
-		}
-
 		public void Stop() {
 			foreach (AnimationState s in m_states) s.Halt();
-			m_queue.Clear();
 		}
 
 		public void Stop(string name) {
 			AnimationState s = Find(name);
 			if (s != null) s.Halt();
-		}
-
-		public void Rewind() { foreach (AnimationState s in m_states) s.time = 0f; }
-		public void Rewind(string name) {
-			AnimationState s = Find(name);
-			if (s != null) s.time = 0f;
 		}
 
 		public void Sample() { }
@@ -249,16 +186,6 @@ namespace UnityEngine {
 				if (w == WrapMode.Default || w == WrapMode.Once) {
 					if ((s.speed >= 0f && s.time >= s.length) || (s.speed < 0f && s.time <= 0f)) s.Halt();
 				}
-			}
-			while (m_queue.Count > 0) {
-				Queued q = m_queue[0];
-				bool busy = false;
-				foreach (AnimationState s in m_states) {
-					if (s.enabled && s.layer == q.state.layer) busy = true;
-				}
-				if (busy) break;
-				m_queue.RemoveAt(0);
-				Begin(q.state, q.fade, q.mode);
 			}
 		}
 	}

@@ -49,45 +49,13 @@ namespace UnityEngine {
 			}
 		}
 		public int length { get { return m_keys.Count; } }
-		public Keyframe this[int index] { get { return m_keys[index]; } }
 
-		// Adds a key with smooth tangents; -1 when a key already sits at that time.
-		public int AddKey(float time, float value) {
-			int index = AddKey(new Keyframe(time, value));
-			if (index >= 0) SmoothTangents(index, 0f);
-			return index;
-		}
 		public int AddKey(Keyframe key) {
 			int index = 0;
 			while (index < m_keys.Count && m_keys[index].time < key.time) index++;
 			if (index < m_keys.Count && m_keys[index].time == key.time) return -1;
 			m_keys.Insert(index, key);
 			return index;
-		}
-		public int MoveKey(int index, Keyframe key) {
-			m_keys.RemoveAt(index);
-			int at = AddKey(key);
-			return at;
-		}
-		public void RemoveKey(int index) { m_keys.RemoveAt(index); }
-
-		// Tangent along the line through the neighbours (one-sided at the ends).
-		public void SmoothTangents(int index, float weight) {
-			Keyframe k = m_keys[index];
-			float slope = 0f;
-			if (index > 0 && index < m_keys.Count - 1) {
-				Keyframe a = m_keys[index - 1], b = m_keys[index + 1];
-				slope = (b.value - a.value) / (b.time - a.time);
-			} else if (index > 0) {
-				Keyframe a = m_keys[index - 1];
-				slope = (k.value - a.value) / (k.time - a.time);
-			} else if (index < m_keys.Count - 1) {
-				Keyframe b = m_keys[index + 1];
-				slope = (b.value - k.value) / (b.time - k.time);
-			}
-			k.inTangent = slope;
-			k.outTangent = slope;
-			m_keys[index] = k;
 		}
 
 		public float Evaluate(float time) {

@@ -26,24 +26,18 @@ namespace UnityEngine {
 		static bool s_inCallback;
 		internal static NetworkReachability s_reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		internal static string s_loadedLevelName = "";
-		internal static int s_loadedLevel = -1;
-
-		public static event LogCallback logMessageReceived;
 
 		internal static void Reset(string dataPath) {
 			persistentDataPath = Path.GetFullPath(dataPath);
 			Directory.CreateDirectory(persistentDataPath);
 			s_reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			s_loadedLevelName = "";
-			s_loadedLevel = -1;
 			s_logCallback = null;
-			logMessageReceived = null;
 			targetFrameRate = -1;
 			runInBackground = false;
 		}
 
 		public static string persistentDataPath { get; private set; }
-		public static string temporaryCachePath { get { return persistentDataPath; } }
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
@@ -51,26 +45,14 @@ namespace UnityEngine {
 		public static RuntimePlatform platform { get { return RuntimePlatform.IPhonePlayer; } }
 		public static NetworkReachability internetReachability { get { return s_reachability; } }
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
-		public static int loadedLevel { get { return s_loadedLevel; } }
 		public static bool isLoadingLevel { get { return Engine.IsLoading; } }
 		public static int targetFrameRate { get; set; }
 		public static bool runInBackground { get; set; }
 
 		public static void LoadLevel(string name) { Engine.RequestLoad(name, false); }
-		public static void LoadLevel(int index) { Engine.RequestLoad(ByIndex(index), false); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLoad(name, false); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestLoad(ByIndex(index), false); }
-		public static void LoadLevelAdditive(string name) { Engine.RequestLoad(name, true); }
-		public static void LoadLevelAdditive(int index) { Engine.RequestLoad(ByIndex(index), true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.RequestLoad(name, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Engine.RequestLoad(ByIndex(index), true); }
 		public static bool CanStreamedLevelBeLoaded(string name) { return Engine.HasScene(name); }
-		public static bool CanStreamedLevelBeLoaded(int index) { return Engine.SceneName(index) != null; }
-
-		static string ByIndex(int index) {
-			string name = Engine.SceneName(index);
-			return name ?? "#" + index;
-		}
 
 		public static void OpenURL(string url) { Engine.Write("Application.OpenURL: " + url, LogType.Log, ""); }
 
@@ -83,7 +65,6 @@ namespace UnityEngine {
 			s_inCallback = true;
 			try {
 				if (s_logCallback != null) s_logCallback(message, stackTrace, type);
-				if (logMessageReceived != null) logMessageReceived(message, stackTrace, type);
 			}
 			finally {
 				s_inCallback = false;

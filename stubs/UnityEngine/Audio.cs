@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine's AudioClip: a named placeholder clip with a length (no sound).
+// Stand-in for UnityEngine's AudioClip: a placeholder clip (no sound).
 namespace UnityEngine {
-	// Non-Unity convenience: length is settable for placeholder clips.
-	public class AudioClip : Object {
-		public float length { get; set; }
-	}
+	public class AudioClip : Object { }
 }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's Camera: view settings and the world/viewport/screen projections (nothing is drawn).
-using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
@@ -21,7 +20,7 @@ namespace UnityEngine {
 
 		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
 
-		// Width over height of the pixel rect unless set; ResetAspect goes back to that.
+		// Width over height of the pixel rect unless set.
 		public float aspect {
 			get {
 				if (m_aspect > 0f) return m_aspect;
@@ -30,7 +29,6 @@ namespace UnityEngine {
 			}
 			set { m_aspect = value; }
 		}
-		public void ResetAspect() { m_aspect = -1f; }
 
 		public Rect pixelRect {
 			get {
@@ -49,14 +47,6 @@ namespace UnityEngine {
 					if (Usable(c) && c.gameObject.tag == "MainCamera") return c;
 				}
 				return null;
-			}
-		}
-
-		public static Camera[] allCameras {
-			get {
-				List<Camera> list = new List<Camera>();
-				foreach (Camera c in Engine.AllObjects<Camera>()) if (Usable(c)) list.Add(c);
-				return list.ToArray();
 			}
 		}
 
@@ -97,7 +87,6 @@ namespace UnityEngine {
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
 		// Starts on the near plane; perspective rays leave from the camera's position.
 		public Ray ViewportPointToRay(Vector3 position) {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's coroutines and yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame,
-// WaitForFixedUpdate, AsyncOperation), with the scheduler that resumes them and runs Invoke calls.
+// AsyncOperation), with the scheduler that resumes them and runs Invoke calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,26 +15,20 @@ namespace UnityEngine {
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	public class AsyncOperation : YieldInstruction {
 		internal bool m_done;
-		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; }
 		internal AsyncOperation(bool done) { m_done = done; allowSceneActivation = true; }
 	}
 
 	public sealed class Coroutine : YieldInstruction {
-		internal enum Wait { Frame, Seconds, EndOfFrame, Fixed, Routine, Async }
+		internal enum Wait { Frame, Seconds, EndOfFrame, Routine, Async }
 		internal MonoBehaviour m_owner;
 		internal IEnumerator m_routine;
 		internal string m_method;
 		internal bool m_done, m_running, m_nested;
 		internal Wait m_wait;
 		internal int m_frame;
-		internal long m_fixedStep;
 		internal double m_until;
 		internal object m_on;
 		internal Coroutine() { }
@@ -122,10 +116,6 @@ namespace UnityEngine {
 				c.m_wait = Coroutine.Wait.EndOfFrame;
 				if (Engine.s_phase != Engine.Phase.Idle && Engine.s_phase != Engine.Phase.EndOfFrame) c.m_frame = Time.frameCount;
 			}
-			else if (y is WaitForFixedUpdate) {
-				c.m_wait = Coroutine.Wait.Fixed;
-				c.m_fixedStep = Engine.s_fixedSteps + 1;
-			}
 			else if (y is IEnumerator) {
 				Coroutine inner = Start(c.m_owner, (IEnumerator)y, null, true);
 				if (inner != null && !inner.m_done) {
@@ -157,7 +147,6 @@ namespace UnityEngine {
 					case Coroutine.Wait.Seconds: due = phase == Engine.Phase.Update && Time.frameCount >= c.m_frame && Time.Now >= c.m_until; break;
 					case Coroutine.Wait.Async: due = phase == Engine.Phase.Update && ((AsyncOperation)c.m_on).m_done; break;
 					case Coroutine.Wait.EndOfFrame: due = phase == Engine.Phase.EndOfFrame && Time.frameCount >= c.m_frame; break;
-					case Coroutine.Wait.Fixed: due = phase == Engine.Phase.Fixed && Engine.s_fixedSteps >= c.m_fixedStep; break;
 					default: due = false; break;
 				}
 				if (due) Advance(c);

@@ -29,7 +29,6 @@ namespace UnityEngine {
 		public static bool IsPaused { get; private set; }
 
 		internal static Phase s_phase;
-		internal static long s_fixedSteps;
 		internal static int s_buildingTemplate;
 		internal static bool s_quitPending, s_loadingNow;
 
@@ -38,7 +37,6 @@ namespace UnityEngine {
 		static readonly List<Component> s_pendingStart = new List<Component>();
 		static readonly List<KeyValuePair<Object, double>> s_destroyQueue = new List<KeyValuePair<Object, double>>();
 		static readonly List<LoadRequest> s_loads = new List<LoadRequest>();
-		static readonly List<string> s_sceneNames = new List<string>();
 		static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Func<GameObject>> s_prefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
@@ -64,7 +62,6 @@ namespace UnityEngine {
 			Screen.Reset();
 			Resources.Reset();
 			s_phase = Phase.Idle;
-			s_fixedSteps = 0;
 			s_buildingTemplate = 0;
 			s_quitPending = s_loadingNow = false;
 			IsPaused = false;
@@ -76,11 +73,8 @@ namespace UnityEngine {
 		}
 
 		public static void RegisterScene(string name, Action build) {
-			if (!s_scenes.ContainsKey(name)) s_sceneNames.Add(name);
 			s_scenes[name] = build;
 		}
-
-		public static string[] SceneNames { get { return s_sceneNames.ToArray(); } }
 
 		public static void RegisterPrefab(string resourcesPath, Func<GameObject> build) {
 			s_prefabBuilders[resourcesPath] = build;
@@ -104,7 +98,6 @@ namespace UnityEngine {
 			RunStarts();
 			while (Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time + 1e-6) {
 				Time.s_fixedTime += Time.fixedDeltaTime;
-				s_fixedSteps++;
 				Time.s_inFixed = true;
 				Each("FixedUpdate");
 				Physics.Simulate(Time.fixedDeltaTime);
@@ -437,10 +430,6 @@ namespace UnityEngine {
 
 		internal static bool HasScene(string name) { return name != null && s_scenes.ContainsKey(name); }
 
-		internal static string SceneName(int index) {
-			return index >= 0 && index < s_sceneNames.Count ? s_sceneNames[index] : null;
-		}
-
 		internal static AsyncOperation RequestLoad(string name, bool additive) {
 			if (!HasScene(name)) {
 				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
@@ -462,9 +451,7 @@ namespace UnityEngine {
 						if (!go.m_destroyed && go.transform.m_parent == null && !go.m_dontDestroy && !go.m_template) DestroyTree(go);
 					}
 					Compact();
-					Time.s_levelLoadTime = Time.s_time;
 					Application.s_loadedLevelName = r.name;
-					Application.s_loadedLevel = s_sceneNames.IndexOf(r.name);
 				}
 				try {
 					s_scenes[r.name]();

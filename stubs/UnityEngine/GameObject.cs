@@ -16,8 +16,6 @@ namespace UnityEngine {
 		public int layer { get; set; }
 		public bool isStatic { get; set; }
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) {
 			this.name = name;
 			tag = "Untagged";
@@ -29,19 +27,11 @@ namespace UnityEngine {
 			Engine.AddLive(m_transform);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		public Transform transform { get { return m_transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_activeSelf; } }
 
 		// Unity 4's shortcuts, still in Unity 5.
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 
 		public bool activeInHierarchy {
 			get {
@@ -88,54 +78,15 @@ namespace UnityEngine {
 			return null;
 		}
 
-		public Component GetComponent(string type) {
-			foreach (Component c in m_components) if (c.GetType().Name == type) return c;
-			return null;
-		}
-
-		public T[] GetComponents<T>() {
-			List<T> list = new List<T>();
-			foreach (Component c in m_components) if (c is T) list.Add((T)(object)c);
-			return list.ToArray();
-		}
-
-		public Component[] GetComponents(Type type) {
-			return Array.ConvertAll(Collect(type, false, false), o => (Component)o);
-		}
-
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) {
 			object[] all = Collect(typeof(T), true, includeInactive);
 			return all.Length > 0 ? (T)all[0] : default(T);
 		}
-		public Component GetComponentInChildren(Type type) {
-			object[] all = Collect(type, true, false);
-			return all.Length > 0 ? (Component)all[0] : null;
-		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) {
 			return Array.ConvertAll(Collect(typeof(T), true, includeInactive), o => (T)o);
-		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) {
-			return Array.ConvertAll(Collect(type, true, includeInactive), o => (Component)o);
-		}
-
-		public T GetComponentInParent<T>() {
-			for (Transform t = m_transform; t != null; t = t.m_parent) {
-				if (!t.m_gameObject.activeInHierarchy) continue;
-				T c = t.m_gameObject.GetComponent<T>();
-				if (c != null) return c;
-			}
-			return default(T);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) {
-			List<T> list = new List<T>();
-			for (Transform t = m_transform; t != null; t = t.m_parent) {
-				if (includeInactive || t.m_gameObject.activeInHierarchy) list.AddRange(t.m_gameObject.GetComponents<T>());
-			}
-			return list.ToArray();
 		}
 
 		// Components of the type on this object (and, with children, its descendants, depth first).
@@ -152,32 +103,8 @@ namespace UnityEngine {
 			foreach (Transform t in go.m_transform.m_children) CollectInto(t.m_gameObject, type, true, includeInactive, list);
 		}
 
-		public void SendMessage(string methodName) { Engine.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { Engine.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Engine.Send(this, methodName, null, false, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.Send(this, methodName, value, true, options); }
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
-			bool any = false;
-			foreach (Transform t in m_transform.GetComponentsInChildren<Transform>()) {
-				any |= Engine.Send(t.m_gameObject, methodName, parameter, parameter != null, SendMessageOptions.DontRequireReceiver);
-			}
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) {
-			bool any = false;
-			for (Transform t = m_transform; t != null; t = t.m_parent) {
-				any |= Engine.Send(t.m_gameObject, methodName, value, value != null, SendMessageOptions.DontRequireReceiver);
-			}
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
 
 		// An active object by name, or by path ("a/b", "/root/child").
 		public static GameObject Find(string name) {
@@ -195,19 +122,6 @@ namespace UnityEngine {
 				if (i < 0 && (!rooted || t.m_parent == null)) return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag) {
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag) {
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.LiveObjects()) if (go.activeInHierarchy && go.tag == tag) list.Add(go);
-			return list.ToArray();
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type) {

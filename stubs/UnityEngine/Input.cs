@@ -1,12 +1,10 @@
 // Stand-in for UnityEngine's Input: keys, one touch (also seen as mouse button 0) and axes, fed by the host through Engine.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 
 	public struct Touch {
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
@@ -101,41 +99,12 @@ namespace UnityEngine {
 		}
 
 		public static bool multiTouchEnabled { get; set; }
-		public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
-		public static Vector3 mousePosition { get { return new Vector3(s_position.x, s_position.y, 0f); } }
 		public static int touchCount { get { return s_touches.Length; } }
-		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
 		public static Touch GetTouch(int index) { return s_touches[index]; }
-
-		public static bool GetMouseButton(int button) { return button == 0 && s_mouseHeld; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && s_mouseDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && s_mouseUp; }
 
 		public static bool GetKey(KeyCode key) { return s_held.Contains(key) || (key == KeyCode.Mouse0 && s_mouseHeld); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key) || (key == KeyCode.Mouse0 && s_mouseDown); }
 		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key) || (key == KeyCode.Mouse0 && s_mouseUp); }
-		public static bool GetKey(string name) { return GetKey(ToKeyCode(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(ToKeyCode(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(ToKeyCode(name)); }
-		public static bool anyKey { get { return s_held.Count > 0 || s_mouseHeld; } }
-		public static bool anyKeyDown { get { return s_down.Count > 0 || s_mouseDown; } }
-
-		// Unity's key names: "a", "1", "up", "left shift", "escape", "return", "space" ...
-		static KeyCode ToKeyCode(string name) {
-			string n = name.ToLowerInvariant();
-			if (n.Length == 1 && n[0] >= 'a' && n[0] <= 'z') return KeyCode.A + (n[0] - 'a');
-			if (n.Length == 1 && n[0] >= '0' && n[0] <= '9') return KeyCode.Alpha0 + (n[0] - '0');
-			switch (n) {
-				case "up": return KeyCode.UpArrow;
-				case "down": return KeyCode.DownArrow;
-				case "left": return KeyCode.LeftArrow;
-				case "right": return KeyCode.RightArrow;
-				case "enter": return KeyCode.KeypadEnter;
-			}
-			KeyCode key;
-			if (Enum.TryParse(n.Replace(" ", ""), true, out key)) return key;
-			throw new ArgumentException("Input Key named: " + name + " is unknown");
-		}
 
 		// The standard axes from the keyboard, without smoothing.
 		public static float GetAxis(string axisName) {
@@ -145,7 +114,6 @@ namespace UnityEngine {
 				default: return 0f;
 			}
 		}
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
 		static float Pair(KeyCode a, KeyCode b) { return GetKey(a) || GetKey(b) ? 1f : 0f; }
 	}

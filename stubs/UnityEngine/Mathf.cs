@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
 		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
@@ -21,32 +20,15 @@ namespace UnityEngine {
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int v) { return Math.Abs(v); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Exp(float p) { return (float)Math.Exp(p); }
-		public static float Log(float f) { return (float)Math.Log(f); }
-		public static float Log10(float f) { return (float)Math.Log10(f); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
-		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static float Min(params float[] values) {
-			if (values.Length == 0) return 0;
-			float m = values[0];
-			for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-			return m;
-		}
-		public static float Max(params float[] values) {
-			if (values.Length == 0) return 0;
-			float m = values[0];
-			for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-			return m;
-		}
 
 		// Unity rounds halves to even, like Math.Round's default.
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
@@ -64,54 +46,9 @@ namespace UnityEngine {
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-		public static float LerpAngle(float a, float b, float t) {
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f) delta -= 360f;
-			return a + delta * Clamp01(t);
-		}
-		public static float InverseLerp(float a, float b, float value) {
-			if (a == b) return 0f;
-			return Clamp01((value - a) / (b - a));
-		}
 		public static float MoveTowards(float current, float target, float maxDelta) {
 			if (Abs(target - current) <= maxDelta) return target;
 			return current + Sign(target - current) * maxDelta;
-		}
-		public static float MoveTowardsAngle(float current, float target, float maxDelta) {
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta) return target;
-			return MoveTowards(current, current + delta, maxDelta);
-		}
-		public static float SmoothStep(float from, float to, float t) {
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) {
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) {
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-		// Critically damped spring (Game Programming Gems 4, 1.10), as Unity documents.
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
-			smoothTime = Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target;
-			float originalTo = target;
-			float maxChange = maxSpeed * smoothTime;
-			change = Clamp(change, -maxChange, maxChange);
-			target = current - change;
-			float temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			float output = target + (change + temp) * exp;
-			if (originalTo - current > 0f == output > originalTo) {
-				output = originalTo;
-				currentVelocity = (output - originalTo) / deltaTime;
-			}
-			return output;
 		}
 		public static float Repeat(float t, float length) {
 			return Clamp(t - Floor(t / length) * length, 0f, length);
@@ -120,59 +57,8 @@ namespace UnityEngine {
 			t = Repeat(t, length * 2f);
 			return length - Abs(t - length);
 		}
-		public static float DeltaAngle(float current, float target) {
-			float delta = Repeat(target - current, 360f);
-			if (delta > 180f) delta -= 360f;
-			return delta;
-		}
 		public static bool Approximately(float a, float b) {
 			return Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
-		public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-		public static int NextPowerOfTwo(int value) {
-			int p = 1;
-			while (p < value) p <<= 1;
-			return p;
-		}
-		public static int ClosestPowerOfTwo(int value) {
-			int next = NextPowerOfTwo(value);
-			int prev = next >> 1;
-			return value - prev < next - value ? prev : next;
-		}
-
-		// Classic gradient noise on the unit lattice, values about 0..1 as Unity's PerlinNoise.
-		public static float PerlinNoise(float x, float y) {
-			int xi = (int)Math.Floor(x), yi = (int)Math.Floor(y);
-			float xf = x - xi, yf = y - yi;
-			float u = Fade(xf), v = Fade(yf);
-			float n00 = Grad(Hash(xi, yi), xf, yf);
-			float n10 = Grad(Hash(xi + 1, yi), xf - 1, yf);
-			float n01 = Grad(Hash(xi, yi + 1), xf, yf - 1);
-			float n11 = Grad(Hash(xi + 1, yi + 1), xf - 1, yf - 1);
-			float nx0 = n00 + u * (n10 - n00);
-			float nx1 = n01 + u * (n11 - n01);
-			float n = nx0 + v * (nx1 - nx0);
-			return Clamp01((n + 1f) * 0.5f);
-		}
-		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
-		static int Hash(int x, int y) {
-			unchecked {
-				uint h = (uint)x * 374761393u + (uint)y * 668265263u;
-				h = (h ^ (h >> 13)) * 1274126177u;
-				return (int)((h ^ (h >> 16)) & 7);
-			}
-		}
-		static float Grad(int h, float x, float y) {
-			switch (h) {
-				case 0: return x + y;
-				case 1: return -x + y;
-				case 2: return x - y;
-				case 3: return -x - y;
-				case 4: return x;
-				case 5: return -x;
-				case 6: return y;
-				default: return -y;
-			}
 		}
 	}
 }

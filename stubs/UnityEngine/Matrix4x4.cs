@@ -44,7 +44,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity {
 			get {
 				Matrix4x4 m = new Matrix4x4();
@@ -54,18 +53,6 @@ namespace UnityEngine {
 		}
 
 		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-		public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
-
-		public Matrix4x4 transpose {
-			get {
-				Matrix4x4 r = new Matrix4x4();
-				for (int row = 0; row < 4; row++)
-					for (int col = 0; col < 4; col++) r[row, col] = this[col, row];
-				return r;
-			}
-		}
 
 		// General inverse by cofactors; the zero matrix when singular, as Unity returns.
 		public Matrix4x4 inverse {
@@ -98,16 +85,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static Matrix4x4 Translate(Vector3 v) {
-			Matrix4x4 m = identity;
-			m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
-			return m;
-		}
-		public static Matrix4x4 Scale(Vector3 v) {
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f;
-			return m;
-		}
 		public static Matrix4x4 Rotate(Quaternion q) {
 			Vector3 c0 = q * Vector3.right, c1 = q * Vector3.up, c2 = q * Vector3.forward;
 			return new Matrix4x4(new Vector4(c0.x, c0.y, c0.z, 0f), new Vector4(c1.x, c1.y, c1.z, 0f), new Vector4(c2.x, c2.y, c2.z, 0f), new Vector4(0f, 0f, 0f, 1f));
@@ -120,53 +97,6 @@ namespace UnityEngine {
 			m.m02 *= s.z; m.m12 *= s.z; m.m22 *= s.z;
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			return m;
-		}
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-		// OpenGL-style projection as Unity builds it: fov is vertical, in degrees.
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar) {
-			float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = f / aspect;
-			m.m11 = f;
-			m.m22 = -(zFar + zNear) / (zFar - zNear);
-			m.m23 = -2f * zFar * zNear / (zFar - zNear);
-			m.m32 = -1f;
-			return m;
-		}
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar) {
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left);
-			m.m11 = 2f / (top - bottom);
-			m.m22 = -2f / (zFar - zNear);
-			m.m03 = -(right + left) / (right - left);
-			m.m13 = -(top + bottom) / (top - bottom);
-			m.m23 = -(zFar + zNear) / (zFar - zNear);
-			return m;
-		}
-
-		public Vector3 MultiplyPoint(Vector3 p) {
-			float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-			float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-			float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			if (w != 0f) {
-				w = 1f / w;
-				x *= w; y *= w; z *= w;
-			}
-			return new Vector3(x, y, z);
-		}
-		public Vector3 MultiplyPoint3x4(Vector3 p) {
-			return new Vector3(
-				m00 * p.x + m01 * p.y + m02 * p.z + m03,
-				m10 * p.x + m11 * p.y + m12 * p.z + m13,
-				m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		}
-		public Vector3 MultiplyVector(Vector3 v) {
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {

@@ -7,8 +7,6 @@ namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
 		internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Scheduler.Start(this, routine, null, false); }
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -31,19 +29,13 @@ namespace UnityEngine {
 			foreach (Coroutine c in m_coroutines.ToArray()) if (c.m_routine == routine) Scheduler.Stop(c);
 		}
 
-		public void StopCoroutine(Coroutine routine) {
-			if (routine != null && routine.m_owner == this) Scheduler.Stop(routine);
-		}
-
 		public void StopAllCoroutines() {
 			foreach (Coroutine c in m_coroutines.ToArray()) Scheduler.Stop(c);
 		}
 
 		public void Invoke(string methodName, float time) { Scheduler.Invoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Scheduler.Invoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
 
 		public static void print(object message) { Debug.Log(message); }

@@ -16,8 +16,6 @@ namespace UnityEngine {
 		internal virtual string GetName() { return m_name; }
 		internal virtual void SetName(string value) { m_name = value; }
 
-		public int GetInstanceID() { return m_id; }
-
 		public override string ToString() {
 			return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
 		}
@@ -42,9 +40,7 @@ namespace UnityEngine {
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
 		public static void Destroy(Object obj) { Engine.QueueDestroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { Engine.QueueDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target) {
 			GameObject go = target as GameObject;
@@ -52,17 +48,8 @@ namespace UnityEngine {
 			if (go != null) go.transform.root.gameObject.m_dontDestroy = true;
 		}
 
-		public static Object Instantiate(Object original) {
-			return Serializer.Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
-		}
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 			return Serializer.Clone(original, null, false, true, position, rotation);
-		}
-		public static Object Instantiate(Object original, Transform parent) {
-			return Serializer.Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
-		}
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) {
-			return Serializer.Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
 		}
 		public static T Instantiate<T>(T original) where T : Object {
 			return (T)Serializer.Clone(original, null, false, false, Vector3.zero, Quaternion.identity);

@@ -14,8 +14,6 @@ namespace UnityEngine {
 		FreezeAll = 126
 	}
 
-	public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
-
 	public class Rigidbody : Component {
 		Vector3 m_velocity;
 		Vector3 m_angularVelocity;
@@ -28,7 +26,6 @@ namespace UnityEngine {
 		public bool isKinematic;
 		public float maxAngularVelocity = 7f;
 		public RigidbodyConstraints constraints;
-		public CollisionDetectionMode collisionDetectionMode;
 		public Quaternion inertiaTensorRotation = Quaternion.identity;
 
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; m_sleeping = false; } }
@@ -36,7 +33,6 @@ namespace UnityEngine {
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode) {
 			if (isKinematic) return;
 			m_velocity += Change(force, mode);
@@ -53,8 +49,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void Sleep() { m_sleeping = true; }
 		public void WakeUp() { m_sleeping = false; }
 		public bool IsSleeping() { return m_sleeping; }
 
@@ -188,22 +182,13 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Collider2D : Behaviour {
-		public bool isTrigger;
-	}
+	public class Collider2D : Behaviour { }
 
-	public class BoxCollider2D : Collider2D {
-		public Vector2 size = Vector2.one;
-		public Vector2 offset;
-	}
+	public class BoxCollider2D : Collider2D { }
 
 	public struct ContactPoint {
 		internal Vector3 m_point, m_normal;
-		internal Collider m_this, m_other;
 		public Vector3 point { get { return m_point; } }
-		public Vector3 normal { get { return m_normal; } }
-		public Collider thisCollider { get { return m_this; } }
-		public Collider otherCollider { get { return m_other; } }
 	}
 
 	// What a receiver learns about the other side of a collision.
@@ -212,8 +197,6 @@ namespace UnityEngine {
 		internal ContactPoint[] m_contacts;
 		public Collider collider { get { return m_collider; } }
 		public GameObject gameObject { get { return m_collider != null ? m_collider.gameObject : null; } }
-		public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
 	}
 
@@ -228,8 +211,6 @@ namespace UnityEngine {
 		public Vector3 point { get { return m_point; } set { m_point = value; } }
 		public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
 		public float distance { get { return m_distance; } set { m_distance = value; } }
-		public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
 	}
 
 	public struct LayerMask {
@@ -240,7 +221,6 @@ namespace UnityEngine {
 		};
 
 		int m_mask;
-		public int value { get { return m_mask; } set { m_mask = value; } }
 
 		public static implicit operator int(LayerMask mask) { return mask.m_mask; }
 		public static implicit operator LayerMask(int mask) { LayerMask m = new LayerMask(); m.m_mask = mask; return m; }
@@ -254,7 +234,6 @@ namespace UnityEngine {
 	public static class Physics {
 		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
@@ -375,34 +354,20 @@ namespace UnityEngine {
 			if (normal.sqrMagnitude < 1e-12f) normal = c - ob.center;
 			normal = normal.sqrMagnitude < 1e-12f ? Vector3.up : normal.normalized;
 			ContactPoint cp = new ContactPoint();
-			cp.m_point = point; cp.m_normal = normal; cp.m_this = self; cp.m_other = other;
+			cp.m_point = point; cp.m_normal = normal;
 			Collision col = new Collision();
 			col.m_collider = other;
 			col.m_contacts = new ContactPoint[] { cp };
 			Send(self, "OnCollisionEnter", col);
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, maxDistance, layerMask);
-		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			RaycastHit[] hits = Cast(origin, direction, maxDistance, layerMask);
 			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
 			return hits.Length > 0;
 		}
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			RaycastHit hit;
-			return Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
-		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-		}
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			return Cast(ray.origin, ray.direction, maxDistance, layerMask);
-		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			return Cast(origin, direction, maxDistance, layerMask);
 		}
 
 		// Every collider on a layer in the mask that the ray meets within maxDistance, nearest first.

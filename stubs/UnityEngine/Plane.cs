@@ -11,24 +11,6 @@ namespace UnityEngine {
 			m_normal = inNormal.normalized;
 			m_distance = -Vector3.Dot(m_normal, inPoint);
 		}
-		public Plane(Vector3 inNormal, float d) {
-			m_normal = inNormal.normalized;
-			m_distance = d;
-		}
-		public Plane(Vector3 a, Vector3 b, Vector3 c) {
-			m_normal = Vector3.Cross(b - a, c - a).normalized;
-			m_distance = -Vector3.Dot(m_normal, a);
-		}
-
-		public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
-		public float distance { get { return m_distance; } set { m_distance = value; } }
-
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) {
-			m_normal = inNormal.normalized;
-			m_distance = -Vector3.Dot(m_normal, inPoint);
-		}
-		public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_normal, point) + m_distance; }
-		public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
 
 		// True when the ray meets the plane in front of its origin; enter is the distance along the ray
 		// (negative for a plane behind, 0 for a parallel ray).

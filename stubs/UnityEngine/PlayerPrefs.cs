@@ -39,7 +39,6 @@ namespace UnityEngine {
 		}
 
 		public static void SetInt(string key, int value) { Remove(key); s_store.ints[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { Remove(key); s_store.floats[key] = value; Save(); }
 		public static void SetString(string key, string value) { Remove(key); s_store.strings[key] = value ?? ""; Save(); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
@@ -48,7 +47,6 @@ namespace UnityEngine {
 			return s_store.ints.TryGetValue(key, out v) ? v : defaultValue;
 		}
 
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) {
 			float v;
 			return s_store.floats.TryGetValue(key, out v) ? v : defaultValue;
@@ -65,6 +63,5 @@ namespace UnityEngine {
 		}
 
 		public static void DeleteKey(string key) { Remove(key); Save(); }
-		public static void DeleteAll() { s_store = new Store(); Save(); }
 	}
 }

@@ -13,30 +13,7 @@ namespace UnityEngine {
 
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-		public float this[int index] {
-			get {
-				switch (index) {
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set {
-				switch (index) {
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-		public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
 
 		// Euler angles in degrees, each in 0..360, for the order Z, X, Y.
 		public Vector3 eulerAngles {
@@ -53,14 +30,6 @@ namespace UnityEngine {
 			float half = angle * Mathf.Deg2Rad * 0.5f;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
-		}
-
-		public void ToAngleAxis(out float angle, out Vector3 axis) {
-			Quaternion q = Normalize(this);
-			if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			angle = 2f * (float)Math.Acos(Math.Min(1f, q.w)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(Math.Max(0f, 1f - q.w * q.w));
-			axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
 		}
 
 		// Rotates z degrees around z, then x degrees around x, then y degrees around y.
@@ -142,7 +111,6 @@ namespace UnityEngine {
 			}
 			return Normalize(q);
 		}
-		internal static Quaternion FromMatrixColumns(Vector3 c0, Vector3 c1, Vector3 c2) { return FromBasis(c0, c1, c2); }
 
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection) {
 			Vector3 a = fromDirection.normalized, b = toDirection.normalized;
@@ -154,9 +122,6 @@ namespace UnityEngine {
 			}
 			return AngleAxis((float)Math.Acos(dot) * Mathf.Rad2Deg, Vector3.Cross(a, b));
 		}
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
-		public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-		public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
 		public static Quaternion Inverse(Quaternion q) {
 			float n = Dot(q, q);
@@ -168,13 +133,6 @@ namespace UnityEngine {
 			float mag = (float)Math.Sqrt(Dot(q, q));
 			if (mag < Mathf.Epsilon) return identity;
 			return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
-		}
-		public Quaternion normalized { get { return Normalize(this); } }
-
-		// Angle in degrees between two rotations.
-		public static float Angle(Quaternion a, Quaternion b) {
-			float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
 		}
 
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
@@ -197,11 +155,6 @@ namespace UnityEngine {
 			float wa = (float)Math.Sin((1f - t) * theta) / sin;
 			float wb = (float)Math.Sin(t * theta) / sin;
 			return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta) {
-			float angle = Angle(from, to);
-			if (angle == 0f) return to;
-			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b) {

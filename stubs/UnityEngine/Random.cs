@@ -4,24 +4,17 @@ using System;
 namespace UnityEngine {
 	public static class Random {
 		static uint s0, s1, s2, s3;
-		static int s_seed;
 
 		static Random() { InitState(0); }
 
 		// Seeds the four state words from one seed (each the previous times 1812433253 plus 1).
 		public static void InitState(int seed) {
 			unchecked {
-				s_seed = seed;
 				s0 = (uint)seed;
 				s1 = s0 * 1812433253u + 1u;
 				s2 = s1 * 1812433253u + 1u;
 				s3 = s2 * 1812433253u + 1u;
 			}
-		}
-
-		public static int seed {
-			get { return s_seed; }
-			set { InitState(value); }
 		}
 
 		static uint Next() {

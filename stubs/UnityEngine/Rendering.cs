@@ -3,22 +3,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
 
 	public class Texture : Object {
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 	}
 
-	public class RenderTexture : Texture {
-		public int depth;
-
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-	}
+	public class RenderTexture : Texture { }
 
 	public class Shader : Object {
 		static Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
@@ -44,7 +38,6 @@ namespace UnityEngine {
 		Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
-		Dictionary<string, Vector2> m_scales = new Dictionary<string, Vector2>();
 		int m_renderQueue = -1;
 		internal Renderer m_owner;	// the renderer this copy was made for, if any
 
@@ -63,7 +56,6 @@ namespace UnityEngine {
 			m_floats = new Dictionary<string, float>(source.m_floats);
 			m_textures = new Dictionary<string, Texture>(source.m_textures);
 			m_offsets = new Dictionary<string, Vector2>(source.m_offsets);
-			m_scales = new Dictionary<string, Vector2>(source.m_scales);
 		}
 
 		public int renderQueue {
@@ -74,7 +66,6 @@ namespace UnityEngine {
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		public void SetColor(string propertyName, Color color) { m_colors[propertyName] = color; }
 		public Color GetColor(string propertyName) {
@@ -95,17 +86,6 @@ namespace UnityEngine {
 		public Vector2 GetTextureOffset(string propertyName) {
 			Vector2 v;
 			return m_offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
-		}
-		public void SetTextureScale(string propertyName, Vector2 scale) { m_scales[propertyName] = scale; }
-		public Vector2 GetTextureScale(string propertyName) {
-			Vector2 v;
-			return m_scales.TryGetValue(propertyName, out v) ? v : Vector2.one;
-		}
-
-		// Without shader sources, a property exists once it has been set (plus the common colour and texture).
-		public bool HasProperty(string propertyName) {
-			return propertyName == "_Color" || propertyName == "_MainTex" || m_colors.ContainsKey(propertyName) ||
-				m_floats.ContainsKey(propertyName) || m_textures.ContainsKey(propertyName);
 		}
 	}
 
@@ -198,7 +178,6 @@ namespace UnityEngine {
 		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = Copy(value); } }
 		public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = Copy(value); } }
 		public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = Copy(value); } }
-		public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = Copy(value); } }
 		public Color32[] colors32 {
 			get {
 				Color32[] c = new Color32[m_colors.Length];
@@ -219,37 +198,16 @@ namespace UnityEngine {
 
 		static T[] Copy<T>(T[] a) { return a != null ? (T[])a.Clone() : new T[0]; }
 
-		public void Clear(bool keepVertexLayout = true) {
-			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_uv = new Vector2[0];
-			m_colors = new Color[0]; m_triangles = new int[0];
-			bounds = new Bounds();
-		}
-
 		public void RecalculateBounds() {
 			if (m_vertices.Length == 0) { bounds = new Bounds(); return; }
 			Bounds b = new Bounds(m_vertices[0], Vector3.zero);
 			for (int i = 1; i < m_vertices.Length; i++) b.Encapsulate(m_vertices[i]);
 			bounds = b;
 		}
-
-		// Each vertex gets the area-weighted sum of its triangles' face normals (clockwise front faces).
-		public void RecalculateNormals() {
-			Vector3[] n = new Vector3[m_vertices.Length];
-			for (int i = 0; i + 2 < m_triangles.Length; i += 3) {
-				int a = m_triangles[i], b = m_triangles[i + 1], c = m_triangles[i + 2];
-				if (a >= n.Length || b >= n.Length || c >= n.Length) continue;
-				Vector3 f = Vector3.Cross(m_vertices[b] - m_vertices[a], m_vertices[c] - m_vertices[a]);
-				n[a] += f; n[b] += f; n[c] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			m_normals = n;
-		}
 	}
 
 	public class MeshFilter : Component {
 		Mesh m_mesh;
-
-		public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; } }
 
 		// The first read copies the shared mesh for this filter alone; with none, a new empty mesh.
 		public Mesh mesh {

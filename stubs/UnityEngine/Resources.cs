@@ -13,8 +13,6 @@ namespace UnityEngine {
 			m_bytes = bytes;
 		}
 
-		public byte[] bytes { get { return m_bytes; } }
-
 		public string text {
 			get {
 				int bom = m_bytes.Length >= 3 && m_bytes[0] == 0xEF && m_bytes[1] == 0xBB && m_bytes[2] == 0xBF ? 3 : 0;
@@ -100,7 +98,6 @@ namespace UnityEngine {
 		}
 
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
 
 		// Every asset in the folder and its subfolders (or in the file of that path), by path.
 		public static Object[] LoadAll(string path, Type systemTypeInstance) {

@@ -44,8 +44,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
-
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) {
 			Screen.width = width;
 			Screen.height = height;

@@ -82,30 +82,10 @@ namespace UnityEngine {
 					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
 		}
 
-		public Color32[] GetPixels32() {
-			Color32[] result = new Color32[m_width * m_height];
-			for (int i = 0; i < result.Length; i++) result[i] = Read(i);
-			return result;
-		}
-
-		public void SetPixels32(Color32[] colors) {
-			int n = m_width * m_height;
-			if (colors == null || colors.Length < n)
-				throw new ArgumentException("Array size must be at least width*height");
-			for (int i = 0; i < n; i++) Write(i, colors[i]);
-		}
-
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		// As in Unity, the pixels are undefined after a resize (here: cleared).
 		public bool Resize(int width, int height) {
-			Allocate(width, height);
-			return true;
-		}
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) {
-			m_format = format;
 			Allocate(width, height);
 			return true;
 		}

@@ -2,14 +2,14 @@
 namespace UnityEngine {
 	public static class Time {
 		internal const float FrameTime = 1f / 60f;
-		internal static double s_time, s_unscaledTime, s_fixedTime, s_realtime, s_levelLoadTime;
+		internal static double s_time, s_unscaledTime, s_fixedTime, s_realtime;
 		internal static float s_deltaTime, s_unscaledDeltaTime;
 		internal static int s_frameCount;
 		internal static bool s_inFixed;
 		static float s_timeScale = 1f, s_fixedDeltaTime = 0.02f;
 
 		internal static void Reset() {
-			s_time = s_unscaledTime = s_fixedTime = s_realtime = s_levelLoadTime = 0;
+			s_time = s_unscaledTime = s_fixedTime = s_realtime = 0;
 			s_deltaTime = s_unscaledDeltaTime = 0f;
 			s_frameCount = 0;
 			s_inFixed = false;
@@ -24,10 +24,8 @@ namespace UnityEngine {
 		public static float deltaTime { get { return s_inFixed ? s_fixedDeltaTime : s_deltaTime; } }
 		public static float unscaledTime { get { return (float)s_unscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
-		public static float smoothDeltaTime { get { return s_deltaTime; } }
 		public static float fixedTime { get { return (float)s_fixedTime; } }
 		public static float realtimeSinceStartup { get { return (float)s_realtime; } }
-		public static float timeSinceLevelLoad { get { return (float)(s_time - s_levelLoadTime); } }
 		public static int frameCount { get { return s_frameCount; } }
 		public static int captureFramerate { get; set; }
 

@@ -46,11 +46,6 @@ namespace UnityEngine {
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles {
-			get { return m_localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale {
 			get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
 		}
@@ -83,60 +78,27 @@ namespace UnityEngine {
 			Vector3 local = m_localRotation * Vector3.Scale(m_localScale, p) + m_localPosition;
 			return m_parent == null ? local : m_parent.TransformPoint(local);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
 		public Vector3 InverseTransformPoint(Vector3 p) {
 			Vector3 local = m_parent == null ? p : m_parent.InverseTransformPoint(p);
 			return Divide(Quaternion.Inverse(m_localRotation) * (local - m_localPosition), m_localScale);
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-		public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
 
 		static Vector3 Divide(Vector3 v, Vector3 s) {
 			return new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
 		}
 
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation) {
-			this.position = position;
-			this.rotation = rotation;
-		}
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo) {
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-		public void Translate(Vector3 translation, Transform relativeTo) {
-			position += relativeTo == null ? translation : relativeTo.TransformDirection(translation);
-		}
-
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 		public void Rotate(Vector3 eulerAngles, Space relativeTo) { Apply(Quaternion.Euler(eulerAngles), relativeTo); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo) { Apply(Quaternion.AngleAxis(angle, axis), relativeTo); }
 
 		void Apply(Quaternion q, Space relativeTo) {
 			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
 			else rotation = q * rotation;
 		}
 
-		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			Vector3 dir = worldPosition - position;
@@ -149,8 +111,6 @@ namespace UnityEngine {
 			get { return m_parent; }
 			set { SetParent(value, true); }
 		}
-
-		public void SetParent(Transform parent) { SetParent(parent, true); }
 
 		public void SetParent(Transform parent, bool worldPositionStays) {
 			if (parent == m_parent) return;
@@ -185,27 +145,6 @@ namespace UnityEngine {
 		public int childCount { get { return m_children.Count; } }
 
 		public Transform GetChild(int index) { return m_children[index]; }
-
-		public bool IsChildOf(Transform parent) {
-			for (Transform t = this; t != null; t = t.m_parent) if (t == parent) return true;
-			return false;
-		}
-
-		public void DetachChildren() {
-			foreach (Transform t in m_children.ToArray()) t.SetParent(null, true);
-		}
-
-		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
-
-		public void SetSiblingIndex(int index) {
-			if (m_parent == null) return;
-			List<Transform> list = m_parent.m_children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		// A child by name, or a descendant by path ("a/b"); inactive ones too.
 		public Transform Find(string name) {

@@ -45,7 +45,6 @@ namespace UnityEngine {
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 		public void Normalize() { this = Normalize(this); }
 		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
@@ -54,7 +53,6 @@ namespace UnityEngine {
 			return mag > kEpsilon ? value / mag : zero;
 		}
 		public static float Magnitude(Vector3 v) { return v.magnitude; }
-		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) {
@@ -75,74 +73,6 @@ namespace UnityEngine {
 			float dot = Mathf.Clamp(Dot(from, to) / denom, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
 		}
-
-		// Rotates the direction of a towards b and interpolates the lengths.
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t) {
-			float magA = a.magnitude, magB = b.magnitude;
-			if (magA < kEpsilon || magB < kEpsilon) return LerpUnclamped(a, b, t);
-			Vector3 na = a / magA, nb = b / magB;
-			float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
-			float theta = (float)Math.Acos(dot);
-			float mag = magA + (magB - magA) * t;
-			if (theta < 1e-5f) return LerpUnclamped(na, nb, t).normalized * mag;
-			Vector3 axis;
-			if (Math.PI - theta < 1e-5f) {
-				axis = Cross(na, Math.Abs(na.x) < 0.9f ? right : up).normalized;
-			} else {
-				axis = Cross(na, nb).normalized;
-			}
-			Vector3 dir = Quaternion.AngleAxis(theta * t * Mathf.Rad2Deg, axis) * na;
-			return dir * mag;
-		}
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta) {
-			Vector3 d = target - current;
-			float mag = d.magnitude;
-			if (mag <= maxDistanceDelta || mag == 0f) return target;
-			return current + d / mag * maxDistanceDelta;
-		}
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta) {
-			float magC = current.magnitude, magT = target.magnitude;
-			float angle = Angle(current, target) * Mathf.Deg2Rad;
-			float mag = Mathf.MoveTowards(magC, magT, maxMagnitudeDelta);
-			if (angle < 1e-6f || magC < kEpsilon || magT < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
-			float t = Math.Min(1f, maxRadiansDelta / angle);
-			return SlerpUnclamped(current / magC, target / magT, t).normalized * mag;
-		}
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) {
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-		}
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed) {
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
-			smoothTime = Math.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			Vector3 change = ClampMagnitude(current - target, maxSpeed * smoothTime);
-			Vector3 originalTo = target;
-			target = current - change;
-			Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			Vector3 output = target + (change + temp) * exp;
-			if (Dot(originalTo - current, output - originalTo) > 0f) {
-				output = originalTo;
-				currentVelocity = (output - originalTo) / deltaTime;
-			}
-			return output;
-		}
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength) {
-			if (vector.sqrMagnitude > maxLength * maxLength) return vector.normalized * maxLength;
-			return vector;
-		}
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal) {
-			float sqr = Dot(onNormal, onNormal);
-			if (sqr < Mathf.Epsilon) return zero;
-			return onNormal * (Dot(vector, onNormal) / sqr);
-		}
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) { return vector - Project(vector, planeNormal); }
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) { return inDirection - 2f * Dot(inNormal, inDirection) * inNormal; }
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
