@@ -90,6 +90,9 @@ public class FacebookTests : GameTest {
 		Assert.Contains("Coins/Amount: " + coins, Screen());
 		Dictionary<string, object> team = ParseServerStore.Objects("Team").Single(t => (string)t["name"] == "Face United");
 		Assert.Equal(ParseUser.CurrentUser.ObjectId, Id(team["user"]));
+
+		Restart();
+		Assert.Equal("Face United", TeamManager.ActiveTeam.Name);
 	}
 
 	[Fact]

@@ -284,6 +284,12 @@ namespace Parse {
 			else {
 				Changed(row);
 			}
+			// The team last linked to a user is that user's team.
+			var linkedUser = className == "Team" && operations.ContainsKey("user") ? Get(row["user"]) : null;
+			if (linkedUser != null) {
+				linkedUser["team"] = PointerTo("Team", row);
+				Changed(linkedUser);
+			}
 			answer["objectId"] = row["objectId"];
 			answer["createdAt"] = ParseWire.Copy(row["createdAt"]);
 			answer["updatedAt"] = ParseWire.Copy(row["updatedAt"]);
