@@ -34,8 +34,9 @@ public abstract class GameTest : IDisposable {
 	/// </summary>
 	protected void Prepare(bool network = true) {
 		Game = new GameConsole(DataPath, network, line => Output.AppendLine(line));
-		// The engine's Random starts from one seed each reset; the game's own shuffle does too, so a
-		// test plays the same card deck every run.
+		// The engine's Random and the game's own shuffle start from one seed, so a test plays the same
+		// card deck every run.
+		UnityEngine.Random.InitState(0);
 		typeof(ArrayShuffle).GetField("_random", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Random(0));
 		// What an earlier test left in the game's statics (the engine's reset throws objects away
 		// without OnDestroy): handlers on its match events, a paused chance. A new start has none.
@@ -62,6 +63,16 @@ public abstract class GameTest : IDisposable {
 			{ "migrationVersion", 1 }
 		}).Result;
 		return ((ParseObject)result["team"]).ObjectId;
+	}
+
+	/// <summary>
+	/// Quits and starts the program again on the same data folder.
+	/// </summary>
+	protected void Restart() {
+		Game.Do("quit");
+		Game = null;
+		Start();
+		Game.Do("wait 1");
 	}
 
 	protected string Screen() {

@@ -21,16 +21,6 @@ public class MainMenuTests : GameTest {
 		Game.Do("wait 1");
 	}
 
-	/// <summary>
-	/// Quits and starts the program again on the same data folder.
-	/// </summary>
-	void Restart() {
-		Game.Do("quit");
-		Game = null;
-		Start();
-		Game.Do("wait 1");
-	}
-
 	static List<Player> Eleven {
 		get { return TeamManager.ActiveTeam.MatchDayPlayers; }
 	}
@@ -231,6 +221,27 @@ public class MainMenuTests : GameTest {
 		Game.Do("tap HubButton");
 		Game.Do("tap SquadButton");
 		Assert.DoesNotContain("CHANGE YOUR SQUAD", Screen());
+	}
+
+	[Fact]
+	public void LeagueAndShopTutorialsShowOnTheFirstVisitOnly() {
+		StartWithNewTeam();
+		Game.Do("tap QuitButton");
+		Game.Do("tap HubButton");
+		Game.Do("tap LeagueButton");
+		Assert.Contains("Title: THE LEAGUE", Screen());
+		Game.Do("tap ContinueButton");
+		Game.Do("tap HubExitButton");
+		Game.Do("tap ShopButton");
+		Assert.Contains("Title: THE SHOP", Screen());
+		Game.Do("tap ContinueButton");
+
+		Game.Do("tap TeamButton");
+		Game.Do("tap ShopButton");
+		Assert.DoesNotContain("THE SHOP", Screen());
+		Game.Do("tap HubButton");
+		Game.Do("tap LeagueButton");
+		Assert.DoesNotContain("THE LEAGUE", Screen());
 	}
 
 	[Fact]

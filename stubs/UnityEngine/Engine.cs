@@ -57,7 +57,7 @@ namespace UnityEngine {
 			s_prefabs.Clear();
 			Scheduler.Reset();
 			Time.Reset();
-			Random.InitState(0);
+			Random.InitState(Environment.TickCount);
 			Input.Reset();
 			Screen.Reset();
 			Resources.Reset();
