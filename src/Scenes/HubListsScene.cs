@@ -22,15 +22,18 @@ public static class HubListsScene {
 
 	/// <summary>
 	/// The lists hang under the hub's tabs, saved switched off until their button opens them; each
-	/// list and its button join HubView's index-aligned arrays.
+	/// list and its button join HubView's index-aligned arrays. The league's tutorial shows on its
+	/// first visit.
 	/// </summary>
-	public static void Build(HubView hubView) {
+	public static void Build(HubView hubView, Transform tutorials) {
 		Transform tabs = hubView.transform.Find("HubTabs");
 
 		LeagueView league = List<LeagueView>("LeagueView", tabs, LeagueEntryPath);
 		UICenterOnChild centerOnChild = league.Grid.gameObject.AddComponent<UICenterOnChild>();
 		centerOnChild.enabled = false;
 		SceneBuilder.Set(league, "m_centerOnChild", centerOnChild);
+		SceneBuilder.Set(league, "m_leagueTutorial", SceneBuilder.State("League", "league", tutorials,
+			SceneBuilder.Step("THE LEAGUE", "Teams are ranked by reputation. Win matches to climb the table.")));
 		Join(hubView, league, "LeagueButton", "League", tabs);
 
 		FixturesView fixtures = List<FixturesView>("FixturesView", tabs, FixtureEntryPath);

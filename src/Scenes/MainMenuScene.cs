@@ -43,7 +43,7 @@ public static class MainMenuScene {
 		ReputationView reputationView = BuildTopBar(ui.transform);
 		ChallengeView challengeView = BuildChallengeView(ui.transform, passiveModels);
 		HubView hubView = BuildHubView(ui.transform);
-		HubListsScene.Build(hubView);
+		HubListsScene.Build(hubView, tutorials.transform);
 		SquadView squadView = SquadTransferScene.Build(hubView, teamView, tutorials.transform);
 
 		GameObject sideMenu = SceneBuilder.Create("SideMenu", ui.transform);
@@ -80,7 +80,7 @@ public static class MainMenuScene {
 		SceneBuilder.Set(manager, "m_activeTeamReputationView", reputationView);
 		SceneBuilder.Set(manager, "m_UICamera", uiCamera);
 		SceneBuilder.Set(manager, "m_healAllPlayersButton", healAllButton);
-		ShopTeamEditScene.Build(manager, sideMenu.transform);
+		ShopTeamEditScene.Build(manager, sideMenu.transform, tutorials.transform);
 
 		BuildTutorialStates(tutorials.transform, tutorialManager, tutorialViewManager, teamView);
 		BuildSquadTutorial(tutorials.transform, squadView);
@@ -403,28 +403,28 @@ public static class MainMenuScene {
 	/// by drag), the one before the first match, and healing a tired player once the intro is done.
 	/// </summary>
 	static void BuildTutorialStates(Transform parent, TutorialManager manager, TutorialMainMenuViewManager viewManager, TeamView teamView) {
-		TutorialState intro = State("Intro", "intro", parent);
+		TutorialState intro = SceneBuilder.State("Intro", "intro", parent);
 		TutorialTriggerPlayerSwap swap = SceneBuilder.Add<TutorialTriggerPlayerSwap>("SwapTrigger", intro.transform);
 		swap.teamView = teamView;
 		swap.playerA = teamView.PlayerViews[5];
 		swap.playerB = teamView.PlayerViews[9];
 		intro.m_tutorial_steps = new TutorialStep[] {
-			Step("WELCOME, MANAGER", "This is your team. Each card shows a player's name, position and fitness."),
-			Step("SWAP PLAYERS", "Drag a player's card onto another to swap their places.", swap),
-			Step("FITNESS", "Tired players recover over time. Tap a tired player to heal him with coins.")
+			SceneBuilder.Step("WELCOME, MANAGER", "This is your team. Each card shows a player's name, position and fitness."),
+			SceneBuilder.Step("SWAP PLAYERS", "Drag a player's card onto another to swap their places.", swap),
+			SceneBuilder.Step("FITNESS", "Tired players recover over time. Tap a tired player to heal him with coins.")
 		};
 
-		TutorialState preMatch = State("PreMatch", "pre_match", parent);
+		TutorialState preMatch = SceneBuilder.State("PreMatch", "pre_match", parent);
 		preMatch.m_tutorial_steps = new TutorialStep[] {
-			Step("READY TO PLAY", "Open the hub to play your fixtures. Wins bring coins and reputation.")
+			SceneBuilder.Step("READY TO PLAY", "Open the hub to play your fixtures. Wins bring coins and reputation.")
 		};
 
-		TutorialState heal = State("Heal", "heal", parent);
+		TutorialState heal = SceneBuilder.State("Heal", "heal", parent);
 		TutorialTriggerMainMenuHealPlayer healTrigger = SceneBuilder.Add<TutorialTriggerMainMenuHealPlayer>("HealTrigger", heal.transform);
 		SceneBuilder.Set(healTrigger, "m_teamView", teamView);
 		healTrigger.teamView = teamView;
 		heal.m_tutorial_steps = new TutorialStep[] {
-			Step("HEAL A PLAYER", "This player is tired. Tap him to spend coins on his fitness.", healTrigger)
+			SceneBuilder.Step("HEAL A PLAYER", "This player is tired. Tap him to spend coins on his fitness.", healTrigger)
 		};
 
 		SceneBuilder.Set(viewManager, "m_tutorial_intro", intro);
@@ -438,30 +438,15 @@ public static class MainMenuScene {
 	/// brought above the panel) moves it on.
 	/// </summary>
 	static void BuildSquadTutorial(Transform parent, SquadView squadView) {
-		TutorialState squadChange = State("SquadChange", "squad_change", parent);
+		TutorialState squadChange = SceneBuilder.State("SquadChange", "squad_change", parent);
 		TutorialTriggerSquadChange trigger = SceneBuilder.Add<TutorialTriggerSquadChange>("SquadChangeTrigger", squadChange.transform);
 		trigger.m_squadView = squadView;
 		trigger.index = 0;
 		squadChange.m_tutorial_steps = new TutorialStep[] {
-			Step("CHANGE YOUR SQUAD", "Slide a player's toggle to take him out of the eleven or bring him in.", trigger),
-			Step("UPDATE THE SQUAD", "With exactly eleven players picked, tap Update to save your line-up.")
+			SceneBuilder.Step("CHANGE YOUR SQUAD", "Slide a player's toggle to take him out of the eleven or bring him in.", trigger),
+			SceneBuilder.Step("UPDATE THE SQUAD", "With exactly eleven players picked, tap Update to save your line-up.")
 		};
 		SceneBuilder.Set(squadView, "m_squadTutorial", squadChange);
-	}
-
-	static TutorialState State(string name, string key, Transform parent) {
-		TutorialState state = SceneBuilder.Add<TutorialState>(name, parent);
-		SceneBuilder.Set(state, "m_key", key);
-		state.gameObject.SetActive(false);
-		return state;
-	}
-
-	static TutorialStep Step(string title, string copy, TutorialCustomTrigger trigger = null) {
-		TutorialStep step = new TutorialStep();
-		step.default_title = title;
-		step.default_copy = copy;
-		step.trigger = trigger;
-		return step;
 	}
 
 	#endregion

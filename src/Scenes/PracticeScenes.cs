@@ -36,19 +36,19 @@ public static class PracticeScenes {
 		TutorialTriggerPlayerStars stars = SceneBuilder.Add<TutorialTriggerPlayerStars>("PlayerStarsTrigger", tutorials.transform);
 		ShootingPlayerView shooter = BuildShootingPlayerView(ui.transform);
 		SceneBuilder.Set(stars, "m_shootingPlayerView", shooter);
-		SceneBuilder.Set(viewManager, "m_tutorial_warmup", State("Warmup", "tutorial_warmup", tutorials.transform,
-			Step("WARM-UP", "Take three penalties to warm up. The keeper gets better as you score."),
-			Step("YOUR STRIKER", "Your striker runs up to the ball. Get ready to shoot.", stars, shooter.gameObject)));
-		SceneBuilder.Set(viewManager, "m_tutorial_window", State("Window", "tutorial_window", tutorials.transform,
-			Step("THE SHOOTING WINDOW", "When your striker reaches the ball, time slows down: that is your moment to shoot.")));
-		SceneBuilder.Set(viewManager, "m_tutorial_flick", State("Flick", "tutorial_flick", tutorials.transform,
-			Step("FLICK TO SHOOT", "Swipe up the screen towards the goal. The faster the swipe, the harder the shot.")));
-		SceneBuilder.Set(viewManager, "m_tutorial_curve", State("Curve", "tutorial_curve", tutorials.transform,
-			Step("CURL IT", "Bend your swipe to curl the ball around the keeper.")));
-		SceneBuilder.Set(viewManager, "m_tutorial_accuracy", State("Accuracy", "tutorial_accuracy", tutorials.transform,
-			Step("PICK YOUR SPOT", "Aim for the corners: the keeper saves what comes straight at him.")));
-		SceneBuilder.Set(viewManager, "m_tutorial_more_kicks", State("MoreKicks", "tutorial_more_kicks", tutorials.transform,
-			Step("MORE KICKS", "Keep practising: continue for three more kicks.")));
+		SceneBuilder.Set(viewManager, "m_tutorial_warmup", SceneBuilder.State("Warmup", "tutorial_warmup", tutorials.transform,
+			SceneBuilder.Step("WARM-UP", "Take three penalties to warm up. The keeper gets better as you score."),
+			SceneBuilder.Step("YOUR STRIKER", "Your striker runs up to the ball. Get ready to shoot.", stars, shooter.gameObject)));
+		SceneBuilder.Set(viewManager, "m_tutorial_window", SceneBuilder.State("Window", "tutorial_window", tutorials.transform,
+			SceneBuilder.Step("THE SHOOTING WINDOW", "When your striker reaches the ball, time slows down: that is your moment to shoot.")));
+		SceneBuilder.Set(viewManager, "m_tutorial_flick", SceneBuilder.State("Flick", "tutorial_flick", tutorials.transform,
+			SceneBuilder.Step("FLICK TO SHOOT", "Swipe up the screen towards the goal. The faster the swipe, the harder the shot.")));
+		SceneBuilder.Set(viewManager, "m_tutorial_curve", SceneBuilder.State("Curve", "tutorial_curve", tutorials.transform,
+			SceneBuilder.Step("CURL IT", "Bend your swipe to curl the ball around the keeper.")));
+		SceneBuilder.Set(viewManager, "m_tutorial_accuracy", SceneBuilder.State("Accuracy", "tutorial_accuracy", tutorials.transform,
+			SceneBuilder.Step("PICK YOUR SPOT", "Aim for the corners: the keeper saves what comes straight at him.")));
+		SceneBuilder.Set(viewManager, "m_tutorial_more_kicks", SceneBuilder.State("MoreKicks", "tutorial_more_kicks", tutorials.transform,
+			SceneBuilder.Step("MORE KICKS", "Keep practising: continue for three more kicks.")));
 		SceneBuilder.BuildBackgroundMask(ui.transform);
 
 		PracticeSceneStart start = SceneBuilder.Add<PracticeSceneStart>("PracticeSceneStart");
@@ -73,23 +73,6 @@ public static class PracticeScenes {
 		SceneBuilder.Set(view, "m_manager", manager);
 		view.gameObject.SetActive(false);
 		return view;
-	}
-
-	static TutorialState State(string name, string key, Transform parent, params TutorialStep[] steps) {
-		TutorialState state = SceneBuilder.Add<TutorialState>(name, parent);
-		SceneBuilder.Set(state, "m_key", key);
-		state.m_tutorial_steps = steps;
-		state.gameObject.SetActive(false);
-		return state;
-	}
-
-	static TutorialStep Step(string title, string copy, TutorialCustomTrigger trigger = null, GameObject art = null) {
-		TutorialStep step = new TutorialStep();
-		step.default_title = title;
-		step.default_copy = copy;
-		step.trigger = trigger;
-		step.art_panel = art;
-		return step;
 	}
 
 	/// <summary>

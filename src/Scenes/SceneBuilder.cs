@@ -103,4 +103,24 @@ public static class SceneBuilder {
 		Set(mask, "m_bgSprite", sprite);
 		Set(mask, "m_collider", mask.gameObject.AddComponent<BoxCollider2D>());
 	}
+
+	/// <summary>
+	/// A tutorial state saved switched off, stored as done under its key.
+	/// </summary>
+	public static TutorialState State(string name, string key, Transform parent, params TutorialStep[] steps) {
+		TutorialState state = Add<TutorialState>(name, parent);
+		Set(state, "m_key", key);
+		state.m_tutorial_steps = steps;
+		state.gameObject.SetActive(false);
+		return state;
+	}
+
+	public static TutorialStep Step(string title, string copy, TutorialCustomTrigger trigger = null, GameObject art = null) {
+		TutorialStep step = new TutorialStep();
+		step.default_title = title;
+		step.default_copy = copy;
+		step.trigger = trigger;
+		step.art_panel = art;
+		return step;
+	}
 }

@@ -19,11 +19,14 @@ public static class ShopTeamEditScene {
 
 	/// <summary>
 	/// The screens are saved switched off; each joins the manager's screens and its button the side
-	/// menu's buttons.
+	/// menu's buttons. The shop's tutorial shows on its first visit.
 	/// </summary>
-	public static void Build(MainMenuManager manager, Transform sideMenu) {
+	public static void Build(MainMenuManager manager, Transform sideMenu, Transform tutorials) {
 		Transform ui = manager.transform.parent;
-		Join(manager, sideMenu, "ShopButton", "Shop", MainMenuManager.MainMenuScreens.Shop, BuildShop(ui).gameObject);
+		ShopView shop = BuildShop(ui);
+		SceneBuilder.Set(shop, "m_tutorialShop", SceneBuilder.State("Shop", "shop", tutorials,
+			SceneBuilder.Step("THE SHOP", "Spend diamonds on coin bundles here. Coins heal players and buy them on the market.")));
+		Join(manager, sideMenu, "ShopButton", "Shop", MainMenuManager.MainMenuScreens.Shop, shop.gameObject);
 		Join(manager, sideMenu, "TeamEditButton", "Edit Team", MainMenuManager.MainMenuScreens.Options, BuildTeamInfoEditor(ui).gameObject);
 		Join(manager, sideMenu, "KitSetupButton", "Kit", MainMenuManager.MainMenuScreens.KitSetup, BuildKitSetupScreen(ui).gameObject);
 	}

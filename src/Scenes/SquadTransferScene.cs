@@ -236,21 +236,9 @@ public static class SquadTransferScene {
 	}
 
 	static TutorialState BuildMarketTutorial(Transform tutorials) {
-		TutorialState state = SceneBuilder.Add<TutorialState>("TransferMarket", tutorials);
-		SceneBuilder.Set(state, "m_key", "transfer_market");
-		state.m_tutorial_steps = new TutorialStep[] {
-			Step("TRANSFER MARKET", "Pick a position, an age range and a skill level, then search for players on sale."),
-			Step("BUY A PLAYER", "Tap Buy on a player to see him. If you can afford him, buy him and he joins your squad.")
-		};
-		state.gameObject.SetActive(false);
-		return state;
-	}
-
-	static TutorialStep Step(string title, string copy) {
-		TutorialStep step = new TutorialStep();
-		step.default_title = title;
-		step.default_copy = copy;
-		return step;
+		return SceneBuilder.State("TransferMarket", "transfer_market", tutorials,
+			SceneBuilder.Step("TRANSFER MARKET", "Pick a position, an age range and a skill level, then search for players on sale."),
+			SceneBuilder.Step("BUY A PLAYER", "Tap Buy on a player to see him. If you can afford him, buy him and he joins your squad."));
 	}
 
 	#endregion
