@@ -23,9 +23,11 @@ public static class DebugPanelScene {
 		SceneBuilder.Set(view, "m_restoreTeamView", restoreView);
 		view.gameObject.SetActive(false);
 
-		// As the button's On Click list is set in the scene: show or hide the panel.
+		// As the buttons' On Click lists are set in the scene: show or hide the panel, open the flick
+		// practice.
 		GameObject panel = view.gameObject;
 		EventDelegate.Add(debugButton.onClick, () => NGUITools.SetActiveSelf(panel, !panel.activeSelf));
+		EventDelegate.Add(SceneBuilder.Button("FlickTestButton", root, "Flick Test").onClick, () => GameData.Instance.PlayShootPracticeScene());
 	}
 
 	/// <summary>
