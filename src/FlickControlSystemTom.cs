@@ -6,7 +6,8 @@ using UnityEngine;
 /// The flick shot. While the shooting window is open, a swipe on the screen becomes a shot: the
 /// camera ray through the swipe's end point meets the target plane, whose kick areas map the point
 /// onto the goal; the swipe's speed, through the shooting graph's POWER curve (set from the
-/// shooter's skill), gives the ball speed; the swipe's bend gives the curl. The window closes on the
+/// shooter's skill), gives the ball speed, and through its PRECISION curve how close to that point
+/// the shot goes: the lower the precision, the further it strays; the swipe's bend gives the curl. The window closes on the
 /// shot or when its timer runs out. The controller also moves the shoot camera: from the player's
 /// view to the shot view during the lead-in, and after the ball when following the shot.
 /// </summary>
@@ -36,6 +37,8 @@ public class FlickControlSystemTom : MonoBehaviour
 	// Ball speeds (m/s) for a POWER value of 0 and 1.
 	public float m_min_shot_speed = 12.0f;
 	public float m_max_shot_speed = 32.0f;
+	// How far (m) a shot strays from the aimed point at a PRECISION value of 0; none at 1.
+	public float m_max_shot_stray = 1.5f;
 	// The swipe speed, in screen heights per second, that reads as 1 on the graph's x axis.
 	public float m_max_swipe_speed = 8.0f;
 	// Swipes shorter than this share of the screen height are taps, not shots.
@@ -153,11 +156,12 @@ public class FlickControlSystemTom : MonoBehaviour
 	/// <summary>
 	/// Opens the shooting window for duration real seconds. A skill (0 to 100, as player skills)
 	/// sets the shooting graph's curves from the config's skill ranges, unless the graph is forced
-	/// to keep the values set on it; a negative skill leaves the graph as it is.
+	/// to keep the values set on it or in debug mode, where the debug scene sets the graph from its
+	/// own skill setting; a negative skill leaves the graph as it is.
 	/// </summary>
 	public void EnableFlickShot(float duration, float skill = -1.0f)
 	{
-		if (skill >= 0 && !m_force_use_skill_graph && m_shooting_graph != null)
+		if (skill >= 0 && !m_force_use_skill_graph && !GameData.IsDebugMode && m_shooting_graph != null)
 			SetShootingGraphSkill(skill / Goalie.MAX_SKILL_LEVEL);
 
 		m_shot_window_duration = duration;
@@ -230,7 +234,8 @@ public class FlickControlSystemTom : MonoBehaviour
 
 	/// <summary>
 	/// The swipe's speed, in screen heights per second over m_max_swipe_speed, read through the POWER
-	/// curve gives the ball speed; its bend, the farthest any point strays from the straight line
+	/// curve gives the ball speed, and through the PRECISION curve how far, in a random direction
+	/// across the target plane, the shot strays from the target; its bend, the farthest any point strays from the straight line
 	/// over the swipe's length (positive when it bows to the right of its direction), gives the curl.
 	/// </summary>
 	private void ShootSwipe(List<Vector2> points, float duration, Vector3 target)
@@ -244,6 +249,11 @@ public class FlickControlSystemTom : MonoBehaviour
 			m_shooting_graph.SetCursorProgress(swipe_speed);
 		float power = Mathf.Clamp01(m_shooting_graph.GetCurveValue(POWER_CURVE_NAME, swipe_speed));
 		float speed = Mathf.Lerp(m_min_shot_speed, m_max_shot_speed, power);
+		float precision = Mathf.Clamp01(m_shooting_graph.GetCurveValue(PRECISION_CURVE_NAME, swipe_speed));
+		float angle = UnityEngine.Random.Range(0, 2 * Mathf.PI);
+		Transform plane_transform = m_target_plane.transform;
+		target += (plane_transform.right * Mathf.Cos(angle) + plane_transform.up * Mathf.Sin(angle)) * (1 - precision) * m_max_shot_stray;
+		target.y = Mathf.Max(target.y, 0);
 
 		float bend = 0;
 		Vector2 normal = new Vector2(chord.y, -chord.x) / length;

@@ -11,6 +11,7 @@ using Xunit;
 /// </summary>
 public class ChanceTests : GameTest {
 	const string ChanceButton = "ChanceButton(Clone)";
+	const string ShooterSkill = "UIRoot/DebugSceneMenu/StatsContainer/m_shooting_player_stat";
 
 	/// <summary>
 	/// A new team's main menu, then the debug panel's chance picker.
@@ -127,6 +128,30 @@ public class ChanceTests : GameTest {
 		Assert.Contains("Goal Score : False", Output.ToString());
 		// The keeper caught it and throws it back out.
 		Assert.Equal(GOALIE_STATE.CLEARANCE_THROW, Goalie.Instance.GoalieState);
+	}
+
+	[Fact]
+	public void TheSameFlickStraysFurtherFromItsAimAtALowerShooterSkill() {
+		OpenChancePicker();
+		// Over the bar, where the aim is not remapped: the shot's target is the aimed point, moved by
+		// the stray alone.
+		Vector3 aim = GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 3.5f, 0f);
+		Game.Do("tap " + ShooterSkill + "/m_LargeStatDecrease");
+		Game.Do("tap " + ShooterSkill + "/m_LargeStatDecrease");
+		PlayToShootingWindow(1);
+		FlickAt(aim);
+		float lowSkillStray = Vector3.Distance(GameData.CurrentActionInput.m_targetPoint, aim);
+
+		for (int i = 0; i < 10; i++) {
+			Game.Do("tap " + ShooterSkill + "/m_LargeStatIncrease");
+		}
+		Game.Do("tap m_ReplayButton");
+		for (int i = 0; i < 50 && !FlickControlSystemTom.Instance.FlickEnabled; i++) {
+			Game.Do("wait 0.1");
+		}
+		FlickAt(aim);
+		float highSkillStray = Vector3.Distance(GameData.CurrentActionInput.m_targetPoint, aim);
+		Assert.True(lowSkillStray > highSkillStray + 0.05f);
 	}
 
 	[Fact]

@@ -504,9 +504,10 @@ public static class ChanceScenes {
 		flick.m_target_plane = plane;
 		flick.m_camera_settings = cameraSettings;
 		flick.m_shooting_graph = graph;
-		// Power: nothing below a quarter of the axis, full at its end. Precision falls away with it.
+		// Power: nothing below a quarter of the axis, full at its end. Precision: none at its start, full
+		// at its end; a higher skill's offset reads it further along.
 		flick.m_power_curve = new AnimationCurve(new Keyframe(0.25f, 0f), new Keyframe(1f, 1f));
-		flick.m_precision_curve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0.4f));
+		flick.m_precision_curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 		return flick;
 	}
 
