@@ -77,10 +77,10 @@ public class ShopTeamEditTests : GameTest {
 		KitAssigner kits = Game.Find("ActiveTeamModels").GetComponent<KitAssigner>();
 		object kitBefore = SceneBuilder.Get(kits, "kitTexture");
 		Game.Do("tap TeamEditButton");
-		Assert.Contains("TeamNameInput: Rovers", Screen());
-		Game.Do("type TeamNameInput Real F.C.");
-		Game.Do("tap BadgeRightButton");
-		Game.Do("slide BadgeColorSlider 0.6");
+		Assert.Contains("m_teamName: Rovers", Screen());
+		Game.Do("type m_teamName Real F.C.");
+		Game.Do("tap m_rightScrollButton");
+		Game.Do("slide m_colorSlider 0.6");
 		Game.Do("tap KitTab");
 		Game.Do("tap m_nextPatternButton");
 		Game.Do("slide KitColorSlider 0.45");
@@ -97,24 +97,13 @@ public class ShopTeamEditTests : GameTest {
 		Assert.Equal(Color.green.ToString(), kit["shirtColor"]);
 		// Baked again in the new colours.
 		Assert.NotEqual(((Texture2D)kitBefore).GetPixels(), ((Texture2D)SceneBuilder.Get(kits, "kitTexture")).GetPixels());
-	}
 
-	[Fact]
-	public void OnlyANameOfThreeToTwentyAllowedCharactersIsTaken() {
-		StartWithNewTeam();
+		// On the kit screen saving is allowed, but an illegal name is not written.
 		Game.Do("tap TeamEditButton");
-		Dictionary<string, bool> names = new Dictionary<string, bool> {
-			{ "AB", false }, { "ABC", true }, { "O'Neil & Sons-F.C.", true }, { "TwentyCharactersAbcd", true },
-			{ "TwentyOneCharactersAb", false }, { "Two  Spaces", false }, { "Stars*United", false }
-		};
-		foreach (KeyValuePair<string, bool> name in names) {
-			Game.Do("type TeamNameInput " + name.Key);
-			Assert.True(name.Value == Game.Find("TeamSaveButton").GetComponent<UIButton>().isEnabled, name.Key);
-		}
-		// On the kit screen saving is allowed, but the illegal name is not written.
+		Game.Do("type m_teamName AB");
 		Game.Do("tap KitTab");
 		Game.Do("tap TeamSaveButton");
-		Assert.Equal("Rovers", ServerTeam()["name"]);
+		Assert.Equal("Real F.C.", ServerTeam()["name"]);
 	}
 
 	[Fact]

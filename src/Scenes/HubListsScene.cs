@@ -47,7 +47,7 @@ public static class HubListsScene {
 	/// <summary>
 	/// A vertical scroll view clipping its grid, the status label and the spinner.
 	/// </summary>
-	static T List<T>(string name, Transform parent, string entryPath) where T : HubListView {
+	internal static T List<T>(string name, Transform parent, string entryPath) where T : HubListView {
 		T view = SceneBuilder.Add<T>(name, parent);
 		UIScrollView scrollView = SceneBuilder.Add<UIScrollView>("ScrollView", view.transform);
 		scrollView.movement = UIScrollView.Movement.Vertical;

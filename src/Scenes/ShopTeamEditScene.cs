@@ -7,13 +7,9 @@ using UnityEngine;
 /// </summary>
 public static class ShopTeamEditScene {
 	static readonly string[] CoinBundleIDs = { "SmallCoins", "MediumCoins", "LargeCoins" };
-	static readonly string[] BadgeNames = {
-		"badge_01", "badge_02", "badge_03", "badge_04", "badge_05", "badge_06", "badge_07", "badge_08", "badge_09", "badge_10"
-	};
 	static readonly string[] PatternKeywords = {
 		"PATTERN_1", "PATTERN_2", "PATTERN_3", "PATTERN_4", "PATTERN_5", "PATTERN_6", "PATTERN_NONE"
 	};
-	const float BadgeSpacing = 175f;
 	static readonly Color SelectedButtonColor = new Color(125f / 255f, 117f / 255f, 21f / 255f);
 	static readonly Color UnselectedButtonColor = new Color(68f / 255f, 63f / 255f, 11f / 255f);
 
@@ -115,7 +111,7 @@ public static class ShopTeamEditScene {
 		GameObject kitScreen = SceneBuilder.Create("KitScreen", root);
 		Material kitMaterial = new Material(Shader.Find("Kit"));
 		KitPreviewManager preview = KitPreview(kitScreen.transform, kitMaterial, colours);
-		PlayerPreviewView playerPreview = BuildPlayerPreview(kitScreen.transform);
+		PlayerPreviewView playerPreview = SquadTransferScene.BuildPlayerPreview("KitPlayerPreview", kitScreen.transform);
 		kitScreen.SetActive(false);
 
 		SceneBuilder.Set(editor, "m_navButtons", new UIButton[] { nameBadgeTab, kitTab });
@@ -132,40 +128,11 @@ public static class ShopTeamEditScene {
 	}
 
 	/// <summary>
-	/// The name input, the badges laid out in their scroll view with left and right buttons, the
-	/// colour slider, and the selector: a trigger the centred badge sits in, off until the view turns
-	/// it on.
+	/// The sign-up's name and badge picker, its badges laid out unscrolled.
 	/// </summary>
 	static TeamNameBadgeView BuildTeamNameBadge(Transform parent, UIButton saveButton, Gradient colours) {
 		TeamNameBadgeView view = SceneBuilder.Add<TeamNameBadgeView>("NameBadgeScreen", parent);
-		BoxCollider selector = view.gameObject.AddComponent<BoxCollider>();
-		selector.isTrigger = true;
-		selector.size = new Vector3(100f, 100f, 1f);
-		selector.enabled = false;
-
-		UIScrollView scrollView = SceneBuilder.Add<UIScrollView>("BadgeScrollView", view.transform);
-		scrollView.gameObject.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 200f);
-		UICenterOnChild centerOnChild = SceneBuilder.Add<UICenterOnChild>("Badges", scrollView.transform);
-		UISprite[] badges = new UISprite[BadgeNames.Length];
-		for (int i = 0; i < badges.Length; i++) {
-			badges[i] = SceneBuilder.Add<UISprite>(BadgeNames[i], centerOnChild.transform);
-			badges[i].spriteName = BadgeNames[i];
-			badges[i].SetDimensions(90, 90);
-			badges[i].cachedTransform.localPosition = new Vector3(i * BadgeSpacing, 0f, 0f);
-			badges[i].gameObject.AddComponent<BoxCollider>().size = new Vector3(90f, 90f, 1f);
-			badges[i].gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		}
-
-		SceneBuilder.Set(view, "m_nextButton", saveButton);
-		SceneBuilder.Set(view, "m_teamName", SceneBuilder.Add<UIInput>("TeamNameInput", view.transform));
-		SceneBuilder.Set(view, "m_badges", badges);
-		SceneBuilder.Set(view, "m_centerOnChild", centerOnChild);
-		SceneBuilder.Set(view, "m_colorSlider", SceneBuilder.Add<UISlider>("BadgeColorSlider", view.transform));
-		SceneBuilder.Set(view, "m_colourGradient", colours);
-		SceneBuilder.Set(view, "m_leftScrollButton", SceneBuilder.Button("BadgeLeftButton", view.transform, "<"));
-		SceneBuilder.Set(view, "m_rightScrollButton", SceneBuilder.Button("BadgeRightButton", view.transform, ">"));
-		SceneBuilder.Set(view, "m_badgeScrollView", scrollView);
-		SceneBuilder.Set(view, "m_selectorColllider", selector);
+		SignUpScene.BuildTeamNameBadge(view, saveButton, colours, 0f);
 		return view;
 	}
 
@@ -196,24 +163,6 @@ public static class ShopTeamEditScene {
 		SceneBuilder.Set(selector, "m_centerOnChild", centerOnChild);
 		SceneBuilder.Set(selector, "m_kitSectionIcons", icons);
 		return selector;
-	}
-
-	/// <summary>
-	/// The preview camera (saved off), the texture it draws to (saved hidden) and the spinner shown
-	/// while the captain loads.
-	/// </summary>
-	static PlayerPreviewView BuildPlayerPreview(Transform parent) {
-		PlayerPreviewView preview = SceneBuilder.Add<PlayerPreviewView>("KitPlayerPreview", parent);
-		Camera camera = SceneBuilder.Add<Camera>("KitPreviewCamera", preview.transform);
-		camera.transform.localPosition = new Vector3(0f, 100f, 0f);
-		camera.gameObject.SetActive(false);
-		GameObject texture = SceneBuilder.Add<UITexture>("KitPreviewTexture", preview.transform).gameObject;
-		texture.SetActive(false);
-		SceneBuilder.Set(preview, "m_previewCam", camera);
-		SceneBuilder.Set(preview, "m_previewTexture", texture);
-		SceneBuilder.Set(preview, "m_spinner", SceneBuilder.Add<UISprite>("KitPreviewSpinner", preview.transform).gameObject);
-		SceneBuilder.Set(preview, "m_cameraBGColor", new Color(0.1f, 0.1f, 0.1f, 1f));
-		return preview;
 	}
 
 	#endregion

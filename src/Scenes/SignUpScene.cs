@@ -74,21 +74,28 @@ public static class SignUpScene {
 		return gradient;
 	}
 
-	/// <summary>
-	/// The name input, the badges in their scroll view with left and right buttons, the colour slider,
-	/// and the selector: a trigger the centred badge sits in, off until TeamNameBadgeView turns it on.
-	/// </summary>
 	static SignUpView BuildTeamNameBadgeScreen(Transform root, UIButton nextButton, Gradient colours) {
 		SignUpTeamNameBadgeView screen = SceneBuilder.Add<SignUpTeamNameBadgeView>("SignUpTeamNameBadgeView", root);
 		TeamNameBadgeView view = screen.gameObject.AddComponent<TeamNameBadgeView>();
-		BoxCollider selector = screen.gameObject.AddComponent<BoxCollider>();
+		// Scrolled so that the middle badge, once laid out, sits over the selector.
+		BuildTeamNameBadge(view, nextButton, colours, (BadgeNames.Length - 1 - BadgeNames.Length / 2) * BadgeSpacing);
+		SceneBuilder.Set(screen, "m_teamNameBadgeView", view);
+		return screen;
+	}
+
+	/// <summary>
+	/// The name input, the badges laid out in their scroll view (scrolled by the given amount) with
+	/// left and right buttons, the colour slider, and the selector: a trigger the centred badge sits
+	/// in, off until TeamNameBadgeView turns it on.
+	/// </summary>
+	internal static void BuildTeamNameBadge(TeamNameBadgeView view, UIButton nextButton, Gradient colours, float scrolled) {
+		Transform root = view.transform;
+		BoxCollider selector = view.gameObject.AddComponent<BoxCollider>();
 		selector.isTrigger = true;
 		selector.size = new Vector3(100f, 100f, 1f);
 		selector.enabled = false;
 
-		// Scrolled so that the middle badge, once laid out, sits over the selector.
-		float scrolled = (BadgeNames.Length - 1 - BadgeNames.Length / 2) * BadgeSpacing;
-		UIScrollView scrollView = SceneBuilder.Add<UIScrollView>("m_badgeScrollView", screen.transform);
+		UIScrollView scrollView = SceneBuilder.Add<UIScrollView>("m_badgeScrollView", root);
 		scrollView.transform.localPosition = new Vector3(scrolled, 0f, 0f);
 		UIPanel panel = scrollView.gameObject.AddComponent<UIPanel>();
 		panel.baseClipRegion = new Vector4(0f, 0f, 600f, 200f);
@@ -99,22 +106,21 @@ public static class SignUpScene {
 			badges[i] = SceneBuilder.Add<UISprite>(BadgeNames[i], centerOnChild.transform);
 			badges[i].spriteName = BadgeNames[i];
 			badges[i].SetDimensions(90, 90);
+			badges[i].cachedTransform.localPosition = new Vector3(i * BadgeSpacing, 0f, 0f);
 			badges[i].gameObject.AddComponent<BoxCollider>().size = new Vector3(90f, 90f, 1f);
 			badges[i].gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		}
 
 		SceneBuilder.Set(view, "m_nextButton", nextButton);
-		SceneBuilder.Set(view, "m_teamName", SceneBuilder.Add<UIInput>("m_teamName", screen.transform));
+		SceneBuilder.Set(view, "m_teamName", SceneBuilder.Add<UIInput>("m_teamName", root));
 		SceneBuilder.Set(view, "m_badges", badges);
 		SceneBuilder.Set(view, "m_centerOnChild", centerOnChild);
-		SceneBuilder.Set(view, "m_colorSlider", SceneBuilder.Add<UISlider>("m_colorSlider", screen.transform));
+		SceneBuilder.Set(view, "m_colorSlider", SceneBuilder.Add<UISlider>("m_colorSlider", root));
 		SceneBuilder.Set(view, "m_colourGradient", colours);
-		SceneBuilder.Set(view, "m_leftScrollButton", SceneBuilder.Button("m_leftScrollButton", screen.transform, "<"));
-		SceneBuilder.Set(view, "m_rightScrollButton", SceneBuilder.Button("m_rightScrollButton", screen.transform, ">"));
+		SceneBuilder.Set(view, "m_leftScrollButton", SceneBuilder.Button("m_leftScrollButton", root, "<"));
+		SceneBuilder.Set(view, "m_rightScrollButton", SceneBuilder.Button("m_rightScrollButton", root, ">"));
 		SceneBuilder.Set(view, "m_badgeScrollView", scrollView);
 		SceneBuilder.Set(view, "m_selectorColllider", selector);
-		SceneBuilder.Set(screen, "m_teamNameBadgeView", view);
-		return screen;
 	}
 
 	/// <summary>

@@ -36,27 +36,16 @@ public static class SquadTransferScene {
 	}
 
 	/// <summary>
-	/// A vertical scroll view clipping its grid, which orders its rows by the list's custom sort,
-	/// the status label and the spinner.
+	/// A hub list, saved switched on, whose grid orders its rows by the list's custom sort, with its
+	/// status label and spinner saved hidden.
 	/// </summary>
 	static T List<T>(string name, Transform parent, string entryPath) where T : HubListView {
-		T view = SceneBuilder.Add<T>(name, parent);
-		UIScrollView scrollView = SceneBuilder.Add<UIScrollView>("ScrollView", view.transform);
-		scrollView.movement = UIScrollView.Movement.Vertical;
-		scrollView.gameObject.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, -200f, 900f, 500f);
-		UIGrid grid = SceneBuilder.Add<UIGrid>("Grid", scrollView.transform);
-		grid.arrangement = UIGrid.Arrangement.Vertical;
-		grid.sorting = UIGrid.Sorting.Custom;
-		grid.cellHeight = 80f;
-		UILabel status = SceneBuilder.Label("Status", view.transform);
-		status.gameObject.SetActive(false);
-		GameObject spinner = SceneBuilder.Add<UISprite>("Spinner", view.transform).gameObject;
-		spinner.SetActive(false);
-		SceneBuilder.Set(view, "m_scrollView", scrollView);
-		SceneBuilder.Set(view, "m_grid", grid);
-		SceneBuilder.Set(view, "m_statusLabel", status);
-		SceneBuilder.Set(view, "m_spinner", spinner);
-		SceneBuilder.Set(view, "m_entryViewPrefab", Resources.Load<GameObject>(entryPath));
+		T view = HubListsScene.List<T>(name, parent, entryPath);
+		view.gameObject.SetActive(true);
+		view.Grid.sorting = UIGrid.Sorting.Custom;
+		view.Grid.cellHeight = 80f;
+		((UILabel)SceneBuilder.Get(view, "m_statusLabel")).gameObject.SetActive(false);
+		((GameObject)SceneBuilder.Get(view, "m_spinner")).SetActive(false);
 		SceneBuilder.Set(view, "m_mainWidget", view.gameObject.AddComponent<UIWidget>());
 		SceneBuilder.Set(view, "m_buttonSelectedColor", SelectedColor);
 		return view;
@@ -282,7 +271,7 @@ public static class SquadTransferScene {
 		SceneBuilder.Set(view, "m_buySellButton", buySell);
 		SceneBuilder.Set(view, "m_buySellButtonLabel", buySell.GetComponentInChildren<UILabel>(true));
 		SceneBuilder.Set(view, "m_backButton", SceneBuilder.Button("PlayerDetailBackButton", root, "Back"));
-		SceneBuilder.Set(view, "m_playerPreviewView", BuildPlayerPreview(root));
+		SceneBuilder.Set(view, "m_playerPreviewView", BuildPlayerPreview("PlayerPreview", root));
 		SceneBuilder.Set(view, "m_mainContainer", content);
 		content.SetActive(false);
 	}
@@ -297,8 +286,8 @@ public static class SquadTransferScene {
 	/// The preview camera (saved off), the texture it draws to (saved hidden) and the spinner shown
 	/// while the model loads.
 	/// </summary>
-	static PlayerPreviewView BuildPlayerPreview(Transform parent) {
-		PlayerPreviewView preview = SceneBuilder.Add<PlayerPreviewView>("PlayerPreview", parent);
+	internal static PlayerPreviewView BuildPlayerPreview(string name, Transform parent) {
+		PlayerPreviewView preview = SceneBuilder.Add<PlayerPreviewView>(name, parent);
 		Camera camera = SceneBuilder.Add<Camera>("PreviewCamera", preview.transform);
 		camera.transform.localPosition = new Vector3(0f, 100f, 0f);
 		camera.gameObject.SetActive(false);
