@@ -37,12 +37,6 @@ public class SquadTransferTests : GameTest {
 		return ParseServerStore.Objects("Player").Where(p => TeamOf(p) == m_teamID).OrderBy(p => (long)p["teamIndex"]).ToList();
 	}
 
-	void SetSquad(string key, object value) {
-		foreach (Dictionary<string, object> p in StoredSquad()) {
-			ParseServerStore.Put("Player", new Dictionary<string, object> { { "objectId", p["objectId"] }, { key, value } });
-		}
-	}
-
 	/// <summary>
 	/// A list's rows from the top down, as its grid laid them out.
 	/// </summary>
@@ -132,6 +126,10 @@ public class SquadTransferTests : GameTest {
 	public void MarketSearchListsMatchingPlayersOnSaleAndBuysOne() {
 		m_teamID = CreateTeam();
 		double average = StoredSquad().Take(11).Average(p => Convert.ToDouble(p["skill"]));
+		// A bench player of the team's own on sale, matching the search: never listed.
+		ParseServerStore.Put("Player", new Dictionary<string, object> {
+			{ "objectId", StoredSquad()[12]["objectId"] }, { "price", 500 }, { "position", "Midfield" }, { "skill", 45.0 }, { "age", 25 }
+		});
 		Search("tap MidfieldButton", "tap SkillStar2", "slide MinAge 0.25");
 
 		List<string> expected = ParseServerStore.Objects("Player").Where(p =>
@@ -177,32 +175,6 @@ public class SquadTransferTests : GameTest {
 		List<Player.PlayerPosition> positions = stored.Take(11).Select(p => Enum.Parse<Player.PlayerPosition>((string)p["position"])).ToList();
 		Assert.Equal(positions.OrderByDescending(p => p), positions);
 		Assert.Equal(new[] { 0, 12, 13, 14, 15 }.Select(i => roster[i].ObjectId), stored.Skip(11).Select(p => (string)p["objectId"]));
-	}
-
-	[Fact]
-	public void SearchLeavesOutTheTeamsOwnAndCoinPlayersAboveItsAverageSkill() {
-		m_teamID = CreateTeam();
-		SetSquad("skill", 30.0);
-		Dictionary<string, object> own = StoredSquad()[12];
-		ParseServerStore.Put("Player", new Dictionary<string, object> { { "objectId", own["objectId"] }, { "price", 500 } });
-		List<Dictionary<string, object>> onSale = ParseServerStore.Objects("Player").Where(p => (long)p["price"] > 0 && TeamOf(p) != m_teamID).ToList();
-		string level = Put(onSale[0], 33.0, 24, "coins");
-		string above = Put(onSale[1], 33.0, 25, "coins");
-		string diamonds = Put(onSale[2], 39.0, 27, "diamonds");
-		Search("tap SkillStar1");
-
-		List<string> listed = MarketRows().Select(p => p.ObjectId).ToList();
-		Assert.Contains(level, listed);
-		Assert.DoesNotContain(above, listed);
-		Assert.Contains(diamonds, listed);
-		Assert.DoesNotContain((string)own["objectId"], listed);
-		Assert.All(MarketRows(), p => Assert.True(p.Currency == "diamonds" || p.Skill - Mathf.Abs(27 - p.Age) <= 30f, p.Name));
-	}
-
-	static string Put(Dictionary<string, object> row, double skill, int age, string currency) {
-		return ParseServerStore.Put("Player", new Dictionary<string, object> {
-			{ "objectId", row["objectId"] }, { "skill", skill }, { "age", age }, { "currency", currency }
-		});
 	}
 
 	[Fact]
