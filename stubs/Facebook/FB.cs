@@ -79,10 +79,9 @@ public static class FB {
 			callback(new FBResult("", "not logged in"));
 			return;
 		}
+		// The game asks only for the profile picture.
 		FBResult result = new FBResult("{}");
-		if (query.Contains("/picture")) {
-			result.Texture = new Texture2D(QueryInt(query, "width", 50), QueryInt(query, "height", 50));
-		}
+		result.Texture = new Texture2D(QueryInt(query, "width", 50), QueryInt(query, "height", 50));
 		callback(result);
 	}
 

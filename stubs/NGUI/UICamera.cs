@@ -1,31 +1,18 @@
-// Stand-in for NGUI's UICamera: the UI event system's state (touch, hovered object), and the host's drag and drop.
+// Stand-in for NGUI's UICamera: the UI event system's state (last touch, hovered object), and the host's drag and drop.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour {
-	// One touch (or the mouse) as the event system tracks it.
-	public class MouseOrTouch {
-		public Vector2 pos;
-		public Vector2 delta;
-		public GameObject current;
-		public GameObject pressed;
-		public GameObject dragged;
-	}
-
 	public static List<UICamera> list = new List<UICamera>();
 	public static Vector2 lastTouchPosition = Vector2.zero;
-	public static MouseOrTouch currentTouch;
 	public static GameObject hoveredObject;
-	public static bool isDragging;
 
 	// The event state belongs to the objects Engine.Reset throws away.
 	static UICamera() {
 		Engine.ResetHooks += () => {
 			list.Clear();
 			lastTouchPosition = Vector2.zero;
-			currentTouch = null;
 			hoveredObject = null;
-			isDragging = false;
 		};
 	}
 
@@ -38,27 +25,20 @@ public class UICamera : MonoBehaviour {
 	// pressed on `from`, moved onto `to` and released there. UIDragDropItem on `from` sees `to` as the surface.
 	public static void SimulateDragAndDrop(GameObject from, GameObject to) {
 		Vector2 start = ScreenPosition(from), end = ScreenPosition(to);
-		currentTouch = new MouseOrTouch { pos = start, current = from, pressed = from, dragged = from };
 		lastTouchPosition = start;
 		hoveredObject = from;
 		Send(from, "OnPress", true);
-		isDragging = true;
 		Send(from, "OnDragStart");
 		Send(from, "OnDragOver", from);
-		currentTouch.delta = end - start;
-		currentTouch.pos = end;
 		lastTouchPosition = end;
-		Send(from, "OnDrag", currentTouch.delta);
+		Send(from, "OnDrag", end - start);
 		Send(from, "OnDragOut", from);
-		currentTouch.current = to;
 		hoveredObject = to;
 		Send(to, "OnDragOver", from);
 		Send(to, "OnDrop", from);
 		Send(to, "OnDragOut", from);
 		Send(from, "OnDragEnd");
-		isDragging = false;
 		Send(from, "OnPress", false);
-		currentTouch = null;
 		hoveredObject = null;
 	}
 

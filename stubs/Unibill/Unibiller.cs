@@ -15,13 +15,11 @@ namespace Unibill {
 
 	public class PurchaseEvent {
 		// Host/test-facing constructor (the plug-in raises these when a store purchase completes).
-		public PurchaseEvent(PurchasableItem purchasedItem, string receipt) {
+		public PurchaseEvent(PurchasableItem purchasedItem) {
 			PurchasedItem = purchasedItem;
-			Receipt = receipt;
 		}
 
 		public PurchasableItem PurchasedItem { get; private set; }
-		public string Receipt { get; private set; }
 	}
 
 	public static class Unibiller {

@@ -34,7 +34,6 @@ namespace UnityEngine {
 			s_loadedLevelName = "";
 			s_logCallback = null;
 			targetFrameRate = -1;
-			runInBackground = false;
 		}
 
 		public static string persistentDataPath { get; private set; }
@@ -47,7 +46,6 @@ namespace UnityEngine {
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 		public static bool isLoadingLevel { get { return Engine.IsLoading; } }
 		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
 
 		public static void LoadLevel(string name) { Engine.RequestLoad(name, false); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLoad(name, false); }

@@ -17,8 +17,7 @@ namespace UnityEngine {
 
 	public class AsyncOperation : YieldInstruction {
 		internal bool m_done;
-		public bool allowSceneActivation { get; set; }
-		internal AsyncOperation(bool done) { m_done = done; allowSceneActivation = true; }
+		internal AsyncOperation(bool done) { m_done = done; }
 	}
 
 	public sealed class Coroutine : YieldInstruction {

@@ -25,8 +25,8 @@ namespace UnityEngine {
 		// Other stand-ins subscribe here to clear their own static state on Reset.
 		public static event Action ResetHooks;
 
-		public static bool QuitRequested { get; private set; }
-		public static bool IsPaused { get; private set; }
+		static bool QuitRequested { get; set; }
+		static bool IsPaused { get; set; }
 
 		internal static Phase s_phase;
 		internal static int s_buildingTemplate;

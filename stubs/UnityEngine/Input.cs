@@ -6,9 +6,7 @@ namespace UnityEngine {
 
 	public struct Touch {
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -41,7 +39,6 @@ namespace UnityEngine {
 			s_touches = new Touch[0];
 			s_mouseHeld = s_mouseDown = s_mouseUp = false;
 			s_position = Vector2.zero;
-			multiTouchEnabled = true;
 		}
 
 		static Input() { Reset(); }
@@ -71,9 +68,7 @@ namespace UnityEngine {
 			s_mouseDown = s_mouseUp = false;
 			if (s_pendingTouches.Count > 0) {
 				Touch t = s_pendingTouches.Dequeue();
-				t.tapCount = 1;
 				t.deltaTime = Time.unscaledDeltaTime;
-				t.deltaPosition = s_mouseHeld && t.phase != TouchPhase.Began ? t.position - s_position : Vector2.zero;
 				if (t.phase == TouchPhase.Began) {
 					s_mouseDown = true;
 					s_mouseHeld = true;
@@ -89,7 +84,6 @@ namespace UnityEngine {
 				Touch t = new Touch();
 				t.position = s_position;
 				t.phase = TouchPhase.Stationary;
-				t.tapCount = 1;
 				t.deltaTime = Time.unscaledDeltaTime;
 				s_touches = new[] { t };
 			}
@@ -98,7 +92,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount { get { return s_touches.Length; } }
 		public static Touch GetTouch(int index) { return s_touches[index]; }
 

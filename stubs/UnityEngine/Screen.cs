@@ -5,8 +5,6 @@ namespace UnityEngine {
 	public struct Resolution {
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
 	public sealed class SleepTimeout {
@@ -20,7 +18,6 @@ namespace UnityEngine {
 		internal static void Reset() {
 			width = NativeWidth;
 			height = NativeHeight;
-			fullScreen = true;
 			sleepTimeout = SleepTimeout.SystemSetting;
 			orientation = ScreenOrientation.LandscapeLeft;
 		}
@@ -30,7 +27,6 @@ namespace UnityEngine {
 		public static int width { get; private set; }
 		public static int height { get; private set; }
 		public static float dpi { get { return 326f; } }
-		public static bool fullScreen { get; set; }
 		public static int sleepTimeout { get; set; }
 		public static ScreenOrientation orientation { get; set; }
 
@@ -39,7 +35,6 @@ namespace UnityEngine {
 				Resolution r = new Resolution();
 				r.width = NativeWidth;
 				r.height = NativeHeight;
-				r.refreshRate = 60;
 				return r;
 			}
 		}
@@ -47,7 +42,6 @@ namespace UnityEngine {
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) {
 			Screen.width = width;
 			Screen.height = height;
-			fullScreen = fullscreen;
 		}
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine {
 			s_inFixed = false;
 			s_timeScale = 1f;
 			s_fixedDeltaTime = 0.02f;
-			captureFramerate = 0;
 		}
 
 		internal static double Now { get { return s_inFixed ? s_fixedTime : s_time; } }
@@ -27,7 +26,6 @@ namespace UnityEngine {
 		public static float fixedTime { get { return (float)s_fixedTime; } }
 		public static float realtimeSinceStartup { get { return (float)s_realtime; } }
 		public static int frameCount { get { return s_frameCount; } }
-		public static int captureFramerate { get; set; }
 
 		public static float timeScale {
 			get { return s_timeScale; }
