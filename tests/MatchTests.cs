@@ -141,6 +141,26 @@ public class MatchTests : GameTest {
 	}
 
 	[Fact]
+	public void ChanceAfterAShotWideStillRunsWhenItsShootingWindowOpens() {
+		m_teamID = CreateTeam();
+		Start();
+		StartMatch("LadderEntryView(Clone)");
+		PlayToFullTime();
+		Game.Do("tap " + Result + "m_returnToMenuButton");
+		Game.Do("wait 5");
+
+		// In the next match chance_04, whose ball is played back away from the goal, follows three
+		// chances whose forced kicks went wide: the flick in its window is its shot.
+		StartMatch("LadderEntryView(Clone)");
+		Game.Do("tap UIRoot/IntroView/m_skipButton");
+		WaitUntil(() => FlickControlSystemTom.Instance.FlickEnabled && MatchChanceManager.Instance.m_chance_name == "chance_04", 400);
+		Vector3 end = Game.Find("ShootCamera").GetComponent<Camera>().WorldToScreenPoint(GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 2f, -3f));
+		Game.Flick(new Vector2(end.x, end.y - 0.4f * UnityEngine.Screen.height), new Vector2(end.x, end.y), 0.05f);
+		Game.Do("wait 3");
+		Assert.Equal(1, MatchStateController.Instance.ActiveTeamScore);
+	}
+
+	[Fact]
 	public void FullTimeResolvesTheLadderMatchWithItsPrizeAndReturnsToTheMainMenu() {
 		m_teamID = CreateTeam();
 		NoChanceConverts();

@@ -126,7 +126,9 @@ public static class ChanceScenes {
 
 		BoxCollider pitch = SceneBuilder.Add<BoxCollider>("Pitch", root);
 		pitch.transform.position = new Vector3(0f, -0.5f, 0f);
-		pitch.size = new Vector3(104f, 1f, 68f);
+		// The ground goes on past the lines, farther than any shot carries: a shot off target comes
+		// down on it and its flight ends there, not still falling when the next chance starts.
+		pitch.size = new Vector3(300f, 1f, 300f);
 		MeshRenderer pitchRenderer = pitch.gameObject.AddComponent<MeshRenderer>();
 		pitchRenderer.sharedMaterial = BlankMaterial(night ? "pitch_night" : "pitch_day");
 
