@@ -63,7 +63,7 @@ public class ShopTeamEditTests : GameTest {
 	public void AStorePurchaseIsSentForTheReceiptCheckWhichRefusesIt() {
 		StartWithNewTeam();
 		Game.Do("tap ShopButton");
-		Unibiller.RaisePurchaseCompleteForTest(new PurchaseEvent(new PurchasableItem("diamonds_small", "receipt-1")));
+		Unibiller.RaisePurchaseCompleteForTest(new PurchaseEvent(new PurchasableItem("receipt-1")));
 		Game.Do("wait 1");
 		Assert.Contains("Status: Purchased Failed", Screen());
 		Assert.Contains("Parse: Failed to process purchase", Output.ToString());

@@ -11,13 +11,11 @@ namespace Facebook {
 public delegate void FacebookDelegate(FBResult result);
 
 public class FBResult {
-	public FBResult(string text, string error = null) {
-		Text = text;
+	public FBResult(string error = null) {
 		Error = error;
 	}
 
 	public string Error { get; private set; }
-	public string Text { get; private set; }
 	public Texture2D Texture { get; set; }
 }
 
@@ -62,7 +60,7 @@ public static class FB {
 		PlayerPrefs.Save();
 		Debug.Log("FB: logged in " + TestUserId);
 		if (callback != null) {
-			callback(new FBResult("{\"is_logged_in\":true,\"user_id\":\"" + TestUserId + "\",\"access_token\":\"" + TestAccessToken + "\"}"));
+			callback(new FBResult());
 		}
 	}
 
@@ -72,15 +70,15 @@ public static class FB {
 		PlayerPrefs.Save();
 	}
 
-	// Answers a picture request ("/me/picture...") with a blank texture; other queries get an empty JSON object.
+	// Answers a picture request ("/me/picture...") with a blank texture.
 	public static void API(string query, Facebook.HttpMethod method, FacebookDelegate callback) {
 		if (callback == null) return;
 		if (!IsLoggedIn) {
-			callback(new FBResult("", "not logged in"));
+			callback(new FBResult("not logged in"));
 			return;
 		}
 		// The game asks only for the profile picture.
-		FBResult result = new FBResult("{}");
+		FBResult result = new FBResult();
 		result.Texture = new Texture2D(QueryInt(query, "width", 50), QueryInt(query, "height", 50));
 		callback(result);
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the Parse SDK's client state: keys, the current user, installation and config kept in a file in the data folder.
+// Stand-in for the Parse SDK's client state: the current user, installation and config kept in a file in the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,18 +18,7 @@ namespace Parse {
 				s_currentUser = null;
 				s_currentInstallation = null;
 				s_currentConfig = null;
-				ApplicationId = null;
-				DotnetKey = null;
 			};
-		}
-
-		internal static string ApplicationId { get; private set; }
-
-		internal static string DotnetKey { get; private set; }
-
-		internal static void Initialize(string applicationId, string dotnetKey) {
-			ApplicationId = applicationId;
-			DotnetKey = dotnetKey;
 		}
 
 		static string FilePath {

@@ -77,11 +77,6 @@ namespace Parse {
 			return ParseWire.IsNumber(value) ? Convert.ToInt64(value, CultureInfo.InvariantCulture) : 0;
 		}
 
-		static double D(Dictionary<string, object> row, string key) {
-			object value = F(row, key);
-			return ParseWire.IsNumber(value) ? Convert.ToDouble(value, CultureInfo.InvariantCulture) : 0.0;
-		}
-
 		static string S(Dictionary<string, object> row, string key) {
 			return F(row, key) as string;
 		}

@@ -4,12 +4,10 @@ using System;
 namespace Unibill {
 	public class PurchasableItem {
 		// Host/test-facing constructor (the plug-in builds these from its inventory).
-		public PurchasableItem(string id, string receipt) {
-			Id = id;
+		public PurchasableItem(string receipt) {
 			this.receipt = receipt;
 		}
 
-		public string Id { get; private set; }
 		public string receipt { get; private set; }
 	}
 

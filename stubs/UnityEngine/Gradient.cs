@@ -29,24 +29,12 @@ namespace UnityEngine {
 			m_alphaKeys = new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 		}
 
-		public GradientColorKey[] colorKeys {
-			get { return (GradientColorKey[])m_colorKeys.Clone(); }
-			set {
-				m_colorKeys = (GradientColorKey[])(value ?? new GradientColorKey[0]).Clone();
-				Array.Sort(m_colorKeys, (a, b) => a.time.CompareTo(b.time));
-			}
-		}
-		public GradientAlphaKey[] alphaKeys {
-			get { return (GradientAlphaKey[])m_alphaKeys.Clone(); }
-			set {
-				m_alphaKeys = (GradientAlphaKey[])(value ?? new GradientAlphaKey[0]).Clone();
-				Array.Sort(m_alphaKeys, (a, b) => a.time.CompareTo(b.time));
-			}
-		}
-
+		// Copies of the keys, sorted by time.
 		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) {
-			this.colorKeys = colorKeys;
-			this.alphaKeys = alphaKeys;
+			m_colorKeys = (GradientColorKey[])(colorKeys ?? new GradientColorKey[0]).Clone();
+			Array.Sort(m_colorKeys, (a, b) => a.time.CompareTo(b.time));
+			m_alphaKeys = (GradientAlphaKey[])(alphaKeys ?? new GradientAlphaKey[0]).Clone();
+			Array.Sort(m_alphaKeys, (a, b) => a.time.CompareTo(b.time));
 		}
 
 		// Colour and alpha each blend linearly between their neighbouring keys, clamped at the ends.

@@ -6,7 +6,6 @@ namespace UnityEngine {
 
 	public struct Touch {
 		public Vector2 position { get; set; }
-		public float deltaTime { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -68,7 +67,6 @@ namespace UnityEngine {
 			s_mouseDown = s_mouseUp = false;
 			if (s_pendingTouches.Count > 0) {
 				Touch t = s_pendingTouches.Dequeue();
-				t.deltaTime = Time.unscaledDeltaTime;
 				if (t.phase == TouchPhase.Began) {
 					s_mouseDown = true;
 					s_mouseHeld = true;
@@ -84,7 +82,6 @@ namespace UnityEngine {
 				Touch t = new Touch();
 				t.position = s_position;
 				t.phase = TouchPhase.Stationary;
-				t.deltaTime = Time.unscaledDeltaTime;
 				s_touches = new[] { t };
 			}
 			else {

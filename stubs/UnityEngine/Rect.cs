@@ -20,8 +20,6 @@ namespace UnityEngine {
 		public float xMax { get { return Math.Max(m_x, m_x + m_width); } set { m_width = value - m_x; } }
 		public float yMax { get { return Math.Max(m_y, m_y + m_height); } set { m_height = value - m_y; } }
 
-		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
-		public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
 		public override bool Equals(object other) { return other is Rect && Equals((Rect)other); }
 		public bool Equals(Rect other) { return m_x.Equals(other.m_x) && m_y.Equals(other.m_y) && m_width.Equals(other.m_width) && m_height.Equals(other.m_height); }
 		public override int GetHashCode() { return m_x.GetHashCode() ^ (m_width.GetHashCode() << 2) ^ (m_y.GetHashCode() >> 2) ^ (m_height.GetHashCode() >> 1); }

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine's Screen: a 1280x720 display at 326 dpi; SetResolution changes width and height.
 namespace UnityEngine {
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
 	public struct Resolution {
 		public int width { get; set; }
 		public int height { get; set; }
@@ -19,7 +17,6 @@ namespace UnityEngine {
 			width = NativeWidth;
 			height = NativeHeight;
 			sleepTimeout = SleepTimeout.SystemSetting;
-			orientation = ScreenOrientation.LandscapeLeft;
 		}
 
 		static Screen() { Reset(); }
@@ -28,7 +25,6 @@ namespace UnityEngine {
 		public static int height { get; private set; }
 		public static float dpi { get { return 326f; } }
 		public static int sleepTimeout { get; set; }
-		public static ScreenOrientation orientation { get; set; }
 
 		public static Resolution currentResolution {
 			get {
