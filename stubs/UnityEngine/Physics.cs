@@ -6,14 +6,6 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine {
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
-	[Flags]
-	public enum RigidbodyConstraints {
-		None = 0,
-		FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112,
-		FreezeAll = 126
-	}
-
 	public class Rigidbody : Component {
 		Vector3 m_velocity;
 		Vector3 m_angularVelocity;
@@ -25,7 +17,6 @@ namespace UnityEngine {
 		public bool useGravity = true;
 		public bool isKinematic;
 		public float maxAngularVelocity = 7f;
-		public RigidbodyConstraints constraints;
 		public Quaternion inertiaTensorRotation = Quaternion.identity;
 
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; m_sleeping = false; } }
@@ -59,12 +50,6 @@ namespace UnityEngine {
 			m_velocity *= Mathf.Clamp01(1f - drag * dt);
 			m_angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
 			if (m_angularVelocity.magnitude > maxAngularVelocity) m_angularVelocity = m_angularVelocity.normalized * maxAngularVelocity;
-			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) m_velocity.x = 0f;
-			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) m_velocity.y = 0f;
-			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) m_velocity.z = 0f;
-			if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) m_angularVelocity.x = 0f;
-			if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) m_angularVelocity.y = 0f;
-			if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) m_angularVelocity.z = 0f;
 			Transform t = transform;
 			if (m_velocity != Vector3.zero) t.position = t.position + m_velocity * dt;
 			float speed = m_angularVelocity.magnitude;
@@ -187,7 +172,7 @@ namespace UnityEngine {
 	public class BoxCollider2D : Collider2D { }
 
 	public struct ContactPoint {
-		internal Vector3 m_point, m_normal;
+		internal Vector3 m_point;
 		public Vector3 point { get { return m_point; } }
 	}
 
@@ -347,14 +332,8 @@ namespace UnityEngine {
 
 		static void SendCollision(Collider self, Collider other) {
 			if (!Live(self) || !Live(other)) return;
-			Bounds ob = other.WorldBounds();
-			Vector3 c = self.WorldBounds().center;
-			Vector3 point = ob.ClosestPoint(c);
-			Vector3 normal = c - point;
-			if (normal.sqrMagnitude < 1e-12f) normal = c - ob.center;
-			normal = normal.sqrMagnitude < 1e-12f ? Vector3.up : normal.normalized;
 			ContactPoint cp = new ContactPoint();
-			cp.m_point = point; cp.m_normal = normal;
+			cp.m_point = other.WorldBounds().ClosestPoint(self.WorldBounds().center);
 			Collision col = new Collision();
 			col.m_collider = other;
 			col.m_contacts = new ContactPoint[] { cp };
