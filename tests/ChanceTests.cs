@@ -25,10 +25,14 @@ public class ChanceTests : GameTest {
 	}
 
 	/// <summary>
-	/// Taps the Nth chance and waits for its shooting window.
+	/// Taps the Nth chance (or the replay button) and waits for its shooting window.
 	/// </summary>
 	void PlayToShootingWindow(int chance) {
-		Game.Do("tap " + ChanceButton + "#" + chance);
+		PlayToShootingWindow(ChanceButton + "#" + chance);
+	}
+
+	void PlayToShootingWindow(string button) {
+		Game.Do("tap " + button);
 		for (int i = 0; i < 50 && !FlickControlSystemTom.Instance.FlickEnabled; i++) {
 			Game.Do("wait 0.1");
 		}
@@ -145,10 +149,7 @@ public class ChanceTests : GameTest {
 		for (int i = 0; i < 10; i++) {
 			Game.Do("tap " + ShooterSkill + "/m_LargeStatIncrease");
 		}
-		Game.Do("tap m_ReplayButton");
-		for (int i = 0; i < 50 && !FlickControlSystemTom.Instance.FlickEnabled; i++) {
-			Game.Do("wait 0.1");
-		}
+		PlayToShootingWindow("m_ReplayButton");
 		FlickAt(aim);
 		float highSkillStray = Vector3.Distance(GameData.CurrentActionInput.m_targetPoint, aim);
 		Assert.True(lowSkillStray > highSkillStray + 0.05f);
