@@ -151,13 +151,15 @@ public static class HubListsScene {
 
 	/// <summary>
 	/// A team's name and badge. Only the ladder's fills itself with the active team on Start; the
-	/// other entries fill theirs from their fixture or result.
+	/// other entries fill theirs from their fixture or result. The match scenes' views fill
+	/// themselves with the team they are given.
 	/// </summary>
-	static TeamIDView TeamID(string name, Transform parent, bool initOnStart) {
+	internal static TeamIDView TeamID(string name, Transform parent, bool initOnStart, TeamManager.TeamID teamID = TeamManager.TeamID.Active) {
 		TeamIDView view = SceneBuilder.Add<TeamIDView>(name, parent);
 		SceneBuilder.Set(view, "m_teamName", SceneBuilder.Label("TeamName", view.transform));
 		SceneBuilder.Set(view, "m_badge", SceneBuilder.Add<UISprite>("Badge", view.transform));
 		SceneBuilder.Set(view, "m_initOnStart", initOnStart);
+		SceneBuilder.Set(view, "m_teamID", teamID);
 		return view;
 	}
 

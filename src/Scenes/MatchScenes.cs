@@ -165,8 +165,8 @@ public static class MatchScenes {
 	static void BuildIntroView(Transform parent) {
 		IntroView view = SceneBuilder.Add<IntroView>("IntroView", parent);
 		Transform root = view.transform;
-		TeamID("ActiveTeamID", root, TeamManager.TeamID.Active);
-		TeamID("PassiveTeamID", root, TeamManager.TeamID.Passive);
+		HubListsScene.TeamID("ActiveTeamID", root, true, TeamManager.TeamID.Active);
+		HubListsScene.TeamID("PassiveTeamID", root, true, TeamManager.TeamID.Passive);
 		SceneBuilder.Set(view, "m_skipButton", SceneBuilder.Button("m_skipButton", root, "Skip"));
 		SceneBuilder.AutoWire(view);
 	}
@@ -202,11 +202,11 @@ public static class MatchScenes {
 		stars.SetActive(false);
 
 		GameObject scoreBoard = SceneBuilder.Create("ScoreBoard", root);
-		TeamID("ActiveTeamID", scoreBoard.transform, TeamManager.TeamID.Active);
+		HubListsScene.TeamID("ActiveTeamID", scoreBoard.transform, true, TeamManager.TeamID.Active);
 		ScoreView score = SceneBuilder.Add<ScoreView>("ScoreView", scoreBoard.transform);
 		SceneBuilder.Set(score, "homeTeamScore", SceneBuilder.Label("homeTeamScore", score.transform, "0"));
 		SceneBuilder.Set(score, "awayTeamScore", SceneBuilder.Label("awayTeamScore", score.transform, "0"));
-		TeamID("PassiveTeamID", scoreBoard.transform, TeamManager.TeamID.Passive);
+		HubListsScene.TeamID("PassiveTeamID", scoreBoard.transform, true, TeamManager.TeamID.Passive);
 
 		GameObject topPanel = SceneBuilder.Create("TopPanel", root);
 		SceneBuilder.Label("MatchTitle", topPanel.transform, "LIVE");
@@ -291,21 +291,13 @@ public static class MatchScenes {
 	static void BuildResultView(Transform parent, MatchTimeView timeView, GameObject stateView) {
 		MatchResultView view = SceneBuilder.Add<MatchResultView>("MatchResultView", parent);
 		Transform root = view.transform;
-		SceneBuilder.Set(view, "m_teamIDView1", TeamID("m_teamIDView1", root, TeamManager.TeamID.Active));
-		SceneBuilder.Set(view, "m_teamIDView2", TeamID("m_teamIDView2", root, TeamManager.TeamID.Passive));
+		SceneBuilder.Set(view, "m_teamIDView1", HubListsScene.TeamID("m_teamIDView1", root, true, TeamManager.TeamID.Active));
+		SceneBuilder.Set(view, "m_teamIDView2", HubListsScene.TeamID("m_teamIDView2", root, true, TeamManager.TeamID.Passive));
 		SceneBuilder.Set(view, "m_matchTimeView", timeView);
 		SceneBuilder.Set(view, "m_stateView", stateView);
 		SceneBuilder.Set(view, "m_returnToMenuButton", SceneBuilder.Button("m_returnToMenuButton", root, "Return"));
 		SceneBuilder.Set(view, "m_replayButton", SceneBuilder.Button("m_replayButton", root, "Replay"));
 		SceneBuilder.AutoWire(view);
-	}
-
-	static TeamIDView TeamID(string name, Transform parent, TeamManager.TeamID teamID) {
-		TeamIDView view = SceneBuilder.Add<TeamIDView>(name, parent);
-		SceneBuilder.Set(view, "m_teamName", SceneBuilder.Label("TeamName", view.transform));
-		SceneBuilder.Set(view, "m_badge", SceneBuilder.Add<UISprite>("Badge", view.transform));
-		SceneBuilder.Set(view, "m_teamID", teamID);
-		return view;
 	}
 
 	#endregion
