@@ -40,11 +40,12 @@ public class ChanceTests : GameTest {
 	}
 
 	/// <summary>
-	/// A quick straight swipe up the screen ending where the shoot camera sees the target.
+	/// A straight swipe up the screen, quick unless slower seconds are given, ending where the shoot
+	/// camera sees the target.
 	/// </summary>
-	void FlickAt(Vector3 target) {
+	void FlickAt(Vector3 target, float seconds = 0.05f) {
 		Vector3 end = Game.Find("ShootCamera").GetComponent<Camera>().WorldToScreenPoint(target);
-		Game.Do(string.Format(CultureInfo.InvariantCulture, "flick {0} {1} {2} {3} 0.05", end.x, end.y - 0.4f * UnityEngine.Screen.height, end.x, end.y));
+		Game.Do(string.Format(CultureInfo.InvariantCulture, "flick {0} {1} {2} {3} {4}", end.x, end.y - 0.4f * UnityEngine.Screen.height, end.x, end.y, seconds));
 		Game.Do("wait 3");
 	}
 
@@ -132,6 +133,18 @@ public class ChanceTests : GameTest {
 		Assert.Contains("Goal Score : False", Output.ToString());
 		// The keeper caught it and throws it back out.
 		Assert.Equal(GOALIE_STATE.CLEARANCE_THROW, Goalie.Instance.GoalieState);
+	}
+
+	[Fact]
+	public void ParriedShotGoesOutOnItsOwnSideAndEndsTheChance() {
+		OpenChancePicker();
+		PlayToShootingWindow(1);
+		// A middling swipe inside the post at +z: the keeper dives and pushes it out past that post.
+		FlickAt(GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 1f, 2.3f), 0.2f);
+
+		Assert.Equal(GOALIE_STATE.POST_SAVE_REACTION, Goalie.Instance.GoalieState);
+		Assert.Contains("Goal Score : False", Output.ToString());
+		Assert.True(FlickControlSystemTom.Ball.transform.position.z > 3.66f);
 	}
 
 	[Fact]
