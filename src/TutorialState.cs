@@ -44,9 +44,9 @@ public class TutorialState : MonoBehaviour {
 
 	public string GetKey()
 	{
-		// Without a serialized key, the object name is used lowercased with spaces as underscores,
-		// e.g. "Heal Player" becomes "heal_player".
-		if (m_key == null)
+		// Without a serialized key (left blank), the object name is used lowercased with spaces as
+		// underscores, e.g. "Heal Player" becomes "heal_player".
+		if (string.IsNullOrEmpty (m_key))
 		{
 			m_key = this.name.Replace (" ", "_");
 			m_key = m_key.ToLower ();

@@ -117,6 +117,8 @@ public class TutorialTriggerMainMenuHealPlayer : TutorialCustomTrigger
 	{
 		base.TriggerDestroy ();
 
+		m_targetPlayerView.PlayerOnHeal -= this.HandlePlayerOnHeal;
+
 		if (m_playerCamera != null)
 		{
 			m_playerCamera.gameObject.SetActive(false);

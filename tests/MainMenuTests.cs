@@ -254,6 +254,30 @@ public class MainMenuTests : GameTest {
 	}
 
 	[Fact]
+	public void StatesWithABlankKeyAreStoredUnderTheirOwnNames() {
+		StartWithNewTeam();
+		TutorialManager manager = MonoSingleton<TutorialManager>.Instance;
+		TutorialState[] states = manager.GetComponentsInChildren<TutorialState>(true);
+		foreach (TutorialState state in states) {
+			SceneBuilder.Set(state, "m_key", "");
+		}
+		Assert.Equal(states.Length, manager.GetPerfsFlagData().Count);
+	}
+
+	[Fact]
+	public void AHealTutorialThatEndedIsNotFiredByALaterHeal() {
+		StartWithNewTeam();
+		PlayerPrefs.SetInt("intro", 1);
+		Restart();
+		Assert.Contains("Title: HEAL A PLAYER", Screen());
+		Game.Do("tap QuitButton");
+		int fired = 0;
+		EventDelegate.Add(MonoSingleton<TutorialManager>.Instance.GetComponentInChildren<TutorialTriggerMainMenuHealPlayer>(true).OnTriggered, () => fired++);
+		Game.Do("tap PlayerButton" + Eleven.First(p => p.TeamIndex > 5 && p.CurrentFitnessState != Player.FitnessState.InForm).TeamIndex);
+		Assert.Equal(0, fired);
+	}
+
+	[Fact]
 	public void LosingFocusSchedulesTheTeamHealedNotificationAtTheLatestFitTime() {
 		StartWithNewTeam();
 		Engine.Pause(true);
