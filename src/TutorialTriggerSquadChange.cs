@@ -19,9 +19,9 @@ public class TutorialTriggerSquadChange : TutorialCustomTrigger
 			m_squadView.SortByColumnID(columnID, true);
 		}
 
-		// Elements move after 0.5 s, after the optional sort. If TriggerDestroy runs first,
-		// m_toggle is still null and the restore steps are skipped.
-		LeanTween.delayedCall (0.5f, BringElementsToFront);
+		// Elements move after 0.5 s, after the optional sort. If TriggerDestroy runs first, it
+		// cancels the call, so m_toggle is still null and the restore steps are skipped.
+		LeanTween.delayedCall (gameObject, 0.5f, BringElementsToFront);
 
 		base.TriggerActive ();
 	}
@@ -73,6 +73,8 @@ public class TutorialTriggerSquadChange : TutorialCustomTrigger
 
 	internal override void TriggerDestroy ()
 	{
+		LeanTween.cancel (gameObject);
+
 		if (m_toggle != null)
 		{
 			EventDelegate.Remove (m_toggle.onChange, HandlePlayerToggled);

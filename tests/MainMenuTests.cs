@@ -278,6 +278,17 @@ public class MainMenuTests : GameTest {
 	}
 
 	[Fact]
+	public void SquadTutorialSkippedAtOnceLeavesTheTogglesAsTheyWere() {
+		StartWithNewTeam();
+		Game.Do("tap QuitButton");
+		Game.Do("tap HubButton");
+		// Opened without the console's second of frames, so the skip comes before the toggle is raised.
+		Game.Find("SquadButton").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Game.Do("tap QuitButton");
+		Assert.Single(Game.Find("SquadView").GetComponentsInChildren<SquadEntryView>().Select(row => row.InTeamToggle.GetComponent<UISprite>().depth).Distinct());
+	}
+
+	[Fact]
 	public void LosingFocusSchedulesTheTeamHealedNotificationAtTheLatestFitTime() {
 		StartWithNewTeam();
 		Engine.Pause(true);
