@@ -22,9 +22,11 @@ public class TutorialCursor : MonoBehaviour {
 	{
 		// Alpha from 0 to 0 keeps the touch point invisible; the position and scale tweens are
 		// left as they were.
-		m_tweenTouchAlpha.ResetToBeginning ();
 		m_tweenTouchAlpha.from = 0;
 		m_tweenTouchAlpha.to = 0;
+		// Reset after the values are set, so it samples the new start even when the tween is not
+		// playing.
+		m_tweenTouchAlpha.ResetToBeginning ();
 	}
 
 	public void SetTapMode()

@@ -3,6 +3,7 @@ using UnityEngine;
 public class TutorialTriggerArtPanel : TutorialCustomTrigger 
 {
 #region Class variables
+    [SerializeField]
     private GameObject m_target;
 #endregion
 

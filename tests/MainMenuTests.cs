@@ -289,6 +289,17 @@ public class MainMenuTests : GameTest {
 	}
 
 	[Fact]
+	public void TheCursorsClearModeHidesTheTouchPointAfterASwipe() {
+		StartWithNewTeam();
+		Game.Do("tap ContinueButton");
+		Assert.Contains("Title: SWAP PLAYERS", Screen());
+		Game.Do("wait 2");
+		TutorialCursor cursor = MonoSingleton<TutorialManager>.Instance.tutorial_ui.touch_cursor;
+		cursor.SetClearMode();
+		Assert.Equal(0f, cursor.m_tweenTouchAlpha.value);
+	}
+
+	[Fact]
 	public void LosingFocusSchedulesTheTeamHealedNotificationAtTheLatestFitTime() {
 		StartWithNewTeam();
 		Engine.Pause(true);
