@@ -48,6 +48,11 @@ public class TutorialChanceViewManager : MonoBehaviour {
 		MonoSingleton<TutorialManager>.Instance.tutorial_ui.OnQuit += HandleOnQuit;
 	}
 	
+	void OnDestroy () {
+		// The match event is static, so it would outlive this scene's manager.
+		MatchStateController.MatchEventOccured -= MatchEventOccuredHandler;
+	}
+	
 	private void HandleOnQuit() {
 		// Restore normal time and hold the chance while the mask fades. The flag is cleared only
 		// after the fade, just before the level loads.

@@ -155,9 +155,10 @@ public class TutorialManager : MonoSingleton<TutorialManager> {
 			EndTutorialState();
 			if (m_current_state.OnTutorialComplete != null)
 			{
-				m_current_state.OnTutorialComplete();
-				// Cleared after the call so it runs only once.
+				System.Action callback = m_current_state.OnTutorialComplete;
+				// Cleared before the call so it runs only once, as the call may set another state.
 				m_current_state.OnTutorialComplete = null;
+				callback();
 			}
 		}
 	}

@@ -143,6 +143,13 @@ public class TutorialTriggerPlayerSwap : TutorialCustomTrigger
 	{
 		base.TriggerDestroy ();
 
+		// A step ended before the drop or the swap leaves none of its handlers behind.
+		playerB.PlayerOnDrop -= this.HandlePlayerOnDrop;
+		playerA.PlayerOnDrop -= this.HandlePlayerOnDrop;
+		playerA.PlayerOnDragStart -= this.HandlePlayerOnDragStart;
+		playerB.PlayerOnDragStart -= this.HandlePlayerOnDragStart;
+		teamView.OnSwapPlayersComplete -= this.Fire;
+
 		foreach (PlayerView pView in teamView.PlayerViews) {
 			if (pView == playerA || pView == playerB)
 			{
