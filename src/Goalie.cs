@@ -831,8 +831,8 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 					{
 						m_shuffle_anim_controller.DisableShuffling();
 						// Dive side is decided again here, from the goalie's position at dive
-						// time.
-						m_current_save.DivingRight = m_ball_shot_target_base.z < m_tranform.position.z;
+						// time, the same way GoalieAnimInRangeTime planned it.
+						m_current_save.DivingRight = m_tranform.position.z < m_ball_shot_target_base.z;
 						string saved_animation  = (m_current_save.DivingRight ? m_current_anim.m_animation_right : m_current_anim.m_animation_left).name;
 						
 						m_target_goalie_rotation = Quaternion.Euler(0, -90 - m_current_save.DiveRotationAngle, 0);

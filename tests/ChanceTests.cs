@@ -41,12 +41,12 @@ public class ChanceTests : GameTest {
 
 	/// <summary>
 	/// A straight swipe up the screen, quick unless slower seconds are given, ending where the shoot
-	/// camera sees the target.
+	/// camera sees the target; then 3 seconds more unless told otherwise.
 	/// </summary>
-	void FlickAt(Vector3 target, float seconds = 0.05f) {
+	void FlickAt(Vector3 target, float seconds = 0.05f, float wait = 3f) {
 		Vector3 end = Game.Find("ShootCamera").GetComponent<Camera>().WorldToScreenPoint(target);
 		Game.Do(string.Format(CultureInfo.InvariantCulture, "flick {0} {1} {2} {3} {4}", end.x, end.y - 0.4f * UnityEngine.Screen.height, end.x, end.y, seconds));
-		Game.Do("wait 3");
+		Game.Do(string.Format(CultureInfo.InvariantCulture, "wait {0}", wait));
 	}
 
 	[Fact]
@@ -140,7 +140,11 @@ public class ChanceTests : GameTest {
 		OpenChancePicker();
 		PlayToShootingWindow(1);
 		// A middling swipe inside the post at +z: the keeper dives and pushes it out past that post.
-		FlickAt(GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 1f, 2.3f), 0.2f);
+		FlickAt(GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 1f, 2.3f), 0.2f, 0f);
+		// He faces the shot, so +z is on his right: he dives the way he planned, to his right.
+		Assert.Equal(GOALIE_STATE.SAVE_ACTION, Goalie.Instance.GoalieState);
+		Assert.True(Game.Find("Goalkeeper").GetComponentInChildren<Animation>()["gk_dive_high_right"].enabled);
+		Game.Do("wait 3");
 
 		Assert.Equal(GOALIE_STATE.POST_SAVE_REACTION, Goalie.Instance.GoalieState);
 		Assert.Contains("Goal Score : False", Output.ToString());

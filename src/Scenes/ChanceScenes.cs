@@ -323,11 +323,12 @@ public static class ChanceScenes {
 		goalie.m_skill_level = 50f;
 		goalie.m_goal_covering_base_point = new Vector3(53.8f, 0f, 0f);
 		goalie.m_covering_distance_offset = 2.8f;
-		// He dives right for a shot at -z and left for one at +z; a parry goes out on that side.
-		goalie.m_ball_basic_deflection_target_left = new Vector3(40f, 2f, 8f);
-		goalie.m_ball_basic_deflection_target_right = new Vector3(40f, 2f, -8f);
-		goalie.m_ball_posts_deflection_target_left = new Vector3(48f, 1f, 12f);
-		goalie.m_ball_posts_deflection_target_right = new Vector3(48f, 1f, -12f);
+		// He faces -x, so he dives right for a shot at +z and left for one at -z; a parry goes out
+		// on that side.
+		goalie.m_ball_basic_deflection_target_left = new Vector3(40f, 2f, -8f);
+		goalie.m_ball_basic_deflection_target_right = new Vector3(40f, 2f, 8f);
+		goalie.m_ball_posts_deflection_target_left = new Vector3(48f, 1f, -12f);
+		goalie.m_ball_posts_deflection_target_right = new Vector3(48f, 1f, 12f);
 		goalie.m_ball_deflection_target_over_bar = new Vector3(54f, 4f, 0f);
 		// The throw after a catch, out in front of him.
 		goalie.m_goalie_throw_ball_force = new Vector3(0f, 4f, 10f);
