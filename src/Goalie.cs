@@ -404,8 +404,8 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 	}
 	
 	/// <summary>
-	/// Runs the analysis with the cache-mode flag set. If a reaction delay is pending, OnGoalShot
-	/// only starts the coroutine, and the analysis runs later with the flag already cleared.
+	/// Runs the analysis with the cache-mode flag set, at once even if a reaction delay is
+	/// pending.
 	/// </summary>
 	public void MethodCacheOnGoalShot()
 	{
@@ -443,8 +443,8 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 	void OnGoalShot()
 	{
 		// The first kick after a reset is deferred through ReactionDelay and comes back here once
-		// the delay has run.
-		if (m_reaction_delay_temp > 0.0f)
+		// the delay has run. A cache pass runs at once and leaves the delay pending.
+		if (m_reaction_delay_temp > 0.0f && !GameData.IS_METHOD_CACHE_MODE)
 		{
 			StartCoroutine (ReactionDelay());
 			return;

@@ -224,4 +224,17 @@ public class ChanceTests : GameTest {
 	}
 
 	#endregion
+
+	#region The chance's own classes
+
+	[Fact]
+	public void KeeperCachePassRunsAtOnceWithItsReactionDelayPending() {
+		CreateTeam();
+		Start(GameData.SCENE_NAME_TUTORIAL);
+
+		Assert.Single(Output.ToString().Split('\n'), line => line.Contains("OnGoalShot"));
+		Assert.DoesNotContain("Coroutine couldn't be started", Output.ToString());
+	}
+
+	#endregion
 }
