@@ -183,7 +183,7 @@ public class MatchChanceManager : MonoBehaviour
             if(lookTargetList == null)
             {
                 GameObject targetListGO = new GameObject("TargetList");
-                targetListGO.AddComponent<LookTargetList>();
+                lookTargetList = targetListGO.AddComponent<LookTargetList>();
             }
         }
 
@@ -441,10 +441,6 @@ public class MatchChanceManager : MonoBehaviour
             if (player_data.ContainsKey("player_hash") && (int) player_data["player_hash"].Number == supporting_player_hash)
             {
                 SetSupportingPlayer(new_player_data);
-            }
-            else
-            {
-                SetSupportingPlayer(null);
             }
 
         });

@@ -228,6 +228,18 @@ public class ChanceTests : GameTest {
 	#region The chance's own classes
 
 	[Fact]
+	public void ImportedChanceKeepsItsSupportingPlayerWhereverHeIsListed() {
+		OpenChancePicker();
+		JSONObject chance = JSONObject.Parse(GameData.Instance.GetMatchChanceDataByName("chance_01").ToString());
+		chance["supporting_player_hash"] = 2;
+		chance["attacking_team_players"].Array[1].Obj["player_hash"] = 2;
+		MatchChanceManager.Instance.ImportMatchChance(chance);
+
+		MatchTeam attackers = MatchChanceManager.Instance.m_attacking_team;
+		Assert.Same(attackers.GetPlayer((OUTFIELD_PLAYER_POSITIONS)5), MatchChanceManager.Instance.SupportingPlayer);
+	}
+
+	[Fact]
 	public void KeeperCachePassRunsAtOnceWithItsReactionDelayPending() {
 		CreateTeam();
 		Start(GameData.SCENE_NAME_TUTORIAL);
