@@ -33,9 +33,10 @@ public class MatchChanceView : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Detaches the same three handlers attached in Start.
+	/// Detaches the same three handlers attached in Start, once the view is gone, so they still
+	/// answer after the view is switched off and on again.
 	/// </summary>
-	private void OnDisable() {
+	private void OnDestroy() {
 		FlickControlSystemTom.Instance.m_OnShootEnabled -= HandleShotEnabled;
 		MatchChanceManager.Instance.MatchChanceStarted -= Reset;
 		MatchChanceManager.Instance.GoalScoredEvent -= HandleGoalScored;
