@@ -510,8 +510,9 @@ public class Parabola : MonoBehaviour {
 	
 	public void GetImpactPoint(float y, out Vector3 point, out float tof)
 	{
-		// Ground flight time is the positive root of h + v_y*t - g*t²/2 = 0, which reduces to
-		// 2*v_y/g when the start height is 0. For example, v_y = 5.07 gives about 1.03 s.
+		// Flight time down to height y is the positive root of (h - y) + v_y*t - g*t²/2 = 0, which
+		// reduces to 2*v_y/g when the start height and y are both 0. For example, v_y = 5.07 gives
+		// about 1.03 s.
 		if(y == 0 && m_start_pos.y == 0)
 		{
 			tof =  2*m_speed * Mathf.Sin(m_theta* Mathf.PI/180) / m_gravity;
@@ -519,7 +520,7 @@ public class Parabola : MonoBehaviour {
 		else
 		{
 			float v = m_speed * Mathf.Sin(m_theta* Mathf.PI/180);
-			tof = (v + Mathf.Sqrt(v*v + 2*m_gravity*m_start_pos.y)) / m_gravity;
+			tof = (v + Mathf.Sqrt(v*v + 2*m_gravity*(m_start_pos.y - y))) / m_gravity;
 		}
 
 		

@@ -264,6 +264,21 @@ public class ChanceTests : GameTest {
 	}
 
 	[Fact]
+	public void ImpactPointIsWhereTheFlightComesDownToTheAskedHeight() {
+		Prepare();
+		GameObject go = new GameObject("Ball");
+		go.AddComponent<Rigidbody>();
+		SoccerBall ball = go.AddComponent<SoccerBall>();
+		ball.Speed = 10f;
+		ball.CalculateTrajectory(Vector3.right, 45f, 0f);
+		Vector3 point;
+		float time;
+		ball.GetImpactPoint(1f, out point, out time);
+
+		Assert.Equal(1f, point.y, 3);
+	}
+
+	[Fact]
 	public void KeeperCachePassRunsAtOnceWithItsReactionDelayPending() {
 		CreateTeam();
 		Start(GameData.SCENE_NAME_TUTORIAL);
