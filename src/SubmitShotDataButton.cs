@@ -46,8 +46,9 @@ public class SubmitShotDataButton : MonoBehaviour {
 	{
 		if(m_automatic_mode)
 		{
-			// Shows the button and starts a hide timer of m_button_active_duration seconds.
-			StopCoroutine(HideButtonAfterDuration());
+			// Shows the button and starts a hide timer of m_button_active_duration seconds, in
+			// place of any timer still running from earlier shot data.
+			StopAllCoroutines();
 			NGUITools.SetActiveSelf(cachedGameObject, true);		
 			StartCoroutine(HideButtonAfterDuration());
 		}

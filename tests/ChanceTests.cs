@@ -223,6 +223,19 @@ public class ChanceTests : GameTest {
 		Assert.Equal("chance_01", kept[19].Obj["matchChanceId"].Str);
 	}
 
+	[Fact]
+	public void AutomaticSubmitButtonStaysItsFullTimeAfterTheLatestShotData() {
+		OpenChancePicker();
+		Game.Find("m_submitShotDataButton").GetComponent<SubmitShotDataButton>().m_automatic_mode = true;
+		GameData.CurrentActionShotDataAdded();
+		Game.Do("wait 3");
+		GameData.CurrentActionShotDataAdded();
+		Game.Do("wait 3");
+		Assert.Contains("m_submitShotDataButton", Screen());
+		Game.Do("wait 3");
+		Assert.DoesNotContain("m_submitShotDataButton", Screen());
+	}
+
 	#endregion
 
 	#region The chance's own classes
