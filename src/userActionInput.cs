@@ -107,8 +107,7 @@ public class UserActionInput
         m_goaliePosition = Helper.ToVector3(json_data["goaliePosition"]);
         // Rotations are passed as .Obj, while vectors are passed as the JSON value itself.
         m_goalieRotation = Helper.JSONtoQuaternion(json_data["goalieRotation"].Obj);
-        // Truncated to an int on import, e.g. an exported 3.7 comes back as 3.
-        m_goalieSkill = (int)json_data["goalieSkill"].Number;
+        m_goalieSkill = (float)json_data["goalieSkill"].Number;
         m_goalieTargetPosition = Helper.ToVector3(json_data["goalieTargetPosition"]);
         m_goalieTargetRotation = Helper.JSONtoQuaternion(json_data["goalieTargetRotation"].Obj);
     }

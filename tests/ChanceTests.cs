@@ -206,7 +206,7 @@ public class ChanceTests : GameTest {
 		CreateTeam();
 		JSONArray stored = new JSONArray();
 		for (int i = 0; i < 20; i++) {
-			stored.Add(new UserActionInput() { m_matchChanceId = "old_" + i }.ExportData());
+			stored.Add(new UserActionInput() { m_matchChanceId = "old_" + i, m_goalieSkill = 42.5f }.ExportData());
 		}
 		PlayerPrefs.SetString("WRF_UserActionInputs", stored.ToString());
 		Start();
@@ -220,6 +220,7 @@ public class ChanceTests : GameTest {
 		JSONArray kept = JSONArray.Parse(PlayerPrefs.GetString("WRF_UserActionInputs"));
 		Assert.Equal(20, kept.Count);
 		Assert.Equal("old_1", kept[0].Obj["matchChanceId"].Str);
+		Assert.Equal(42.5, kept[0].Obj["goalieSkill"].Number);
 		Assert.Equal("chance_01", kept[19].Obj["matchChanceId"].Str);
 	}
 
