@@ -89,6 +89,7 @@ public class DebugView : MonoBehaviour
             NGUITools.SetActiveSelf(m_debugMenuButtonGO, false);
             if (m_contentsGO.activeInHierarchy)
             {
+                m_isVisible = false;
                 NGUITools.SetActiveSelf(m_contentsGO, false);
             }
         }

@@ -173,7 +173,7 @@ public class SoccerBall : Parabola
 						
 						
 						// launch event to say that the ball has been kicked despite it being removed by collision
-						if(m_ballkick_end_callback != null && !FlickControlSystemTom.Instance.FlickEnabled) 
+						if(m_ballkick_end_callback != null && (FlickControlSystemTom.Instance == null || !FlickControlSystemTom.Instance.FlickEnabled)) 
 							m_ballkick_end_callback(m_rigidbody);
 					}
 				}
@@ -347,7 +347,8 @@ public class SoccerBall : Parabola
 	{
 		StopAllCoroutines();
 		// Restores the trail tint to the grey that SetupBallTrail fades from.
-		m_ballTrailMaterial.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, 0.5f));
+		if(m_ballTrailMaterial != null)
+			m_ballTrailMaterial.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, 0.5f));
 	}
 	
 	//====================================
