@@ -404,8 +404,8 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 	}
 	
 	/// <summary>
-	/// Runs the analysis with the cache-mode flag set. If a reaction delay is pending, OnGoalShot
-	/// only starts the coroutine, and the analysis runs later with the flag already cleared.
+	/// Runs the analysis with the cache-mode flag set, at once even if a reaction delay is
+	/// pending.
 	/// </summary>
 	public void MethodCacheOnGoalShot()
 	{
@@ -443,8 +443,8 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 	void OnGoalShot()
 	{
 		// The first kick after a reset is deferred through ReactionDelay and comes back here once
-		// the delay has run.
-		if (m_reaction_delay_temp > 0.0f)
+		// the delay has run. A cache pass runs at once and leaves the delay pending.
+		if (m_reaction_delay_temp > 0.0f && !GameData.IS_METHOD_CACHE_MODE)
 		{
 			StartCoroutine (ReactionDelay());
 			return;
@@ -831,8 +831,8 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 					{
 						m_shuffle_anim_controller.DisableShuffling();
 						// Dive side is decided again here, from the goalie's position at dive
-						// time.
-						m_current_save.DivingRight = m_ball_shot_target_base.z < m_tranform.position.z;
+						// time, the same way GoalieAnimInRangeTime planned it.
+						m_current_save.DivingRight = m_tranform.position.z < m_ball_shot_target_base.z;
 						string saved_animation  = (m_current_save.DivingRight ? m_current_anim.m_animation_right : m_current_anim.m_animation_left).name;
 						
 						m_target_goalie_rotation = Quaternion.Euler(0, -90 - m_current_save.DiveRotationAngle, 0);

@@ -41,12 +41,12 @@ public class ChanceTests : GameTest {
 
 	/// <summary>
 	/// A straight swipe up the screen, quick unless slower seconds are given, ending where the shoot
-	/// camera sees the target.
+	/// camera sees the target; then 3 seconds more unless told otherwise.
 	/// </summary>
-	void FlickAt(Vector3 target, float seconds = 0.05f) {
+	void FlickAt(Vector3 target, float seconds = 0.05f, float wait = 3f) {
 		Vector3 end = Game.Find("ShootCamera").GetComponent<Camera>().WorldToScreenPoint(target);
 		Game.Do(string.Format(CultureInfo.InvariantCulture, "flick {0} {1} {2} {3} {4}", end.x, end.y - 0.4f * UnityEngine.Screen.height, end.x, end.y, seconds));
-		Game.Do("wait 3");
+		Game.Do(string.Format(CultureInfo.InvariantCulture, "wait {0}", wait));
 	}
 
 	[Fact]
@@ -140,7 +140,11 @@ public class ChanceTests : GameTest {
 		OpenChancePicker();
 		PlayToShootingWindow(1);
 		// A middling swipe inside the post at +z: the keeper dives and pushes it out past that post.
-		FlickAt(GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 1f, 2.3f), 0.2f);
+		FlickAt(GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 1f, 2.3f), 0.2f, 0f);
+		// He faces the shot, so +z is on his right: he dives the way he planned, to his right.
+		Assert.Equal(GOALIE_STATE.SAVE_ACTION, Goalie.Instance.GoalieState);
+		Assert.True(Game.Find("Goalkeeper").GetComponentInChildren<Animation>()["gk_dive_high_right"].enabled);
+		Game.Do("wait 3");
 
 		Assert.Equal(GOALIE_STATE.POST_SAVE_REACTION, Goalie.Instance.GoalieState);
 		Assert.Contains("Goal Score : False", Output.ToString());
@@ -202,7 +206,7 @@ public class ChanceTests : GameTest {
 		CreateTeam();
 		JSONArray stored = new JSONArray();
 		for (int i = 0; i < 20; i++) {
-			stored.Add(new UserActionInput() { m_matchChanceId = "old_" + i }.ExportData());
+			stored.Add(new UserActionInput() { m_matchChanceId = "old_" + i, m_goalieSkill = 42.5f }.ExportData());
 		}
 		PlayerPrefs.SetString("WRF_UserActionInputs", stored.ToString());
 		Start();
@@ -216,7 +220,85 @@ public class ChanceTests : GameTest {
 		JSONArray kept = JSONArray.Parse(PlayerPrefs.GetString("WRF_UserActionInputs"));
 		Assert.Equal(20, kept.Count);
 		Assert.Equal("old_1", kept[0].Obj["matchChanceId"].Str);
+		Assert.Equal(42.5, kept[0].Obj["goalieSkill"].Number);
 		Assert.Equal("chance_01", kept[19].Obj["matchChanceId"].Str);
+	}
+
+	[Fact]
+	public void AutomaticSubmitButtonStaysItsFullTimeAfterTheLatestShotData() {
+		OpenChancePicker();
+		Game.Find("m_submitShotDataButton").GetComponent<SubmitShotDataButton>().m_automatic_mode = true;
+		GameData.CurrentActionShotDataAdded();
+		Game.Do("wait 3");
+		GameData.CurrentActionShotDataAdded();
+		Game.Do("wait 3");
+		Assert.Contains("m_submitShotDataButton", Screen());
+		Game.Do("wait 3");
+		Assert.DoesNotContain("m_submitShotDataButton", Screen());
+	}
+
+	#endregion
+
+	#region The chance's own classes
+
+	[Fact]
+	public void MatchChanceOverlayShowsTheGoalAfterItIsSwitchedOffAndOn() {
+		CreateTeam();
+		Start();
+		Game.Do("tap HubButton");
+		Game.Do("tap FixturesButton");
+		Game.Do("wait 2");
+		Game.Do("tap UIRoot/Hub/HubTabs/FixturesView/ScrollView/Grid/LadderEntryView(Clone)/m_playFixtureButton");
+		Game.Do("wait 2");
+		Game.Do("tap AcceptChallengeButton");
+		Game.Do("wait 3");
+		Game.Do("tap UIRoot/IntroView/m_skipButton");
+		GameObject overlay = Game.Find("MatchChanceView");
+		overlay.SetActive(false);
+		overlay.SetActive(true);
+		for (int i = 0; i < 400 && !FlickControlSystemTom.Instance.FlickEnabled; i++) {
+			Game.Do("wait 0.5");
+		}
+		FlickAt(GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 2f, -3f));
+
+		Assert.Equal(1, MatchStateController.Instance.ActiveTeamScore);
+		Assert.Equal("GOAL!!!", overlay.GetComponentInChildren<EffectManager>().Text);
+	}
+
+	[Fact]
+	public void ImportedChanceKeepsItsSupportingPlayerWhereverHeIsListed() {
+		OpenChancePicker();
+		JSONObject chance = JSONObject.Parse(GameData.Instance.GetMatchChanceDataByName("chance_01").ToString());
+		chance["supporting_player_hash"] = 2;
+		chance["attacking_team_players"].Array[1].Obj["player_hash"] = 2;
+		MatchChanceManager.Instance.ImportMatchChance(chance);
+
+		MatchTeam attackers = MatchChanceManager.Instance.m_attacking_team;
+		Assert.Same(attackers.GetPlayer((OUTFIELD_PLAYER_POSITIONS)5), MatchChanceManager.Instance.SupportingPlayer);
+	}
+
+	[Fact]
+	public void ImpactPointIsWhereTheFlightComesDownToTheAskedHeight() {
+		Prepare();
+		GameObject go = new GameObject("Ball");
+		go.AddComponent<Rigidbody>();
+		SoccerBall ball = go.AddComponent<SoccerBall>();
+		ball.Speed = 10f;
+		ball.CalculateTrajectory(Vector3.right, 45f, 0f);
+		Vector3 point;
+		float time;
+		ball.GetImpactPoint(1f, out point, out time);
+
+		Assert.Equal(1f, point.y, 3);
+	}
+
+	[Fact]
+	public void KeeperCachePassRunsAtOnceWithItsReactionDelayPending() {
+		CreateTeam();
+		Start(GameData.SCENE_NAME_TUTORIAL);
+
+		Assert.Single(Output.ToString().Split('\n'), line => line.Contains("OnGoalShot"));
+		Assert.DoesNotContain("Coroutine couldn't be started", Output.ToString());
 	}
 
 	#endregion
