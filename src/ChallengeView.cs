@@ -183,12 +183,13 @@ public class ChallengeView : MonoBehaviour
 	/// </summary>
 	private void HandleAcceptChallengeClick()
 	{
-		// Both the button and timer expiry reach this method. Disabling both buttons first means
-		// the match can be started only once.
+		// Both the button and timer expiry reach this method. Disabling both buttons and stopping
+		// the timer first means the match can be started only once.
 		if (MonoSingleton<TeamManager>.IsInitialized)
 		{
 			m_acceptChallengeButton.isEnabled = false;
 			m_skipOpponentButton.isEnabled = false;
+			m_timer.StopTimer();
 
 			// Make sure the game isn't in debug mode
 			GameData.IsDebugMode = false;	

@@ -78,10 +78,13 @@ public class MatchTests : GameTest {
 		Assert.Contains("ChallengeView/Coins: 950", Screen());
 		Assert.Equal(950L, Team(m_teamID)["coins"]);
 
+		// Accepted as the countdown reaches 0s: its expiry does not start the match again.
+		WaitUntil(() => Screen().Contains("ChallengeView/Countdown: 0s"), 40);
 		Game.Do("tap AcceptChallengeButton");
 		Game.Do("wait 3");
 		Assert.Equal(GameData.SCENE_NAME_MATCHCHANCE_LEVEL, Application.loadedLevelName);
 		Assert.Contains("IntroView/PassiveTeamID/TeamName: " + second, Screen());
+		Assert.Single(Engine.LogLines, l => l.Contains("startLadderMatch"));
 	}
 
 	[Fact]
