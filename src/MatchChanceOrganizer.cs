@@ -305,11 +305,13 @@ public class MatchChanceOrganizer : MonoSingleton<MatchChanceOrganizer>
     }
 
     /// <summary>
-    /// Throws if the index is at or beyond the number of groups Split produced.
+    /// A tier at or beyond the number of groups Split produced takes the last group. An empty list
+    /// has no group, so it throws.
     /// </summary>
     public List<string> GetRangeByTierIndex(List<string> orderedChanceNames, int tierIndexToGet)
     {
-        return Split(orderedChanceNames)[tierIndexToGet];
+        List<List<string>> ranges = Split(orderedChanceNames);
+        return ranges[Mathf.Clamp(tierIndexToGet, 0, ranges.Count - 1)];
     }
 
     /// <summary>
@@ -396,8 +398,9 @@ public class MatchChanceOrganizer : MonoSingleton<MatchChanceOrganizer>
     {
         string chanceName = MatchChanceManager.Instance.m_chance_name;
 
-        // Names are recorded once so SaveMatchStats saves each played chance a single time.
-        if(m_globalMatchChanceStats.Count != 0)
+        // Names are recorded once so SaveMatchStats saves each played chance a single time. A
+        // chance with no server row has no global counts.
+        if(m_globalMatchChanceStats.ContainsKey(chanceName))
         {
             if (!m_matchChancesPlayedNames.Contains(chanceName))
                 m_matchChancesPlayedNames.Add(chanceName);

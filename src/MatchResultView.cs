@@ -3,7 +3,7 @@ using DarkTonic.MasterAudio;
 using System.Collections.Generic;
 
 /// <summary>
-/// Starts hidden and shows itself only once a finished match resolves successfully. While the match
+/// Starts hidden and shows itself once the resolution of a finished match ends. While the match
 /// runs it gathers scorer lines from goal events.
 /// </summary>
 public class MatchResultView : MonoBehaviour
@@ -83,11 +83,10 @@ public class MatchResultView : MonoBehaviour
         switch (matchEvent)
         {
             case MatchStateController.MatchEvent.MatchEnded:
-                // The view is filled in and shown only when resolution succeeds. On failure this
-                // handler does nothing, so the spinner is not hidden here.
+                // The view is filled in and shown once resolution ends. A failed resolution awards
+                // nothing, so both prizes show 0.
                 MonoSingleton<MatchStateController>.Instance.ResolveMatchResult(delegate(bool isSuccessful, Dictionary<string, int> prizeDetails)
                 {
-                    if (isSuccessful)
                     {
                         NGUITools.SetActiveSelf(m_loadingSpinner, false);
                         MonoSingleton<CrowdSoundManager>.Instance.PlayResultsCrowdSounds();
@@ -217,7 +216,8 @@ public class MatchResultView : MonoBehaviour
     void ReturnToMenu()
     {
         // Both buttons stay disabled while the active team loads so that repeated taps cannot
-        // start a second load. They are re-enabled only if loading fails.
+        // start a second load. They are re-enabled only if loading fails, replay only where the
+        // device supports it.
         m_returnToMenuButton.isEnabled = false;
         m_replayButton.isEnabled = false;
         StartCoroutine(MonoSingleton<TeamManager>.Instance.LoadActiveTeam(delegate(bool isActiveTeamLoaded)
@@ -243,7 +243,7 @@ public class MatchResultView : MonoBehaviour
             else
             {
                 m_returnToMenuButton.isEnabled = true;
-                m_replayButton.isEnabled = true;
+                m_replayButton.isEnabled = Helper.IsDeviceSupportedByEveryplay();
             }
         }));
     }

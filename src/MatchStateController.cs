@@ -870,6 +870,12 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 		if (task.IsFaulted || task.IsCanceled) 
 		{
 			Debug.LogError("Parse: Failed to resolve match");
+
+			// Nothing was awarded, but the caller and listeners still learn that the match is over.
+			if (taskSuccessful != null) {
+				taskSuccessful(false, new Dictionary<string, int> { { "reputation", 0 }, { "coins", 0 } });
+			}
+			FireMatchEvent(MatchEvent.MatchResolved);
 		}
 		else 
 		{

@@ -197,6 +197,40 @@ public class MatchTests : GameTest {
 	}
 
 	[Fact]
+	public void ChanceWithoutAServerRowAndFewerChancesThanTiersPlayAndAFailedResolveStillShowsTheResult() {
+		m_teamID = CreateTeam();
+		NoChanceConverts();
+		// The server has no row for chance_05, so the global table holds four chances for five
+		// tiers; the team has played the others three times each, so its own table holds the same
+		// four and chance_05 is its unplayed chance.
+		Dictionary<string, object> row = ParseServerStore.Objects("MatchChance").Single(c => (string)c["name"] == "chance_05");
+		ParseServerStore.Put("MatchChance", new Dictionary<string, object> { { "objectId", row["objectId"] }, { "name", "chance_retired" } });
+		Dictionary<string, object> stats = new Dictionary<string, object> { { "chance_05", new Dictionary<string, object> { { "timesPlayed", 0 }, { "timesConverted", 0 } } } };
+		foreach (string name in new[] { "chance_01", "chance_02", "chance_03", "chance_04" }) {
+			stats[name] = new Dictionary<string, object> { { "timesPlayed", 3 }, { "timesConverted", 1 } };
+		}
+		ParseServerStore.Put("Team", new Dictionary<string, object> { { "objectId", m_teamID }, { "matchChanceStats", stats } });
+		Start();
+		StartMatch("LadderEntryView(Clone)");
+		int results = ParseServerStore.Objects("MatchResult").Count;
+		Game.Do("tap UIRoot/IntroView/m_skipButton");
+		WaitUntil(() => MatchStateController.Instance.CurrentMinute >= 85, 400);
+		Assert.True(Convert.ToInt32(TeamManager.ActiveTeam.GetMatchChanceStat("chance_05")["timesPlayed"]) > 0);
+
+		// The connection drops before full time: the result shows without a prize.
+		Game.Do("network off");
+		WaitUntil(() => Screen().Contains(Result + "m_returnToMenuButton"), 60);
+		Assert.Contains(Result + "m_coinsAwardedLabel: 0", Screen());
+		Assert.Contains(Result + "m_reputationAwardedLabel: 0", Screen());
+		Assert.Equal(results, ParseServerStore.Objects("MatchResult").Count);
+		Assert.DoesNotContain(Engine.LogLines, l => l.Contains("Exception"));
+		Game.Do("network on");
+		Game.Do("tap " + Result + "m_returnToMenuButton");
+		Game.Do("wait 5");
+		Assert.Equal(GameData.SCENE_NAME_MAIN_LEVEL, Application.loadedLevelName);
+	}
+
+	[Fact]
 	public void DrawnCupMatchIsSettledByTheForcedChanceAndTheFixtureGetsItsResult() {
 		m_teamID = CreateTeam();
 		NoChanceConverts();
