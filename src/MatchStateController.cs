@@ -576,8 +576,10 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 					}
 				}
 				// Built after the tallies so listeners receive the updated score.
+				// A passive goal may have no shooter (a chance without positions, or a forced
+				// cup-draw goal before any passive card), so its name is then empty.
 				args = new object[] { 
-					isActiveTeamScoring ? m_activeTeamShootingPlayer.Name : m_passiveTeamShootingPlayer.Name,
+					isActiveTeamScoring ? m_activeTeamShootingPlayer.Name : (m_passiveTeamShootingPlayer != null ? m_passiveTeamShootingPlayer.Name : string.Empty),
 					isActiveTeamScoring ? m_activeTeam.Name : m_passiveTeam.Name,
 					m_activeTeamScore,
 					m_passiveTeamScore,
@@ -628,7 +630,9 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 				int playerPosition = 1;
 				int supportingPlayerPosition = 1;
 				
-				m_activeTeamShootingPlayer = null;
+				// A chance without a shooter position is taken by the player at the default
+				// position, since the build-up and the goal name the shooter.
+				m_activeTeamShootingPlayer = TeamManager.ActiveTeam.MatchDayPlayers[playerPosition];
 				m_activeTeamAssistingPlayer = null;
 				
 				// We need to decide the player who will score. We need to determine whether a supporting player exist to assist in this goal

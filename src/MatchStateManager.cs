@@ -111,15 +111,17 @@ public class MatchStateManager : MonoSingleton<MatchStateManager>
 
     private void SetConfigValues()
     {
+        // Without the config singleton (Awake order is not fixed) every setting takes its default.
+        Dictionary<string, object> sceneConfig = new Dictionary<string, object>();
         if (MonoSingleton<ConfigData>.IsInitialized)
         {
-            Dictionary<string, object> sceneConfig = ConfigData.GetConfigData<Dictionary<string, object>>("matchSimClient", new Dictionary<string, object>());
-            m_numOfCards = ConfigData.GetValue<int>(sceneConfig, "NumberOfCards", 20);
-            m_numOfChances = ConfigData.GetValue<int>(sceneConfig, "NumberOfChances", 10);
-            m_minNumOfChances = ConfigData.GetValue<int>(sceneConfig, "MinNumberOfChances", 2);
-            m_numOfDifficultyTiers = ConfigData.GetValue<int>(sceneConfig, "NumberOfDifficultyTiers", 5);
-            m_midfieldWinStep = ConfigData.GetValue<int>(sceneConfig, "MidfieldWinStep", 20);
+            sceneConfig = ConfigData.GetConfigData<Dictionary<string, object>>("matchSimClient", new Dictionary<string, object>());
         }
+        m_numOfCards = ConfigData.GetValue<int>(sceneConfig, "NumberOfCards", 20);
+        m_numOfChances = ConfigData.GetValue<int>(sceneConfig, "NumberOfChances", 10);
+        m_minNumOfChances = ConfigData.GetValue<int>(sceneConfig, "MinNumberOfChances", 2);
+        m_numOfDifficultyTiers = ConfigData.GetValue<int>(sceneConfig, "NumberOfDifficultyTiers", 5);
+        m_midfieldWinStep = ConfigData.GetValue<int>(sceneConfig, "MidfieldWinStep", 20);
     }
 
     private void InitTeamViews()

@@ -289,7 +289,7 @@ public class Team : ParseObject
 
     public Dictionary<string, object> GetMatchChanceStat(string matchChanceName)
     {
-        if(MatchChanceStats.ContainsKey(matchChanceName))
+        if(MatchChanceStats != null && MatchChanceStats.ContainsKey(matchChanceName))
         {
             return (Dictionary<string, object>)MatchChanceStats[matchChanceName];
         }
@@ -464,8 +464,8 @@ public class Team : ParseObject
         get 
         {
             // Random.Range with ints excludes the maximum, so with eleven players this picks slots
-            // 1 to 9. Slot 0, the keeper, is never chosen.
-            return MatchDayPlayers[UnityEngine.Random.Range(1, MatchDayPlayers.Count-1)];    
+            // 1 to 10. Slot 0, the keeper, is never chosen.
+            return MatchDayPlayers[UnityEngine.Random.Range(1, MatchDayPlayers.Count)];    
         }
     }
 
