@@ -96,15 +96,18 @@ public class MatchEventView : MonoBehaviour {
 		
 	}
 	public void HandleMatchEventOccured(MatchStateController.MatchEvent matchEvent, Vector3 position) {
-		// Other events show no pop-up.
+		// Other events show no pop-up. A new pop-up stops the one still running on the shared label.
 		switch (matchEvent) {
 		case MatchStateController.MatchEvent.GoalScored:
+			StopAllCoroutines();
 			StartCoroutine(PopUpUI1("GOAL", position));
 			break;
 		case MatchStateController.MatchEvent.PossessionGained:
+			StopAllCoroutines();
 			StartCoroutine(PopUpUI1("Possession Gained", position));
 			break;
 		case MatchStateController.MatchEvent.PossessionLost:
+			StopAllCoroutines();
 			StartCoroutine(PopUpUI1("Possession Lost", position));
 			break;
 		}

@@ -153,7 +153,7 @@ public class MatchSimulator : MonoBehaviour
         //This is for setting the correct HOME and AWAY colors for the players for this set of simulator. Just added as part of High Risk Coin Flip mode
         if (MonoSingleton<TeamManager>.Instance != null)
         {
-            activeTeamKit.SetColor("_Color", TeamManager.ActiveTeam.KitShortsColor);
+            activeTeamKit.SetColor("_Color", TeamManager.ActiveTeam.KitShirtColor);
             passiveTeamKit.SetColor("_Color", TeamManager.PassiveTeam.KitShirtColor);
         }
         else

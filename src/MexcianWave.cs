@@ -46,6 +46,7 @@ public class MexcianWave : MonoBehaviour
         
         // Uses the same fixedTime clock that WaveUpdate measures against.
         m_waveStartTime = Time.fixedTime;
+        m_duration = duration;
         StartCoroutine("WaveUpdate");
     }
 }

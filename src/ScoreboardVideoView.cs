@@ -207,6 +207,8 @@ public class ScoreboardVideoView : MonoBehaviour
         m_currentTextFX = 0;
         m_time = 0;
         m_index = -1;
+		// Stop unloads the cached textures, so the first phase looks its folder up again.
+		m_currentFolderName = null;
 		m_currentEffectManager = null;
         NGUITools.SetActiveSelf(this.gameObject, true);
     }
