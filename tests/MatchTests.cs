@@ -197,7 +197,7 @@ public class MatchTests : GameTest {
 	}
 
 	[Fact]
-	public void ChanceWithoutAServerRowAndFewerChancesThanTiersPlayAndAFailedResolveStillShowsTheResult() {
+	public void ChanceWithoutAServerRowAndFewerChancesThanTiersPlayAndARefusedResolveStillShowsTheResult() {
 		m_teamID = CreateTeam();
 		NoChanceConverts();
 		// The server has no row for chance_05, so the global table holds four chances for five
@@ -211,20 +211,21 @@ public class MatchTests : GameTest {
 		}
 		ParseServerStore.Put("Team", new Dictionary<string, object> { { "objectId", m_teamID }, { "matchChanceStats", stats } });
 		Start();
-		StartMatch("LadderEntryView(Clone)");
+		StartMatch("FixtureEntryView(Clone)");
 		int results = ParseServerStore.Objects("MatchResult").Count;
 		Game.Do("tap UIRoot/IntroView/m_skipButton");
 		WaitUntil(() => MatchStateController.Instance.CurrentMinute >= 85, 400);
 		Assert.True(Convert.ToInt32(TeamManager.ActiveTeam.GetMatchChanceStat("chance_05")["timesPlayed"]) > 0);
 
-		// The connection drops before full time: the result shows without a prize.
-		Game.Do("network off");
+		// The tie gets a result elsewhere before full time, so the server refuses this one: the
+		// result shows without a prize.
+		Dictionary<string, object> fixture = ParseServerStore.Objects("Fixture").Single();
+		ParseServerStore.Put("Fixture", new Dictionary<string, object> { { "objectId", fixture["objectId"] }, { "result", new Dictionary<string, object> { { "__type", "Pointer" }, { "className", "MatchResult" }, { "objectId", "elsewhere" } } } });
 		WaitUntil(() => Screen().Contains(Result + "m_returnToMenuButton"), 60);
 		Assert.Contains(Result + "m_coinsAwardedLabel: 0", Screen());
 		Assert.Contains(Result + "m_reputationAwardedLabel: 0", Screen());
 		Assert.Equal(results, ParseServerStore.Objects("MatchResult").Count);
 		Assert.DoesNotContain(Engine.LogLines, l => l.Contains("Exception"));
-		Game.Do("network on");
 		Game.Do("tap " + Result + "m_returnToMenuButton");
 		Game.Do("wait 5");
 		Assert.Equal(GameData.SCENE_NAME_MAIN_LEVEL, Application.loadedLevelName);
