@@ -78,10 +78,13 @@ public class MatchTests : GameTest {
 		Assert.Contains("ChallengeView/Coins: 950", Screen());
 		Assert.Equal(950L, Team(m_teamID)["coins"]);
 
+		// Accepted as the countdown reaches 0s: its expiry does not start the match again.
+		WaitUntil(() => Screen().Contains("ChallengeView/Countdown: 0s"), 40);
 		Game.Do("tap AcceptChallengeButton");
 		Game.Do("wait 3");
 		Assert.Equal(GameData.SCENE_NAME_MATCHCHANCE_LEVEL, Application.loadedLevelName);
 		Assert.Contains("IntroView/PassiveTeamID/TeamName: " + second, Screen());
+		Assert.Single(Engine.LogLines, l => l.Contains("startLadderMatch"));
 	}
 
 	[Fact]
@@ -191,6 +194,41 @@ public class MatchTests : GameTest {
 		Game.Do("tap MatchHistoryButton");
 		Game.Do("wait 2");
 		Assert.Contains("DRAW", Screen());
+	}
+
+	[Fact]
+	public void ChanceWithoutAServerRowAndFewerChancesThanTiersPlayAndARefusedResolveStillShowsTheResult() {
+		m_teamID = CreateTeam();
+		NoChanceConverts();
+		// The server has no row for chance_05, so the global table holds four chances for five
+		// tiers; the team has played the others three times each, so its own table holds the same
+		// four and chance_05 is its unplayed chance.
+		Dictionary<string, object> row = ParseServerStore.Objects("MatchChance").Single(c => (string)c["name"] == "chance_05");
+		ParseServerStore.Put("MatchChance", new Dictionary<string, object> { { "objectId", row["objectId"] }, { "name", "chance_retired" } });
+		Dictionary<string, object> stats = new Dictionary<string, object> { { "chance_05", new Dictionary<string, object> { { "timesPlayed", 0 }, { "timesConverted", 0 } } } };
+		foreach (string name in new[] { "chance_01", "chance_02", "chance_03", "chance_04" }) {
+			stats[name] = new Dictionary<string, object> { { "timesPlayed", 3 }, { "timesConverted", 1 } };
+		}
+		ParseServerStore.Put("Team", new Dictionary<string, object> { { "objectId", m_teamID }, { "matchChanceStats", stats } });
+		Start();
+		StartMatch("FixtureEntryView(Clone)");
+		int results = ParseServerStore.Objects("MatchResult").Count;
+		Game.Do("tap UIRoot/IntroView/m_skipButton");
+		WaitUntil(() => MatchStateController.Instance.CurrentMinute >= 85, 400);
+		Assert.True(Convert.ToInt32(TeamManager.ActiveTeam.GetMatchChanceStat("chance_05")["timesPlayed"]) > 0);
+
+		// The tie gets a result elsewhere before full time, so the server refuses this one: the
+		// result shows without a prize.
+		Dictionary<string, object> fixture = ParseServerStore.Objects("Fixture").Single();
+		ParseServerStore.Put("Fixture", new Dictionary<string, object> { { "objectId", fixture["objectId"] }, { "result", new Dictionary<string, object> { { "__type", "Pointer" }, { "className", "MatchResult" }, { "objectId", "elsewhere" } } } });
+		WaitUntil(() => Screen().Contains(Result + "m_returnToMenuButton"), 60);
+		Assert.Contains(Result + "m_coinsAwardedLabel: 0", Screen());
+		Assert.Contains(Result + "m_reputationAwardedLabel: 0", Screen());
+		Assert.Equal(results, ParseServerStore.Objects("MatchResult").Count);
+		Assert.DoesNotContain(Engine.LogLines, l => l.Contains("Exception"));
+		Game.Do("tap " + Result + "m_returnToMenuButton");
+		Game.Do("wait 5");
+		Assert.Equal(GameData.SCENE_NAME_MAIN_LEVEL, Application.loadedLevelName);
 	}
 
 	[Fact]
