@@ -86,11 +86,11 @@ public class SignUpTeamKitView : SignUpView
 
 	public override void NextScreenRequested( Action HandleScreenProgression )
 	{
-		// Going past stage 4 lands on 5, which commits the kit below. The index stays at 5, so a
-		// later Show opens on stage 5.
-		m_wizardStageIndex = Mathf.Clamp(m_wizardStageIndex + 1, 0, 5);
+		// Going past stage 5 lands on 6, which commits the kit below. The index goes back to 5, so
+		// a later Show opens on stage 5.
+		m_wizardStageIndex = Mathf.Clamp(m_wizardStageIndex + 1, 0, 6);
 
-		if (m_wizardStageIndex <  5 )
+		if (m_wizardStageIndex <= 5 )
 		{
 			// if this is a non shirt team, skip the shirt color stage.
 			if ( m_wizardStageIndex == 2 && skipSecondaryShirtColor )
@@ -114,6 +114,8 @@ public class SignUpTeamKitView : SignUpView
 		}
 		else
 		{
+			m_wizardStageIndex = 5;
+
 			// ensure that our section is set to clothing for red line next to socks
 			m_kitPreviewManager.CurrentKitEditingSection = ( KitPreviewManager.KitSection ) m_wizardStageIndex;
 

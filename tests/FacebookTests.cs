@@ -116,7 +116,7 @@ public class FacebookTests : GameTest {
 	/// </summary>
 	void SignUp(string teamName) {
 		Game.Do("type m_teamName " + teamName);
-		for (int stage = 0; stage < 6; stage++) {
+		for (int stage = 0; stage < 7; stage++) {
 			Game.Do("tap m_nextButton");
 		}
 		Game.Do("type m_captainName Ace Smith");

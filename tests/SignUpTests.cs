@@ -21,6 +21,9 @@ public class SignUpTests : GameTest {
 			Game.Do("slide m_kitColorSlider " + colour);
 		}
 		Game.Do("tap m_nextButton");
+		Assert.Contains("m_title: CHOOSE A NUMBER COLOUR", Screen());
+		Game.Do("slide m_kitColorSlider 0.6");
+		Game.Do("tap m_nextButton");
 		Game.Do("type m_captainName Ace Smith");
 		Game.Do("tap m_nextButton");
 		Game.Do("wait 3");
@@ -41,6 +44,7 @@ public class SignUpTests : GameTest {
 		Assert.Equal("RGBA(1.000, 0.922, 0.016, 1.000)", kit["shirtSecondColor"]);
 		Assert.Equal("RGBA(0.000, 0.000, 1.000, 1.000)", kit["shortsColor"]);
 		Assert.Equal("RGBA(1.000, 0.000, 1.000, 1.000)", kit["socksColor"]);
+		Assert.Equal("RGBA(0.000, 1.000, 1.000, 1.000)", kit["numberColor"]);
 		Assert.Contains(ParseServerStore.Objects("Player"), p => (string)p["specialStatus"] == "Captain" && (string)p["name"] == "Ace Smith"
 			&& ((Dictionary<string, object>)p["team"])["objectId"].Equals(team["objectId"]));
 
@@ -64,7 +68,7 @@ public class SignUpTests : GameTest {
 
 		Game.Do("type m_teamName Real F.C.");
 		Game.Do("tap m_nextButton");
-		for (int stage = 0; stage < 5; stage++) {
+		for (int stage = 0; stage < 6; stage++) {
 			Game.Do("tap m_nextButton");
 		}
 		Assert.Contains("NAME YOUR CAPTAIN", Screen());
