@@ -72,6 +72,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 	private static bool m_loggedIn = false;
 
 	private string m_userName = null;
+	private string m_password = null;
 	private static string m_userInfoFilePath = "/userInfo.dat";
 
 	private Team m_recoveredTeam = null;
@@ -156,6 +157,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		}
 		else {
 			m_userName = Guid.NewGuid().ToString();
+			m_password = Guid.NewGuid().ToString();
 			SaveUserData();
 		}
 
@@ -223,7 +225,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		}
 		// Initiate Native Login
 		else {
-			parseUserLoginTask = ParseUser.LogInAsync(m_userName, m_userName);
+			parseUserLoginTask = ParseUser.LogInAsync(m_userName, m_password);
 		}
 
 		if (parseUserLoginTask == null)
@@ -317,8 +319,8 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		ParseUser user = new ParseUser() {
 			// Player doesn't use a username, so just use their unique machine id
 			Username = m_userName,
-			// And password
-			Password = m_userName
+			// And a random password of its own, kept beside it in the user file
+			Password = m_password
 		};
 
 		// Set the device name in the database in case they delete the app without delteing their account
@@ -822,6 +824,9 @@ public class ParseManager : MonoSingleton<ParseManager> {
 			bf.Binder = new StringOnlyBinder();
 			FileStream file = File.Open(Application.persistentDataPath + m_userInfoFilePath, FileMode.Open);
 			m_userName = (string)bf.Deserialize(file);
+			// A file written before the password was kept holds the name alone, which was that
+			// account's password
+			m_password = file.Position < file.Length ? (string)bf.Deserialize(file) : m_userName;
 			file.Close();
 		}
 	}
@@ -830,6 +835,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		BinaryFormatter bf = new BinaryFormatter();
 		FileStream file = File.Create (Application.persistentDataPath + m_userInfoFilePath);
 		bf.Serialize(file, m_userName);
+		bf.Serialize(file, m_password);
 		file.Close();
 	}
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -47,6 +48,9 @@ public class SignUpTests : GameTest {
 		Assert.Equal("RGBA(0.000, 1.000, 1.000, 1.000)", kit["numberColor"]);
 		Assert.Contains(ParseServerStore.Objects("Player"), p => (string)p["specialStatus"] == "Captain" && (string)p["name"] == "Ace Smith"
 			&& ((Dictionary<string, object>)p["team"])["objectId"].Equals(team["objectId"]));
+
+		string username = ParseUser.CurrentUser.Username;
+		Assert.True(ParseUser.LogInAsync(username, username).IsFaulted);
 
 		Texture2D bakedKit = new Texture2D(2, 2);
 		bakedKit.LoadImage(File.ReadAllBytes(Path.Combine(DataPath, "teamKitFE.png")));
@@ -113,6 +117,19 @@ public class SignUpTests : GameTest {
 		Assert.True(log.IndexOf("migrated user") < log.IndexOf("Successfully loaded team"));
 		Assert.Equal((long)ParseManager.m_migrationVersion, ParseServerStore.Objects("_User").Single()["migrationVersion"]);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AnAccountWhoseUserFileHoldsOnlyItsNameStillLogsIn() {
+		PrepareAccount(ParseManager.m_migrationVersion);
+		ParseUser.LogOut();
+		using (FileStream file = File.Create(Path.Combine(DataPath, "userInfo.dat"))) {
+			new BinaryFormatter().Serialize(file, "player");
+		}
+		Start();
+		Game.Do("tap m_nativeLoginButton");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Equal("Home Town", TeamManager.ActiveTeam.Name);
 	}
 
 	/// <summary>
