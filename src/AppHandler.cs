@@ -130,8 +130,8 @@ public class AppHandler : MonoBehaviour {
 		bool isMaintenanceModeEnabled = ConfigData.GetConfigData<bool>("isMaintenanceModeEnabled", false);
 
 		string currentVersionIOS = BundleVersionUtil.BundleVersion;
-		// Dots are stripped and both versions are compared as integers, e.g. "2.7.9" becomes 279.
-		bool isVersionValid = ((Int32.Parse(currentVersionIOS.Replace(".", string.Empty)) >= Int32.Parse(targetVersionId.Replace(".", string.Empty))) == true);
+		// Both versions are compared part by part as numbers, e.g. "2.7.9" is older than "2.10".
+		bool isVersionValid = ((new Version(currentVersionIOS) >= new Version(targetVersionId)) == true);
 
 		if ((isVersionValid == false) || (isMaintenanceModeEnabled == true))
 		{

@@ -34,9 +34,9 @@ public class ConfigData : MonoSingleton<ConfigData>
 
 			string bundleVersion = BundleVersionUtil.BundleVersion;
 
-			// Versions compare as integers with the dots removed, so 1.2.3 becomes 123. Both
-			// strings must therefore contain only digits and dots, or int.Parse throws.
-			bool isClientUpToDate = int.Parse(bundleVersion.Replace(".", "")) >= int.Parse(configVersionID.Replace(".", ""));
+			// Versions compare part by part as numbers, so 2.10 is newer than 2.7.9. Both strings
+			// must therefore be two to four dot-separated numbers, or Version throws.
+			bool isClientUpToDate = new Version(bundleVersion) >= new Version(configVersionID);
 
 			if (isMaintenanceModeEnabled)
 			{

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Parse;
+using UnityEngine;
 using Xunit;
 
 public class InitTests : GameTest {
@@ -50,12 +51,25 @@ public class InitTests : GameTest {
 		Assert.Contains("m_nativeLoginButton", Screen());
 	}
 
-	[Fact]
-	public void NewerServerVersionAsksForUpdate() {
+	[Theory]
+	[InlineData("2.8.0")]
+	[InlineData("2.10")]
+	public void NewerServerVersionAsksForUpdate(string version) {
 		Prepare();
-		ParseServerSettings.Override("versionID", "2.8.0");
+		ParseServerSettings.Override("versionID", version);
 		Start();
-		Assert.Contains("Update required. Please update to v2.8.0", Screen());
+		Assert.Contains("Update required. Please update to v" + version, Screen());
+	}
+
+	[Fact]
+	public void OlderServerVersionWithTwoDigitPartsKeepsThePlayerIn() {
+		CreateTeam();
+		ParseServerSettings.Override("versionID", "1.10.10");
+		Start();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Game.Do("wait 301");
+		Assert.DoesNotContain("Version out of date", Output.ToString());
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
 	[Fact]
