@@ -467,6 +467,10 @@ public class ParseManager : MonoSingleton<ParseManager> {
 			// Check for errors
 			if (getIdentityTask.IsFaulted || getIdentityTask.IsCanceled) {
 				print("Parse: Failed to get identity");
+
+				if (taskSuccessful != null) {
+					taskSuccessful.Invoke(false, null);
+				}
 			}
 			else {
 				print("Parse: Got identity");
@@ -488,6 +492,10 @@ public class ParseManager : MonoSingleton<ParseManager> {
 				// Check for errors
 				if (getTeam.IsFaulted || getTeam.IsCanceled) {
 					UnityEngine.Debug.LogError("Parse: Failed to get team with Facebook ID");
+
+					if (taskSuccessful != null) {
+						taskSuccessful.Invoke(false, null);
+					}
 				}
 				else {
 					if (taskSuccessful != null) {

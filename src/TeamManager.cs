@@ -166,7 +166,7 @@ public class TeamManager : MonoSingleton<TeamManager>
 
             if(taskSuccessful != null)
             {
-                taskSuccessful(!t.IsFaulted && !t.IsCanceled, t.Result);
+                taskSuccessful(!t.IsFaulted && !t.IsCanceled, (t.IsFaulted || t.IsCanceled) ? null : t.Result);
             }
         }
     }
@@ -195,7 +195,7 @@ public class TeamManager : MonoSingleton<TeamManager>
             
             if(taskSuccessful != null)
             {
-                taskSuccessful(!t.IsFaulted && !t.IsCanceled, t.Result);
+                taskSuccessful(!t.IsFaulted && !t.IsCanceled, (t.IsFaulted || t.IsCanceled) ? null : t.Result);
             }
         }
     }

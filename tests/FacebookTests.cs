@@ -111,6 +111,19 @@ public class FacebookTests : GameTest {
 		Assert.Null(ParseUser.CurrentUser);
 	}
 
+	[Fact]
+	public void FailedTeamLookupsAnswerTheirCallers() {
+		CreateTeam();
+		Start();
+		List<bool> answers = new List<bool>();
+		ParseManager.Instance.StartCoroutine(ParseManager.Instance.GetTeamWithFBUserID("nobody", (found, team) => answers.Add(found)));
+		TeamManager.Instance.StartCoroutine(TeamManager.Instance.GetTeamByParseID("noSuchTeam", (found, team) => answers.Add(found)));
+		Game.Do("network off");
+		TeamManager.Instance.StartCoroutine(TeamManager.Instance.LoadPassiveTeam((found, team) => answers.Add(found)));
+		Game.Do("wait 1");
+		Assert.Equal(new[] { false, false, false }, answers);
+	}
+
 	/// <summary>
 	/// The sign-up screens, from the team name to PLAY.
 	/// </summary>
