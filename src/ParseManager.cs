@@ -239,7 +239,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		// Check for errors
 		if (parseUserLoginTask.IsFaulted || parseUserLoginTask.IsCanceled) {
 			if (loginType == LogInType.Native) {
-				m_initView.SetStatus("Get Ready to Create a New Team", InitView.StatusType.Successful);
+				SetInitViewStatus("Get Ready to Create a New Team", InitView.StatusType.Successful);
 				HasSignedUpViaFB = false;
 				Application.LoadLevel("SignUp");
 			}
@@ -268,7 +268,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 								}
 								else {
 									// Otherwise create another team
-									m_initView.SetStatus("Get Ready to Create a New Team", InitView.StatusType.Successful);
+									SetInitViewStatus("Get Ready to Create a New Team", InitView.StatusType.Successful);
 									HasSignedUpViaFB = true;
 									Application.LoadLevel("SignUp");
 								}
@@ -820,7 +820,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 	}
 
 	public static void SetInitViewStatus(string msg, InitView.StatusType statusType) {
-		m_loggedIn = statusType == InitView.StatusType.Successful;
+		m_loggedIn = ParseUser.CurrentUser != null;
 		if (MonoSingleton<ParseManager>.Instance.m_initView) {
 			MonoSingleton<ParseManager>.Instance.m_initView.SetStatus(msg, statusType);
 		}

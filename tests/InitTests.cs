@@ -13,6 +13,7 @@ public class InitTests : GameTest {
 		Assert.Contains("m_nativeLoginButton", screen);
 		Assert.Contains("m_FBLoginButton", screen);
 		Assert.DoesNotContain("ERROR", screen);
+		Assert.False(ParseManager.IsLoggedIn);
 	}
 
 	[Fact]
@@ -70,6 +71,17 @@ public class InitTests : GameTest {
 		Game.Do("wait 301");
 		Assert.DoesNotContain("Version out of date", Output.ToString());
 		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void WithoutAnInitViewAFirstStartGoesStraightToSignUp() {
+		Prepare();
+		Engine.RegisterScene("Init", () => {
+			InitScene.Build();
+			SceneBuilder.Set(Object.FindObjectOfType<ParseManager>(), "m_initView", null);
+		});
+		Start();
+		Assert.Equal("SignUp", Application.loadedLevelName);
 	}
 
 	[Fact]
