@@ -169,8 +169,8 @@ public class SignUpManager : MonoSingleton<SignUpManager> {
 				{"patternIndex", TeamManager.ActiveTeam.KitPatternIndex}
 			});
 			
-			// MainMenu starts loading 2.3s before the celebration clip ends.
-			yield return new WaitForSeconds(m_captainModelRefs.m_animation.GetClip("reaction_celebrate_2").length - 2.3f);
+			// MainMenu starts loading 2.3s before the celebration clip ends, or at once without the clip.
+			yield return new WaitForSeconds(m_captainModelRefs.m_animation.GetClip("reaction_celebrate_2") != null ? m_captainModelRefs.m_animation.GetClip("reaction_celebrate_2").length - 2.3f : 0f);
 			yield return StartCoroutine(Helper.FadeOutMaterial(m_backgroundMaskRenderer.material, 1f, "_Color"));
 			
 			Application.LoadLevel("MainMenu");

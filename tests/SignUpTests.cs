@@ -86,6 +86,21 @@ public class SignUpTests : GameTest {
 	}
 
 	[Fact]
+	public void ACaptainWithoutTheCelebrationClipStillOpensTheMainMenu() {
+		Start();
+		Game.Do("tap m_nativeLoginButton");
+		Game.Do("type m_teamName Real F.C.");
+		for (int stage = 0; stage < 7; stage++) {
+			Game.Do("tap m_nextButton");
+		}
+		Object.FindObjectOfType<SignUpManager>().CaptainModelRefs.m_animation = new GameObject("Captain").AddComponent<Animation>();
+		Game.Do("type m_captainName Ace Smith");
+		Game.Do("tap m_nextButton");
+		Game.Do("wait 3");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
 	public void NextStartLogsInLoadsTheTeamAndSimulatesTheIncompleteMatch() {
 		string teamID = PrepareAccount(ParseManager.m_migrationVersion);
 		string opponentID = (string)ParseServerStore.Objects("Team").First(t => (string)t["objectId"] != teamID)["objectId"];
