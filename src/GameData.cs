@@ -445,7 +445,7 @@ public class GameData : MonoBehaviour
     void Update()
 	{
 		// While the keyboard is visible, a 0.3 s lockout is renewed. Escape quits only once that
-		// lockout has counted below 0.
+		// lockout has run out, or when the keyboard was never shown.
 		if (TouchScreenKeyboard.visible) 
 		{
 			m_android_keyboard_lock = 0.3f;
@@ -455,7 +455,7 @@ public class GameData : MonoBehaviour
 			m_android_keyboard_lock -= Time.deltaTime;
 		}
 		
-		if (Input.GetKeyDown(KeyCode.Escape) && m_android_keyboard_lock < 0)
+		if (Input.GetKeyDown(KeyCode.Escape) && m_android_keyboard_lock <= 0)
 		{
 			Application.Quit();
 		}

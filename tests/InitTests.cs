@@ -85,6 +85,22 @@ public class InitTests : GameTest {
 	}
 
 	[Fact]
+	public void BackQuitsWhenTheKeyboardWasNeverShown() {
+		Start("FlickTest");
+		QuitWatch watch = new GameObject("QuitWatch").AddComponent<QuitWatch>();
+		Game.Do("key Escape");
+		Assert.True(watch.HasQuit);
+	}
+
+	class QuitWatch : MonoBehaviour {
+		public bool HasQuit;
+
+		void OnApplicationQuit() {
+			HasQuit = true;
+		}
+	}
+
+	[Fact]
 	public void NativeLoginWithoutAccountAsksForSignUp() {
 		Start();
 		Game.Do("tap m_nativeLoginButton");
