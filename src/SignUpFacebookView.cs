@@ -28,10 +28,11 @@ public class SignUpFacebookView : SignUpView {
 	}
 	
 	private void HandleFBLogin(FBResult result) {
-		if (result.Error != null) {
-			
+		// A failed or cancelled login enables the button again, so the user can retry.
+		if (result.Error != null || !FB.IsLoggedIn) {
+			facebookButton.isEnabled = true;
 		}		
-		else if (FB.IsLoggedIn) {
+		else {
 			// The profile picture request and the Parse link run at the same time. A loaded
 			// picture replaces the button.
 			FB.API("/me/picture?width=100&height=100", Facebook.HttpMethod.GET, HandleFBProfileImageRequested);
