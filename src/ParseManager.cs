@@ -335,6 +335,10 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		// Check for errors
 		if (signUpTask.IsFaulted || signUpTask.IsCanceled) {
 			SetInitViewStatus("Sign Up Failed", InitView.StatusType.Error);
+
+			if (taskSuccessful != null) {
+				taskSuccessful.Invoke(false);
+			}
 		}
 		else {
 			SetInitViewStatus("Sign Up Successful", InitView.StatusType.Successful);

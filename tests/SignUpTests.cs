@@ -101,6 +101,24 @@ public class SignUpTests : GameTest {
 	}
 
 	[Fact]
+	public void APlayThatFailsOnTheNetworkCanBeTappedAgain() {
+		Start();
+		Game.Do("tap m_nativeLoginButton");
+		Game.Do("type m_teamName Real F.C.");
+		for (int stage = 0; stage < 7; stage++) {
+			Game.Do("tap m_nextButton");
+		}
+		Game.Do("type m_captainName Ace Smith");
+		Game.Do("network off");
+		Game.Do("tap m_nextButton");
+		Assert.DoesNotContain("m_nextButton (disabled)", Screen());
+		Game.Do("network on");
+		Game.Do("tap m_nextButton");
+		Game.Do("wait 3");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
 	public void NextStartLogsInLoadsTheTeamAndSimulatesTheIncompleteMatch() {
 		string teamID = PrepareAccount(ParseManager.m_migrationVersion);
 		string opponentID = (string)ParseServerStore.Objects("Team").First(t => (string)t["objectId"] != teamID)["objectId"];
