@@ -72,6 +72,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 	private static bool m_loggedIn = false;
 
 	private string m_userName = null;
+	private string m_password = null;
 	private static string m_userInfoFilePath = "/userInfo.dat";
 
 	private Team m_recoveredTeam = null;
@@ -156,6 +157,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		}
 		else {
 			m_userName = Guid.NewGuid().ToString();
+			m_password = Guid.NewGuid().ToString();
 			SaveUserData();
 		}
 
@@ -223,7 +225,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		}
 		// Initiate Native Login
 		else {
-			parseUserLoginTask = ParseUser.LogInAsync(m_userName, m_userName);
+			parseUserLoginTask = ParseUser.LogInAsync(m_userName, m_password);
 		}
 
 		if (parseUserLoginTask == null)
@@ -237,7 +239,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		// Check for errors
 		if (parseUserLoginTask.IsFaulted || parseUserLoginTask.IsCanceled) {
 			if (loginType == LogInType.Native) {
-				m_initView.SetStatus("Get Ready to Create a New Team", InitView.StatusType.Successful);
+				SetInitViewStatus("Get Ready to Create a New Team", InitView.StatusType.Successful);
 				HasSignedUpViaFB = false;
 				Application.LoadLevel("SignUp");
 			}
@@ -266,7 +268,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 								}
 								else {
 									// Otherwise create another team
-									m_initView.SetStatus("Get Ready to Create a New Team", InitView.StatusType.Successful);
+									SetInitViewStatus("Get Ready to Create a New Team", InitView.StatusType.Successful);
 									HasSignedUpViaFB = true;
 									Application.LoadLevel("SignUp");
 								}
@@ -317,8 +319,8 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		ParseUser user = new ParseUser() {
 			// Player doesn't use a username, so just use their unique machine id
 			Username = m_userName,
-			// And password
-			Password = m_userName
+			// And a random password of its own, kept beside it in the user file
+			Password = m_password
 		};
 
 		// Set the device name in the database in case they delete the app without delteing their account
@@ -333,6 +335,10 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		// Check for errors
 		if (signUpTask.IsFaulted || signUpTask.IsCanceled) {
 			SetInitViewStatus("Sign Up Failed", InitView.StatusType.Error);
+
+			if (taskSuccessful != null) {
+				taskSuccessful.Invoke(false);
+			}
 		}
 		else {
 			SetInitViewStatus("Sign Up Successful", InitView.StatusType.Successful);
@@ -465,6 +471,10 @@ public class ParseManager : MonoSingleton<ParseManager> {
 			// Check for errors
 			if (getIdentityTask.IsFaulted || getIdentityTask.IsCanceled) {
 				print("Parse: Failed to get identity");
+
+				if (taskSuccessful != null) {
+					taskSuccessful.Invoke(false, null);
+				}
 			}
 			else {
 				print("Parse: Got identity");
@@ -486,6 +496,10 @@ public class ParseManager : MonoSingleton<ParseManager> {
 				// Check for errors
 				if (getTeam.IsFaulted || getTeam.IsCanceled) {
 					UnityEngine.Debug.LogError("Parse: Failed to get team with Facebook ID");
+
+					if (taskSuccessful != null) {
+						taskSuccessful.Invoke(false, null);
+					}
 				}
 				else {
 					if (taskSuccessful != null) {
@@ -810,7 +824,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 	}
 
 	public static void SetInitViewStatus(string msg, InitView.StatusType statusType) {
-		m_loggedIn = statusType == InitView.StatusType.Successful;
+		m_loggedIn = ParseUser.CurrentUser != null;
 		if (MonoSingleton<ParseManager>.Instance.m_initView) {
 			MonoSingleton<ParseManager>.Instance.m_initView.SetStatus(msg, statusType);
 		}
@@ -822,6 +836,9 @@ public class ParseManager : MonoSingleton<ParseManager> {
 			bf.Binder = new StringOnlyBinder();
 			FileStream file = File.Open(Application.persistentDataPath + m_userInfoFilePath, FileMode.Open);
 			m_userName = (string)bf.Deserialize(file);
+			// A file written before the password was kept holds the name alone, which was that
+			// account's password
+			m_password = file.Position < file.Length ? (string)bf.Deserialize(file) : m_userName;
 			file.Close();
 		}
 	}
@@ -830,6 +847,7 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		BinaryFormatter bf = new BinaryFormatter();
 		FileStream file = File.Create (Application.persistentDataPath + m_userInfoFilePath);
 		bf.Serialize(file, m_userName);
+		bf.Serialize(file, m_password);
 		file.Close();
 	}
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Parse;
+using UnityEngine;
 using Xunit;
 
 public class InitTests : GameTest {
@@ -12,6 +13,7 @@ public class InitTests : GameTest {
 		Assert.Contains("m_nativeLoginButton", screen);
 		Assert.Contains("m_FBLoginButton", screen);
 		Assert.DoesNotContain("ERROR", screen);
+		Assert.False(ParseManager.IsLoggedIn);
 	}
 
 	[Fact]
@@ -50,12 +52,52 @@ public class InitTests : GameTest {
 		Assert.Contains("m_nativeLoginButton", Screen());
 	}
 
-	[Fact]
-	public void NewerServerVersionAsksForUpdate() {
+	[Theory]
+	[InlineData("2.8.0")]
+	[InlineData("2.10")]
+	public void NewerServerVersionAsksForUpdate(string version) {
 		Prepare();
-		ParseServerSettings.Override("versionID", "2.8.0");
+		ParseServerSettings.Override("versionID", version);
 		Start();
-		Assert.Contains("Update required. Please update to v2.8.0", Screen());
+		Assert.Contains("Update required. Please update to v" + version, Screen());
+	}
+
+	[Fact]
+	public void OlderServerVersionWithTwoDigitPartsKeepsThePlayerIn() {
+		CreateTeam();
+		ParseServerSettings.Override("versionID", "1.10.10");
+		Start();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Game.Do("wait 301");
+		Assert.DoesNotContain("Version out of date", Output.ToString());
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void WithoutAnInitViewAFirstStartGoesStraightToSignUp() {
+		Prepare();
+		Engine.RegisterScene("Init", () => {
+			InitScene.Build();
+			SceneBuilder.Set(Object.FindObjectOfType<ParseManager>(), "m_initView", null);
+		});
+		Start();
+		Assert.Equal("SignUp", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void BackQuitsWhenTheKeyboardWasNeverShown() {
+		Start("FlickTest");
+		QuitWatch watch = new GameObject("QuitWatch").AddComponent<QuitWatch>();
+		Game.Do("key Escape");
+		Assert.True(watch.HasQuit);
+	}
+
+	class QuitWatch : MonoBehaviour {
+		public bool HasQuit;
+
+		void OnApplicationQuit() {
+			HasQuit = true;
+		}
 	}
 
 	[Fact]

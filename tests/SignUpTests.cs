@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,9 @@ public class SignUpTests : GameTest {
 			Game.Do("tap m_nextButton");
 			Game.Do("slide m_kitColorSlider " + colour);
 		}
+		Game.Do("tap m_nextButton");
+		Assert.Contains("m_title: CHOOSE A NUMBER COLOUR", Screen());
+		Game.Do("slide m_kitColorSlider 0.6");
 		Game.Do("tap m_nextButton");
 		Game.Do("type m_captainName Ace Smith");
 		Game.Do("tap m_nextButton");
@@ -41,8 +45,12 @@ public class SignUpTests : GameTest {
 		Assert.Equal("RGBA(1.000, 0.922, 0.016, 1.000)", kit["shirtSecondColor"]);
 		Assert.Equal("RGBA(0.000, 0.000, 1.000, 1.000)", kit["shortsColor"]);
 		Assert.Equal("RGBA(1.000, 0.000, 1.000, 1.000)", kit["socksColor"]);
+		Assert.Equal("RGBA(0.000, 1.000, 1.000, 1.000)", kit["numberColor"]);
 		Assert.Contains(ParseServerStore.Objects("Player"), p => (string)p["specialStatus"] == "Captain" && (string)p["name"] == "Ace Smith"
 			&& ((Dictionary<string, object>)p["team"])["objectId"].Equals(team["objectId"]));
+
+		string username = ParseUser.CurrentUser.Username;
+		Assert.True(ParseUser.LogInAsync(username, username).IsFaulted);
 
 		Texture2D bakedKit = new Texture2D(2, 2);
 		bakedKit.LoadImage(File.ReadAllBytes(Path.Combine(DataPath, "teamKitFE.png")));
@@ -64,7 +72,7 @@ public class SignUpTests : GameTest {
 
 		Game.Do("type m_teamName Real F.C.");
 		Game.Do("tap m_nextButton");
-		for (int stage = 0; stage < 5; stage++) {
+		for (int stage = 0; stage < 6; stage++) {
 			Game.Do("tap m_nextButton");
 		}
 		Assert.Contains("NAME YOUR CAPTAIN", Screen());
@@ -75,6 +83,39 @@ public class SignUpTests : GameTest {
 			Game.Do("type m_captainName " + name.Key);
 			Assert.True(name.Value == !Screen().Contains("m_nextButton (disabled)"), name.Key);
 		}
+	}
+
+	[Fact]
+	public void ACaptainWithoutTheCelebrationClipStillOpensTheMainMenu() {
+		Start();
+		Game.Do("tap m_nativeLoginButton");
+		Game.Do("type m_teamName Real F.C.");
+		for (int stage = 0; stage < 7; stage++) {
+			Game.Do("tap m_nextButton");
+		}
+		Object.FindObjectOfType<SignUpManager>().CaptainModelRefs.m_animation = new GameObject("Captain").AddComponent<Animation>();
+		Game.Do("type m_captainName Ace Smith");
+		Game.Do("tap m_nextButton");
+		Game.Do("wait 3");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void APlayThatFailsOnTheNetworkCanBeTappedAgain() {
+		Start();
+		Game.Do("tap m_nativeLoginButton");
+		Game.Do("type m_teamName Real F.C.");
+		for (int stage = 0; stage < 7; stage++) {
+			Game.Do("tap m_nextButton");
+		}
+		Game.Do("type m_captainName Ace Smith");
+		Game.Do("network off");
+		Game.Do("tap m_nextButton");
+		Assert.DoesNotContain("m_nextButton (disabled)", Screen());
+		Game.Do("network on");
+		Game.Do("tap m_nextButton");
+		Game.Do("wait 3");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -109,6 +150,19 @@ public class SignUpTests : GameTest {
 		Assert.True(log.IndexOf("migrated user") < log.IndexOf("Successfully loaded team"));
 		Assert.Equal((long)ParseManager.m_migrationVersion, ParseServerStore.Objects("_User").Single()["migrationVersion"]);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AnAccountWhoseUserFileHoldsOnlyItsNameStillLogsIn() {
+		PrepareAccount(ParseManager.m_migrationVersion);
+		ParseUser.LogOut();
+		using (FileStream file = File.Create(Path.Combine(DataPath, "userInfo.dat"))) {
+			new BinaryFormatter().Serialize(file, "player");
+		}
+		Start();
+		Game.Do("tap m_nativeLoginButton");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Equal("Home Town", TeamManager.ActiveTeam.Name);
 	}
 
 	/// <summary>
