@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// A single shared OK or YES/Cancel dialog. Every caller reuses the same instance.
@@ -60,6 +61,8 @@ public class GenericPopUpView : MonoSingleton<GenericPopUpView>
     /// </summary>
     public static void Show(string message, bool hasSingleAcceptButton, Action<bool> buttonClicked = null)
     {
+        // A pending DisableContainer from an earlier Hide would switch this dialog off.
+        GenericPopUpView.Instance.StopAllCoroutines();
         BackgroundMask.MaskToAmount(0.8f, 0.25f, true, null);
         GenericPopUpView.Instance.m_message.text = message;
 
@@ -78,22 +81,25 @@ public class GenericPopUpView : MonoSingleton<GenericPopUpView>
         GenericPopUpView.Instance.m_cachedTransform.localScale = Vector3.zero;
         TweenScale.Begin(GenericPopUpView.Instance.m_cachedGameObject, 0.25f, Vector3.one);
         
-        // Set replaces earlier handlers, so a previous Show's callback cannot fire again.
+        // Set replaces earlier handlers, so a previous Show's callback cannot fire again. The lists
+        // are new ones, so a click still running the earlier list does not also run these.
+        GenericPopUpView.Instance.m_cancelButton.onClick = new List<EventDelegate>();
+        GenericPopUpView.Instance.m_acceptButton.onClick = new List<EventDelegate>();
         EventDelegate.Set(GenericPopUpView.Instance.m_cancelButton.onClick, delegate()
             {
+                // The hide begins before the callback runs, so a callback may Show a follow-up dialog.
+                Hide();
+
             if (buttonClicked != null)
                     buttonClicked(false);
-
-                // The callback runs before the hide tween begins.
-                Hide();
             });
 
         EventDelegate.Set(GenericPopUpView.Instance.m_acceptButton.onClick, delegate()
             {
+                Hide();
+
             if (buttonClicked != null)
                     buttonClicked(true);
-
-                Hide();
             });
     }
 

@@ -38,20 +38,21 @@ public class KitPreviewManager : MonoBehaviour
 		set
 		{
             // Slot index is section minus one, so PrimaryShirtColor is 0 and Number is 4. The
-            // slider value is saved into the slot of the section being left, assuming a step of
-            // one: Shorts(3) to Socks(4) stores at 2, and Socks back to Shorts stores at 3. The
-            // clamps keep other jumps inside the list.
+            // slider value is saved into the slot of the section being left: Shorts(3) to
+            // Socks(4) stores at 2, Socks back to Shorts stores at 3, and staying on Socks stores
+            // at 3. The clamps keep the index inside the list.
             int setValue = (int)value;
+            int leftSlot = (int)m_currentKitEditingSection - 1;
             if (m_colorSliderValues.Count != 0)
             {
                 if ((int)value > (int)m_currentKitEditingSection && setValue > 1)
                 {
-                    m_colorSliderValues[Mathf.Clamp(setValue - 2, 0, m_colorSliderValues.Count - 1)] = m_colorSlider.value;
+                    m_colorSliderValues[Mathf.Clamp(leftSlot, 0, m_colorSliderValues.Count - 1)] = m_colorSlider.value;
                 }
                 else if ((int)m_currentKitEditingSection != 0 &&
                     ((int)value != 0 || m_currentKitEditingSection == KitSection.PrimaryShirtColor))
                 {
-                    m_colorSliderValues[Mathf.Clamp(setValue, 0, m_colorSliderValues.Count - 1)] = m_colorSlider.value;
+                    m_colorSliderValues[Mathf.Clamp(leftSlot, 0, m_colorSliderValues.Count - 1)] = m_colorSlider.value;
                 }
             }
             

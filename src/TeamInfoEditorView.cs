@@ -104,6 +104,13 @@ public class TeamInfoEditorView : MonoBehaviour
     void OnEnable()
     {
         m_kitPatternPickerView.Init();
+
+        // OnDisable switched the camera off and the preview dropped its model, so a kit view still
+        // showing loads the model again, which turns the camera back on.
+        if (m_currentScreen == m_screens[1])
+        {
+            LoadPlayerModel();
+        }
     }
     void OnDisable()
     {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Parse;
@@ -104,6 +105,39 @@ public class ShopTeamEditTests : GameTest {
 		Game.Do("tap KitTab");
 		Game.Do("tap TeamSaveButton");
 		Assert.Equal("Real F.C.", ServerTeam()["name"]);
+	}
+
+	[Fact]
+	public void TheTeamEditorsKitViewKeepsAReselectedSectionsColourAndItsModelWhenReopened() {
+		StartWithNewTeam();
+		Game.Do("tap TeamEditButton");
+		Game.Do("tap KitTab");
+		Game.Do("slide KitColorSlider 0.45");
+		// Back from the first section stays on the shirt.
+		Game.Do("tap PreviousSectionButton");
+		Assert.Contains("KitColorSlider: 0.45", Screen());
+		Game.Do("tap TeamSaveButton");
+		Dictionary<string, object> kit = (Dictionary<string, object>)ServerTeam()["kit"];
+		Assert.Equal(Color.green.ToString(), kit["shirtColor"]);
+		Assert.Equal(new List<object> { 0.45, 0.0, 0.0, 0.0, 0.0 }, ((List<object>)kit["colorSliderValues"]).Select(v => (object)Math.Round(Convert.ToDouble(v), 2)).ToList());
+
+		// Left on the kit view and opened again, the player model is shown again.
+		Game.Do("tap TeamButton");
+		Game.Do("tap TeamEditButton");
+		Game.Do("wait 1");
+		GameObject camera = Game.Find("UIRoot/TeamInfoEditor/KitScreen/KitPlayerPreview/PreviewCamera");
+		Assert.NotNull(camera);
+		Assert.Equal(1, camera.transform.childCount);
+	}
+
+	[Fact]
+	public void APopUpsAnswerCanShowAFollowUpPopUp() {
+		StartWithNewTeam();
+		GenericPopUpView.Show("Replace the kit?", false, accepted => GenericPopUpView.Show("Kit replaced", true));
+		Game.Do("tap AcceptButton");
+		Assert.Contains("Message: Kit replaced", Screen());
+		Game.Do("tap AcceptButton");
+		Assert.DoesNotContain("Message:", Screen());
 	}
 
 	[Fact]
