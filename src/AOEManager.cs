@@ -64,9 +64,9 @@ public class AOEManager : MonoSingleton<AOEManager>
 			{
 				go.SetActive (true);
 				Animation animation = go.GetComponent<Animation>();
-				// Destruction waits until the Animation stops playing. StopAOEEffect stopping it
-				// ends this wait.
-				while (animation == null || animation.isPlaying) 
+				// Destruction waits until the Animation stops playing. StopAOEEffect stopping it,
+				// a prefab without one or an instance destroyed elsewhere ends this wait.
+				while (animation != null && animation.isPlaying) 
 				{
 					yield return null;
 				}

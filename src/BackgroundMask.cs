@@ -41,11 +41,15 @@ public class BackgroundMask : MonoSingleton<BackgroundMask>
 		}
 
 		// The sprite and collider are enabled before the fade starts, so input is blocked for the
-		// whole fade-in.
+		// whole fade-in. A partial amount without blocking shows the sprite only.
 		if(amount == 1.0f || blockInput) 
 		{
 			Instance.m_bgSprite.enabled = true; 
 			Instance.m_collider.enabled = true;
+		}
+		else if(amount > 0.0f) 
+		{
+			Instance.m_bgSprite.enabled = true; 
 		}
 
 		TweenAlpha bgTransition = TweenAlpha.Begin(Instance.m_bgSprite.cachedGameObject, time, amount);

@@ -225,6 +225,8 @@ public class MainMenu3DPlayerView : MonoBehaviour {
     FadeToAnimation(m_idleAnimID, 0.1f);
 
     yield return new WaitForSeconds(Random.Range(5.0f, 100.0f));
+
+    StartCoroutine(PlayFitnessAnimation(state));
   }
 
   /// <summary>
@@ -236,6 +238,7 @@ public class MainMenu3DPlayerView : MonoBehaviour {
     direction.Normalize();
 
     Quaternion startTransationRotation = m_cachedTransform.rotation;
+    m_cachedTransform.rotation = Quaternion.LookRotation(direction);
 
     AnimationState animationState = m_fitnessStateAnimation[m_actionAnims[PlayerAction.CatchBall]];
     animationState.enabled = true;
@@ -469,12 +472,12 @@ public class MainMenu3DPlayerView : MonoBehaviour {
 
   #region Public animation functions
   /// <summary>
-  /// Unlike TrapBall and StartAction, running overrides an action in progress: it cancels it and
-  /// snaps the facing to -Z first.
+  /// Unlike TrapBall and StartAction, running overrides an action or a run in progress: it cancels
+  /// it and snaps the facing to -Z first.
   /// </summary>
   public void RunToPosition(Vector3 pos, float duration)
   {
-    if(m_isInAction) {
+    if(m_isInAction || m_isRunning) {
       StopAllCoroutines();
       m_cachedTransform.rotation = Quaternion.LookRotation(-Vector3.forward);
       m_isInAction = false;

@@ -90,7 +90,7 @@ public class ProgressBar : MonoBehaviour
 	
 	public void SetProgress(float progress) 
 	{
-		m_progress = Mathf.Clamp(progress, 0f, 1f);
+		m_progress = progress = Mathf.Clamp(progress, 0f, 1f);
 		
 		if(m_show_progress_with_bar_width) {
 			// Only the right-hand vertices move, so the bar grows from a fixed left edge.

@@ -254,6 +254,61 @@ public class MainMenuTests : GameTest {
 	}
 
 	[Fact]
+	public void IdlePlayersGoOnToTheirFitnessAnimations() {
+		StartWithNewTeam();
+		string[] fitnessClips = { "tiredZZZ_idle", "stretches", "squats", "warmup_jump" };
+		Animation[] models = Game.Find("ActiveTeamModels").GetComponentsInChildren<MainMenu3DPlayerView>().Select(v => v.GetComponent<Animation>()).ToArray();
+		bool played = false;
+		for (int i = 0; i < 220 && !played; i++) {
+			Game.Do("wait 0.5");
+			played = models.Any(m => fitnessClips.Any(clip => m[clip].enabled));
+		}
+		Assert.True(played);
+	}
+
+	[Fact]
+	public void AHealEffectWithoutAnAnimationIsRemovedOnceShown() {
+		StartWithNewTeam();
+		GameObject[] effects = (GameObject[])SceneBuilder.Get(AOEManager.Instance, "m_aoes");
+		Object.DestroyImmediate(effects[(int)AOEManager.EffectType.Health].GetComponent<Animation>());
+		Game.Do("tap PlayerButton" + FirstUnfit());
+		Game.Do("wait 1");
+		Assert.Equal(0, Game.Find("AOEContainer").transform.childCount);
+	}
+
+	[Fact]
+	public void AModelRunsToTheLatestTargetAndReachesForTheAskedDirection() {
+		StartWithNewTeam();
+		MainMenu3DPlayerView model = Game.Find("ActiveTeamModels").GetComponentInChildren<MainMenu3DPlayerView>();
+		Assert.NotEqual(model.GetHandPosition(Vector3.left), model.GetHandPosition(Vector3.right));
+
+		Vector3 start = model.CachedTransform.position;
+		model.RunToPosition(start + new Vector3(4f, 0f, 0f), 1f);
+		Game.Do("wait 0.5");
+		model.RunToPosition(start + new Vector3(0f, 0f, 4f), 2f);
+		Game.Do("wait 3");
+		Assert.Equal(start + new Vector3(0f, 0f, 4f), model.CachedTransform.position);
+	}
+
+	[Fact]
+	public void AProgressBarPastItsEndStaysFullInTheLastColour() {
+		Start();
+		GameObject go = new GameObject("Bar");
+		ProgressBar bar = go.AddComponent<ProgressBar>();
+		Material material = new Material(Shader.Find("Kit"));
+		SceneBuilder.Set(bar, "m_mesh_filter", go.AddComponent<MeshFilter>());
+		SceneBuilder.Set(bar, "m_camera", new GameObject("BarCamera").AddComponent<Camera>());
+		SceneBuilder.Set(bar, "m_material", material);
+		bar.m_colour_progression = new[] { Color.red, Color.green };
+		bar.SetupProgressBar();
+		bar.SetProgress(1f);
+		Vector3[] full = go.GetComponent<MeshFilter>().mesh.vertices;
+		bar.SetProgress(1.5f);
+		Assert.Equal(Color.green, material.GetColor("_Color"));
+		Assert.Equal(full, go.GetComponent<MeshFilter>().mesh.vertices);
+	}
+
+	[Fact]
 	public void LosingFocusSchedulesTheTeamHealedNotificationAtTheLatestFitTime() {
 		StartWithNewTeam();
 		Engine.Pause(true);

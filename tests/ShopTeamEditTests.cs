@@ -64,8 +64,12 @@ public class ShopTeamEditTests : GameTest {
 	public void AStorePurchaseIsSentForTheReceiptCheckWhichRefusesIt() {
 		StartWithNewTeam();
 		Game.Do("tap ShopButton");
+		// A declined popup fades the background out; the receipt check dims it again.
+		Buy("SmallCoins", "CancelButton");
 		Unibiller.RaisePurchaseCompleteForTest(new PurchaseEvent(new PurchasableItem("receipt-1")));
 		Game.Do("wait 1");
+		Assert.True(Game.Find("BackgroundMask").GetComponent<UISprite>().enabled);
+		Assert.Equal(0.8f, BackgroundMask.Opacity, 2);
 		Assert.Contains("Status: Purchased Failed", Screen());
 		Assert.Contains("Parse: Failed to process purchase", Output.ToString());
 		Assert.Equal(50, TeamManager.ActiveTeam.Diamonds);
