@@ -8,6 +8,8 @@ public class GUITexture_Crop : MonoBehaviour {
 
     private int prevW = -1;
     private int prevH = -1;
+    private int prevX = -1;
+    private int prevY = -1;
     public int x;
     public int y;
     public int width;
@@ -36,10 +38,9 @@ public class GUITexture_Crop : MonoBehaviour {
     void Update()
     {
 
-        // prevW and prevH start at -1, so the first Update always crops. Only the sums x+width and
-        // y+height are tracked. For example, x 10, width 20 changing to x 20, width 10 triggers no
-        // recrop.
-        if (x + width != prevW || y + height != prevH)
+        // The previous values start at -1, so the first Update always crops. The sums x+width and
+        // y+height are tracked with x and y, so x 10, width 20 changing to x 20, width 10 recrops.
+        if (x + width != prevW || y + height != prevH || x != prevX || y != prevY)
         {
 
             // Do some basic bounds check on the pixel data
@@ -62,7 +63,7 @@ public class GUITexture_Crop : MonoBehaviour {
 
 
             // Recheck is there was an out of bounds in an attempt to do the crop anyway
-            if (x + width != prevW || y + height != prevH)
+            if (x + width != prevW || y + height != prevH || x != prevX || y != prevY)
             {
                 // Doing the x-axis check
                 if (x + width > baseTexture.width)
@@ -75,6 +76,7 @@ public class GUITexture_Crop : MonoBehaviour {
                     }
                 }
                 prevW = x + width;
+                prevX = x;
 
                 // Doing the y-axis check
                 if (y + height > baseTexture.height)
@@ -87,6 +89,7 @@ public class GUITexture_Crop : MonoBehaviour {
                     }
                 }
                 prevH = y + height;
+                prevY = y;
 
 
                 // Start Croping the texture

@@ -38,6 +38,7 @@ public class HubListView : MonoBehaviour
         {
             NGUITools.Destroy(obj);
         }
+        m_entryViewGOs.Clear();
     }
 
     public void SetStatusText(string text, bool spinnerEnabled = true)

@@ -63,7 +63,7 @@ public class KitTextureBaker : MonoBehaviour {
 
 				Color bootPixel = bootsTexture.GetPixel(x, y);
 				// Boot detail is added on top of the tinted pixel.
-				if ((basePixel.r > 0) || (bootPixel.g > 0 || bootPixel.b > 0)) {
+				if ((bootPixel.r > 0) || (bootPixel.g > 0 || bootPixel.b > 0)) {
 					bakedPixel += bootPixel;
 				}
 				bakedTexture.SetPixel(x, y, bakedPixel);

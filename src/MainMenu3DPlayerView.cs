@@ -201,6 +201,7 @@ public class MainMenu3DPlayerView : MonoBehaviour {
   {
     m_fitnessStateAnimation.Stop();
     StopAllCoroutines();
+    m_isInAction = m_isRunning = false;
     m_fitnessStateAnimation.Play(m_idleAnimID);
   }
 
@@ -568,8 +569,10 @@ public class MainMenu3DPlayerView : MonoBehaviour {
 
   void OnDisable() 
   {
-    // Resets the facing to -Z so the view starts that way when next enabled.
+    // Resets the facing to -Z so the view starts that way when next enabled. The coroutines stop
+    // with the object, so their action and run flags are cleared too.
     m_cachedTransform.rotation = Quaternion.LookRotation(-Vector3.forward);
+    m_isInAction = m_isRunning = false;
   }
 
   void SetAnimationRandomStartingTime(string animID)

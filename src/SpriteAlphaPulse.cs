@@ -19,9 +19,8 @@ public class SpriteAlphaPulse : MonoBehaviour {
 		if(sprite_material == null) 
 			return;
 		
-		// Adds a fixed 1/60 s per frame rather than Time.deltaTime, so the real length of a pulse
-		// depends on frame rate.
-		timer += 0.016666668f;
+		// Adds the frame's time, so a pulse lasts m_pulse_duration at any frame rate.
+		timer += Time.deltaTime;
 		if(timer > m_pulse_duration) {
 			outgoing = !outgoing;
 			timer = 0f;
