@@ -208,6 +208,10 @@ public class TeamInfoEditorView : MonoBehaviour
             { "colorSliderValue", m_teamNameBadgeView.ColorSliderValue }
         };
 
+        // Re-selecting the section stores the slider's value in its slot, as leaving it would, so
+        // the saved slider values give back the saved colours.
+        m_kitPreviewManager.CurrentKitEditingSection = m_kitPreviewManager.CurrentKitEditingSection;
+
         // Colours are stored as Color.ToString() text, so whatever reads them back has to parse
         // that format.
         TeamManager.ActiveTeam.Kit = new System.Collections.Generic.Dictionary<string, object>

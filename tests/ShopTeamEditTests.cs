@@ -100,6 +100,7 @@ public class ShopTeamEditTests : GameTest {
 		Assert.Equal(Color.cyan.ToString(), badge["color"]);
 		Assert.Equal(1L, kit["patternIndex"]);
 		Assert.Equal(Color.green.ToString(), kit["shirtColor"]);
+		Assert.Equal(0.45, Convert.ToDouble(((List<object>)kit["colorSliderValues"])[0]), 2);
 		// Baked again in the new colours.
 		Assert.NotEqual(((Texture2D)kitBefore).GetPixels(), ((Texture2D)SceneBuilder.Get(kits, "kitTexture")).GetPixels());
 
