@@ -104,6 +104,13 @@ public class TeamInfoEditorView : MonoBehaviour
     void OnEnable()
     {
         m_kitPatternPickerView.Init();
+
+        // OnDisable switched the camera off and the preview dropped its model, so a kit view still
+        // showing loads the model again, which turns the camera back on.
+        if (m_currentScreen == m_screens[1])
+        {
+            LoadPlayerModel();
+        }
     }
     void OnDisable()
     {
@@ -200,6 +207,10 @@ public class TeamInfoEditorView : MonoBehaviour
             { "color", m_teamNameBadgeView.CurrentlySelectedSprite.color.ToString() },
             { "colorSliderValue", m_teamNameBadgeView.ColorSliderValue }
         };
+
+        // Re-selecting the section stores the slider's value in its slot, as leaving it would, so
+        // the saved slider values give back the saved colours.
+        m_kitPreviewManager.CurrentKitEditingSection = m_kitPreviewManager.CurrentKitEditingSection;
 
         // Colours are stored as Color.ToString() text, so whatever reads them back has to parse
         // that format.
