@@ -51,7 +51,8 @@ public class FixtureEntryView : MonoBehaviour
         m_fixture = fixture;
         m_playFixtureButton.isEnabled = m_fixture.IsPlayable(currentTime);
 
-        // Kept so that later IsPlayable checks use the time given at Init rather than the clock.
+        // Kept so that later IsPlayable checks use the time given at Init (moved on when a countdown
+        // opens the fixture) rather than the clock.
         m_currentTime = currentTime;
         m_timer.StartTimer(m_fixture.TimeToPlay(currentTime));
 
@@ -102,8 +103,9 @@ public class FixtureEntryView : MonoBehaviour
 
     private void HandleTimerFinished()
     {
-        // m_currentTime is the Init time, so this tests the state the entry was shown in. An open
-        // fixture closes; a waiting fixture opens and counts down its Duration.
+        // m_currentTime is the time the countdown ran from, so this tests the state it counted down
+        // in. An open fixture closes; a waiting fixture opens, from the first moment after its Start
+        // (IsPlayable's bounds are strict), and counts down its Duration.
         if (m_fixture.IsPlayable(m_currentTime))
         {
             m_playFixtureButton.isEnabled = false;
@@ -112,6 +114,7 @@ public class FixtureEntryView : MonoBehaviour
         else
         {
             m_playFixtureButton.isEnabled = true;
+            m_currentTime = m_fixture.Start.AddTicks(1);
             m_timer.StartTimer(m_fixture.Duration);
         }
     }

@@ -178,4 +178,33 @@ public class HubListsTests : GameTest {
 		Assert.Equal(20, Rows().Count);
 		Assert.Equal("Note 19", Text(Rows()[19], "m_messageLabel"));
 	}
+
+	[Fact]
+	public void ACupTieOpensWhileShownCanBePlayedAndClosesAtItsFinish() {
+		NewTeam();
+		Dictionary<string, object> cupTie = ParseServerStore.Objects("Fixture").Single();
+		DateTime now = ParseServerStore.Now;
+		ParseServerStore.Put("Fixture", new Dictionary<string, object> { { "objectId", cupTie["objectId"] }, { "start", now.AddSeconds(8) }, { "finish", now.AddSeconds(20) } });
+		string play = GameConsole.PathOf(Open("FixturesButton")[1]) + "/m_playFixtureButton";
+		Assert.Contains(play + " (disabled)", Screen());
+		Assert.Contains("FixtureEntryView(Clone)/m_timeToPlay: Opening in", Screen());
+
+		Game.Do("wait 5");
+		Assert.DoesNotContain(play + " (disabled)", Screen());
+		Assert.Contains("FixtureEntryView(Clone)/m_timeToPlay: Closing in", Screen());
+		Game.Do("wait 16");
+		Assert.Contains("FixtureEntryView(Clone)/m_timeToPlay: Closed", Screen());
+		Assert.Contains(play + " (disabled)", Screen());
+
+		// Another tie, opening while the list is shown, is played.
+		Dictionary<string, object> next = Copy(cupTie, "start", ParseServerStore.Now.AddSeconds(4));
+		next["finish"] = ParseServerStore.Now.AddHours(1);
+		string nextTie = ParseServerStore.Put("Fixture", next);
+		Game.Do("tap MessagesButton");
+		Game.Do("tap FixturesButton");
+		Game.Do("wait 4");
+		Game.Do("tap " + GameConsole.PathOf(Rows()[1]) + "/m_playFixtureButton");
+		Assert.Equal(MainMenuManager.MainMenuScreens.Challenge, MainMenuManager.Instance.CurrentScreen);
+		Assert.Equal(nextTie, GameData.Instance.FixtureID);
+	}
 }
