@@ -327,9 +327,15 @@ public class PlayerDetailView : MonoSingleton<PlayerDetailView>
                                     }
                                     else
                                     {
+                                        MonoSingleton<MainMenuManager>.Instance.ToggleInput(true);
                                         m_buySellButton.isEnabled = true;
                                     }
                                 }));
+                            }
+                            else
+                            {
+                                MonoSingleton<MainMenuManager>.Instance.ToggleInput(true);
+                                m_buySellButton.isEnabled = true;
                             }
                         }));
                 }

@@ -250,7 +250,8 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
     }
 
     /// <summary>
-    /// No Parse or login check is made here, and on failure no callback is made.
+    /// No Parse or login check is made here. A failed transfer calls back false; a failed reload of
+    /// the team after a transfer makes no callback.
     /// </summary>
     public IEnumerator TransferPlayer(Player player, Action<bool> taskSuccessful = null)
     {
@@ -264,6 +265,11 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
         if (tResult.IsFaulted || tResult.IsCanceled)
         {
             Debug.LogError("Parse: Failed to transfer player");
+
+            if (taskSuccessful != null)
+            {
+                taskSuccessful(false);
+            }
         }
         else
         {

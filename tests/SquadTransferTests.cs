@@ -217,4 +217,24 @@ public class SquadTransferTests : GameTest {
 		Assert.NotEqual(m_teamID, TeamOf(Stored(cheap.ObjectId)));
 		Assert.Equal(16, StoredSquad().Count);
 	}
+
+	[Fact]
+	public void AFailedBuyGivesTheInputBackAndKeepsTheBuyButton() {
+		m_teamID = CreateTeam();
+		Search("tap SkillStar1");
+		Player wanted = MarketRows().First(p => p.Currency == "diamonds" && p.Price <= 50);
+		Game.Do("tap " + BuyButton(wanted));
+
+		// The team cannot be saved, then the player is taken off the market before the transfer.
+		Game.Do("network off");
+		Game.Do("tap BuySellButton");
+		Assert.True(UnityEngine.Object.FindObjectOfType<UICamera>().enabled);
+		Assert.DoesNotContain("BuySellButton (disabled)", Screen());
+		Game.Do("network on");
+		ParseServerStore.Put("Player", new Dictionary<string, object> { { "objectId", wanted.ObjectId }, { "price", 0 } });
+		Game.Do("tap BuySellButton");
+		Assert.True(UnityEngine.Object.FindObjectOfType<UICamera>().enabled);
+		Assert.DoesNotContain("BuySellButton (disabled)", Screen());
+		Assert.NotEqual(m_teamID, TeamOf(Stored(wanted.ObjectId)));
+	}
 }
