@@ -114,6 +114,7 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
             }
 
             m_currentSearch = search;
+            searchSliceIndex = searchIndex;
             var query = new ParseQuery<Player>("Player");
 
 
@@ -326,6 +327,11 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
             if (tResult.IsFaulted || tResult.IsCanceled)
             {
                 print("Parse: Failed to delist player");
+
+                if (taskSuccessful != null)
+                {
+                    taskSuccessful(false);
+                }
             }
             else
             {

@@ -194,6 +194,13 @@ public class SquadTransferTests : GameTest {
 
 		Game.Do("tap PreviousPageButton");
 		Assert.Equal(first, MarketRows().Select(p => p.ObjectId).OrderBy(id => id));
+
+		// A new search pages on from its own first page.
+		Game.Do("tap NextPageButton");
+		Game.Do("tap BackToSearchButton");
+		Game.Do("tap SearchButton");
+		Game.Do("tap NextPageButton");
+		Assert.Equal(second.OrderBy(id => id), MarketRows().Select(p => p.ObjectId).OrderBy(id => id));
 	}
 
 	[Fact]
@@ -236,5 +243,18 @@ public class SquadTransferTests : GameTest {
 		Assert.True(UnityEngine.Object.FindObjectOfType<UICamera>().enabled);
 		Assert.DoesNotContain("BuySellButton (disabled)", Screen());
 		Assert.NotEqual(m_teamID, TeamOf(Stored(wanted.ObjectId)));
+	}
+
+	[Fact]
+	public void ADelistWhosePlayerCannotBeFetchedReportsFailure() {
+		m_teamID = CreateTeam();
+		Open("SquadButton");
+		Player bench = TeamManager.ActiveTeam.Players[11];
+		bench.Price = 500;
+		bool? delisted = null;
+		Game.Do("network off");
+		TransferMarketManager.Instance.StartCoroutine(TransferMarketManager.Instance.DelistPlayerForSale(bench, ok => delisted = ok));
+		Game.Do("wait 1");
+		Assert.Equal(false, delisted);
 	}
 }
