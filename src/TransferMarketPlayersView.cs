@@ -50,6 +50,7 @@ public class TransferMarketPlayersView : HubListView
 		// Reopening the view starts again at the first page, sorted ascending.
 		m_queriedPlayersSliceIndex = 0;
 		ClearList();
+		m_playerEntries.Clear();
 		m_mainWidget.alpha = 1.0f;
 		
 		if (m_grid)
@@ -123,6 +124,7 @@ public class TransferMarketPlayersView : HubListView
 		NGUITools.SetActiveSelf(m_nextQueriedPlayersSetButton.gameObject, queriedPlayersList.Count - Mathf.Clamp(m_queriedPlayersSliceIndex, 0, queriedPlayersList.Count) >= m_listMaxSize);
 		
 		ClearList();
+		m_playerEntries.Clear();
 		
 		if (queriedPlayersList.Count != 0)
 		{
@@ -267,6 +269,7 @@ public class TransferMarketPlayersView : HubListView
 			
 			m_playerEntries[i].SetBuyButtonColor();
 		}
+		m_playerEntries.RemoveAll(e => e.Player == p);
 		
 		m_grid.Reposition();
 	}
