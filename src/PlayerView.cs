@@ -132,6 +132,7 @@ public UIButton playerButton { get { return m_playerButton; } }
 			m_playerButtonTrigger.onDrop -= HandlePlayerDrop;
 			m_playerButtonTrigger.onDragOver -= HandlePlayerDragOver;
 			m_playerButtonTrigger.onDragOut -= HandlePlayerDragOut;
+			m_playerButtonTrigger.onDragEnd -= HandlePlayerDragEnd;
 		}
     }
 
@@ -455,6 +456,7 @@ public UIButton playerButton { get { return m_playerButton; } }
             m_PlayerAtTeamIndex.CurrentFitnessState != Player.FitnessState.InForm)
         {
 			m_isFitnessTimeShowing = true;
+			CancelInvoke("CarouselTimerAndCost");
 			InvokeRepeating("CarouselTimerAndCost", 5f, 5f);
 		}
 	}

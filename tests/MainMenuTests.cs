@@ -262,4 +262,24 @@ public class MainMenuTests : GameTest {
 		Assert.InRange(healed.Time, latest - 5, latest + 5);
 		Assert.True(latest > 30 * 60);
 	}
+
+	[Fact]
+	public void AChangeToTeamRestartsAnUnfitCardsCostCarouselAndAddsNone() {
+		StartWithNewTeam();
+		int unfit = FirstUnfit();
+		string cost = "PlayerView" + unfit + "/Timer: " + Eleven[unfit].NumLevelsTillFullyFit * 10 + " coins";
+		// No screen of this scene keeps the cards shown while away from Team, so the change is
+		// raised as such a screen would.
+		for (int i = 0; i < 2; i++) {
+			MainMenuManager.Instance.MainMenuScreenChanged(MainMenuManager.MainMenuScreens.HubView, MainMenuManager.MainMenuScreens.Team);
+			Game.Do("wait 2");
+		}
+
+		// The cost replaces the countdown five seconds in every ten; it shows at once, the
+		// countdown at the timer's next tick.
+		List<bool> shown = Enumerable.Range(0, 22).Select(k => { Game.Do("wait 1"); return Screen().Contains(cost); }).ToList();
+		List<int> costShows = Enumerable.Range(1, 21).Where(k => shown[k] && !shown[k - 1]).ToList();
+		Assert.True(costShows.Count >= 2);
+		Assert.All(costShows.Zip(costShows.Skip(1)), pair => Assert.Equal(10, pair.Second - pair.First));
+	}
 }
