@@ -31,8 +31,12 @@ public class PlayerDropDrag : UIDragDropItem
         {
             transform.position = surface.transform.position;
             surface.transform.position = m_originalPos;
-            m_collider.enabled = true;
         }
+        else
+        {
+            transform.position = m_originalPos;
+        }
+        m_collider.enabled = true;
     }
     #endregion
 }

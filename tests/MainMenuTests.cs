@@ -282,4 +282,23 @@ public class MainMenuTests : GameTest {
 		Assert.True(costShows.Count >= 2);
 		Assert.All(costShows.Zip(costShows.Skip(1)), pair => Assert.Equal(10, pair.Second - pair.First));
 	}
+
+	[Fact]
+	public void ACardDroppedOffThePlayersGoesBackAndCatchesTouchesAgain() {
+		Prepare();
+		GameObject card = new GameObject("DraggedCard"), spot = new GameObject("DropSpot");
+		spot.transform.position = new Vector3(100f, 50f, 0f);
+		BoxCollider box = card.AddComponent<BoxCollider>();
+		PlayerDropDrag drag = card.AddComponent<PlayerDropDrag>();
+		typeof(PlayerDropDrag).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(drag, box);
+
+		Game.Do("drag DraggedCard DropSpot");
+		Assert.Equal(Vector3.zero, card.transform.position);
+		Assert.True(box.enabled);
+		spot.tag = "player_view";
+		Game.Do("drag DraggedCard DropSpot");
+		Assert.Equal(new Vector3(100f, 50f, 0f), card.transform.position);
+		Assert.Equal(Vector3.zero, spot.transform.position);
+		Assert.True(box.enabled);
+	}
 }
