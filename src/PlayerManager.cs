@@ -95,7 +95,8 @@ public class PlayerManager : MonoSingleton<PlayerManager>
 
     public static void UnloadPlayer(GameObject go)
     {
-        Resources.UnloadAsset(go);
+        Destroy(go);
+        Resources.UnloadUnusedAssets();
     }
 
     public static int GetPlayerIndex(string id)

@@ -257,4 +257,14 @@ public class SquadTransferTests : GameTest {
 		Game.Do("wait 1");
 		Assert.Equal(false, delisted);
 	}
+
+	[Fact]
+	public void UnloadingAPlayerModelDestroysIt() {
+		Prepare();
+		GameObject model = PlayerManager.LoadMatchPlayer("player_01").gameObject;
+		PlayerManager.UnloadPlayer(model);
+		Game.Do("wait 1");
+		Assert.True(model == null);
+		Assert.DoesNotContain("UnloadAsset", Output.ToString());
+	}
 }
