@@ -182,8 +182,8 @@ public class LeagueView : HubListView
                     // Ranks are derived from the skip and order in the page, not read from the
                     // server.
                     int rank = numberToSkip + 1;
-                    // Stays 0 unless the active team appears in this page.
-                    int activeTeamLeagueEntryIndex = 0;
+                    // Stays -1, marking no row, unless the active team appears in this page.
+                    int activeTeamLeagueEntryIndex = -1;
                     int index = 0;
 
                     foreach (Team team in results)
