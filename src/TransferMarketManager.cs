@@ -114,6 +114,7 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
             }
 
             m_currentSearch = search;
+            searchSliceIndex = searchIndex;
             var query = new ParseQuery<Player>("Player");
 
 
@@ -250,7 +251,8 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
     }
 
     /// <summary>
-    /// No Parse or login check is made here, and on failure no callback is made.
+    /// No Parse or login check is made here. A failed transfer calls back false; a failed reload of
+    /// the team after a transfer makes no callback.
     /// </summary>
     public IEnumerator TransferPlayer(Player player, Action<bool> taskSuccessful = null)
     {
@@ -264,6 +266,11 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
         if (tResult.IsFaulted || tResult.IsCanceled)
         {
             Debug.LogError("Parse: Failed to transfer player");
+
+            if (taskSuccessful != null)
+            {
+                taskSuccessful(false);
+            }
         }
         else
         {
@@ -320,6 +327,11 @@ public class TransferMarketManager : MonoSingleton<TransferMarketManager>
             if (tResult.IsFaulted || tResult.IsCanceled)
             {
                 print("Parse: Failed to delist player");
+
+                if (taskSuccessful != null)
+                {
+                    taskSuccessful(false);
+                }
             }
             else
             {

@@ -363,4 +363,43 @@ public class MainMenuTests : GameTest {
 		Assert.InRange(healed.Time, latest - 5, latest + 5);
 		Assert.True(latest > 30 * 60);
 	}
+
+	[Fact]
+	public void AChangeToTeamRestartsAnUnfitCardsCostCarouselAndAddsNone() {
+		StartWithNewTeam();
+		int unfit = FirstUnfit();
+		string cost = "PlayerView" + unfit + "/Timer: " + Eleven[unfit].NumLevelsTillFullyFit * 10 + " coins";
+		// No screen of this scene keeps the cards shown while away from Team, so the change is
+		// raised as such a screen would.
+		for (int i = 0; i < 2; i++) {
+			MainMenuManager.Instance.MainMenuScreenChanged(MainMenuManager.MainMenuScreens.HubView, MainMenuManager.MainMenuScreens.Team);
+			Game.Do("wait 2");
+		}
+
+		// The cost replaces the countdown five seconds in every ten; it shows at once, the
+		// countdown at the timer's next tick.
+		List<bool> shown = Enumerable.Range(0, 22).Select(k => { Game.Do("wait 1"); return Screen().Contains(cost); }).ToList();
+		List<int> costShows = Enumerable.Range(1, 21).Where(k => shown[k] && !shown[k - 1]).ToList();
+		Assert.True(costShows.Count >= 2);
+		Assert.All(costShows.Zip(costShows.Skip(1)), pair => Assert.Equal(10, pair.Second - pair.First));
+	}
+
+	[Fact]
+	public void ACardDroppedOffThePlayersGoesBackAndCatchesTouchesAgain() {
+		Prepare();
+		GameObject card = new GameObject("DraggedCard"), spot = new GameObject("DropSpot");
+		spot.transform.position = new Vector3(100f, 50f, 0f);
+		BoxCollider box = card.AddComponent<BoxCollider>();
+		PlayerDropDrag drag = card.AddComponent<PlayerDropDrag>();
+		typeof(PlayerDropDrag).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(drag, box);
+
+		Game.Do("drag DraggedCard DropSpot");
+		Assert.Equal(Vector3.zero, card.transform.position);
+		Assert.True(box.enabled);
+		spot.tag = "player_view";
+		Game.Do("drag DraggedCard DropSpot");
+		Assert.Equal(new Vector3(100f, 50f, 0f), card.transform.position);
+		Assert.Equal(Vector3.zero, spot.transform.position);
+		Assert.True(box.enabled);
+	}
 }

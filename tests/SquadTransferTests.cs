@@ -194,6 +194,13 @@ public class SquadTransferTests : GameTest {
 
 		Game.Do("tap PreviousPageButton");
 		Assert.Equal(first, MarketRows().Select(p => p.ObjectId).OrderBy(id => id));
+
+		// A new search pages on from its own first page.
+		Game.Do("tap NextPageButton");
+		Game.Do("tap BackToSearchButton");
+		Game.Do("tap SearchButton");
+		Game.Do("tap NextPageButton");
+		Assert.Equal(second.OrderBy(id => id), MarketRows().Select(p => p.ObjectId).OrderBy(id => id));
 	}
 
 	[Fact]
@@ -216,5 +223,48 @@ public class SquadTransferTests : GameTest {
 		Assert.Contains("You have reached the max team size of 16 players", Screen());
 		Assert.NotEqual(m_teamID, TeamOf(Stored(cheap.ObjectId)));
 		Assert.Equal(16, StoredSquad().Count);
+	}
+
+	[Fact]
+	public void AFailedBuyGivesTheInputBackAndKeepsTheBuyButton() {
+		m_teamID = CreateTeam();
+		Search("tap SkillStar1");
+		Player wanted = MarketRows().First(p => p.Currency == "diamonds" && p.Price <= 50);
+		Game.Do("tap " + BuyButton(wanted));
+
+		// The team cannot be saved, then the player is taken off the market before the transfer.
+		Game.Do("network off");
+		Game.Do("tap BuySellButton");
+		Assert.True(UnityEngine.Object.FindObjectOfType<UICamera>().enabled);
+		Assert.DoesNotContain("BuySellButton (disabled)", Screen());
+		Game.Do("network on");
+		ParseServerStore.Put("Player", new Dictionary<string, object> { { "objectId", wanted.ObjectId }, { "price", 0 } });
+		Game.Do("tap BuySellButton");
+		Assert.True(UnityEngine.Object.FindObjectOfType<UICamera>().enabled);
+		Assert.DoesNotContain("BuySellButton (disabled)", Screen());
+		Assert.NotEqual(m_teamID, TeamOf(Stored(wanted.ObjectId)));
+	}
+
+	[Fact]
+	public void ADelistWhosePlayerCannotBeFetchedReportsFailure() {
+		m_teamID = CreateTeam();
+		Open("SquadButton");
+		Player bench = TeamManager.ActiveTeam.Players[11];
+		bench.Price = 500;
+		bool? delisted = null;
+		Game.Do("network off");
+		TransferMarketManager.Instance.StartCoroutine(TransferMarketManager.Instance.DelistPlayerForSale(bench, ok => delisted = ok));
+		Game.Do("wait 1");
+		Assert.Equal(false, delisted);
+	}
+
+	[Fact]
+	public void UnloadingAPlayerModelDestroysIt() {
+		Prepare();
+		GameObject model = PlayerManager.LoadMatchPlayer("player_01").gameObject;
+		PlayerManager.UnloadPlayer(model);
+		Game.Do("wait 1");
+		Assert.True(model == null);
+		Assert.DoesNotContain("UnloadAsset", Output.ToString());
 	}
 }
