@@ -87,6 +87,7 @@ public class TeamView : MonoBehaviour
             }
 
             TeamManager.ActiveTeam.FormationChanged += HandleFormationChanged;
+            TeamManager.Instance.TeamLoaded += HandleTeamLoaded;
         }
         if (MainMenuManager.Instance != null)
         {
@@ -112,6 +113,7 @@ public class TeamView : MonoBehaviour
             }
 
             TeamManager.ActiveTeam.FormationChanged -= HandleFormationChanged;
+            TeamManager.Instance.TeamLoaded -= HandleTeamLoaded;
         }
         if(MainMenuManager.Instance != null)
         {
@@ -431,6 +433,19 @@ public class TeamView : MonoBehaviour
         foreach (PlayerView pView in m_playerViews)
         {
             pView.Heal(true);
+        }
+    }
+
+    /// <summary>
+    /// A reloaded team (after a transfer) holds new player objects, so the formation handler and
+    /// the user's player views move on to it. The views may be hidden, so the team manager runs it.
+    /// </summary>
+    private void HandleTeamLoaded()
+    {
+        TeamManager.ActiveTeam.FormationChanged += HandleFormationChanged;
+        if (m_teamID == TeamManager.TeamID.Active)
+        {
+            TeamManager.Instance.StartCoroutine(InitPlayerViews());
         }
     }
 

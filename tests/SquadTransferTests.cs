@@ -151,6 +151,13 @@ public class SquadTransferTests : GameTest {
 		Game.Do("tap SquadButton");
 		Assert.Contains("SquadEntryView(Clone)/m_name: " + bought.Name, Screen());
 		Assert.Contains("SquadEntryView(Clone)/m_newStatusGO: NEW", Screen());
+
+		// The Team screen goes on with the reloaded team: its timers and its formation.
+		Game.Do("tap FixturesButton");
+		Assert.DoesNotContain("Retrieving Fixtures...", Screen());
+		Game.Do("tap HubExitButton");
+		Game.Do("tap ScrollUp");
+		Assert.Equal(3, Game.Find("UIRoot/TeamView/Forwards").transform.childCount);
 	}
 
 	[Fact]
