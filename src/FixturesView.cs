@@ -44,14 +44,15 @@ public class FixturesView : HubListView
                             this.AddLadderEntryView();
                         }
 
-                        // The status label is hidden only here, once the fixtures callback has
-                        // run.
+                        // The status label is hidden once the fixtures callback has run, or
+                        // below when no server time came.
                         NGUITools.SetActiveSelf(m_statusLabel.cachedGameObject, false);
                     }));
                 }
                 else
                 {
                     this.AddLadderEntryView();
+                    NGUITools.SetActiveSelf(m_statusLabel.cachedGameObject, false);
                 }
             }));
     }

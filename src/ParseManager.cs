@@ -739,6 +739,10 @@ public class ParseManager : MonoSingleton<ParseManager> {
 		// Check for errors
 		if (getServerTimeTask.IsFaulted || getServerTimeTask.IsCanceled) {
 			Debug.LogError("Parse: Failed to get server time");
+
+			if (taskSuccessful != null) {
+				taskSuccessful.Invoke(false, DateTime.MinValue);
+			}
 		}
 		else {
 			// The date time is sent in miliseconds
