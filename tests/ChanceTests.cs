@@ -242,30 +242,6 @@ public class ChanceTests : GameTest {
 	#region The chance's own classes
 
 	[Fact]
-	public void MatchChanceOverlayShowsTheGoalAfterItIsSwitchedOffAndOn() {
-		CreateTeam();
-		Start();
-		Game.Do("tap HubButton");
-		Game.Do("tap FixturesButton");
-		Game.Do("wait 2");
-		Game.Do("tap UIRoot/Hub/HubTabs/FixturesView/ScrollView/Grid/LadderEntryView(Clone)/m_playFixtureButton");
-		Game.Do("wait 2");
-		Game.Do("tap AcceptChallengeButton");
-		Game.Do("wait 3");
-		Game.Do("tap UIRoot/IntroView/m_skipButton");
-		GameObject overlay = Game.Find("MatchChanceView");
-		overlay.SetActive(false);
-		overlay.SetActive(true);
-		for (int i = 0; i < 400 && !FlickControlSystemTom.Instance.FlickEnabled; i++) {
-			Game.Do("wait 0.5");
-		}
-		FlickAt(GameData.GOAL_CENTER_BASE + new Vector3(-0.13f, 2f, -3f));
-
-		Assert.Equal(1, MatchStateController.Instance.ActiveTeamScore);
-		Assert.Equal("GOAL!!!", overlay.GetComponentInChildren<EffectManager>().Text);
-	}
-
-	[Fact]
 	public void ImportedChanceKeepsItsSupportingPlayerWhereverHeIsListed() {
 		OpenChancePicker();
 		JSONObject chance = JSONObject.Parse(GameData.Instance.GetMatchChanceDataByName("chance_01").ToString());

@@ -118,6 +118,10 @@ public class MatchTests : GameTest {
 		Assert.DoesNotContain(Score, Screen());
 
 		Game.Do("tap UIRoot/IntroView/m_skipButton");
+		// The chance overlay, switched off and on, still answers the goal below.
+		GameObject overlay = Game.Find("MatchChanceView");
+		overlay.SetActive(false);
+		overlay.SetActive(true);
 		Game.Do("wait 4");
 		Assert.DoesNotContain("UIRoot/IntroView", Screen());
 		Assert.Contains(Score + "homeTeamScore: 0", Screen());
@@ -135,6 +139,7 @@ public class MatchTests : GameTest {
 		Game.Flick(new Vector2(end.x, end.y - 0.4f * UnityEngine.Screen.height), new Vector2(end.x, end.y), 0.05f);
 		Game.Do("wait 3");
 		Assert.Equal(1, MatchStateController.Instance.ActiveTeamScore);
+		Assert.Equal("GOAL!!!", overlay.GetComponentInChildren<EffectManager>().Text);
 		WaitUntil(() => Screen().Contains(Score + "homeTeamScore: 1"), 20);
 
 		// The scoreboard's replay ends and the match goes on to half time.
