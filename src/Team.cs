@@ -331,9 +331,9 @@ public class Team : ParseObject
             // Rebuilt and sorted by "teamIndex" on every read, so the returned list is a new copy.
             // Changing the order takes effect only through each player's TeamIndex.
             List<object> pObjList = GetProperty<List<object>>("Players");
-            foreach(Player obj in pObjList)
+            foreach(Player player in pObjList)
             {
-                temp.Add(obj);
+                temp.Add(player);
             }
             
             temp.Sort((Player p1, Player p2) =>
@@ -399,20 +399,20 @@ public class Team : ParseObject
         List<Player> result = new List<Player>();
         // Slot 0 is the keeper, so defence starts at 1. With "4-4-2": defence is slots 1-4,
         // midfield 5-8, forward 9-10.
-        int num1 = GetNumInFormationArea(FormationArea.Defence);
-        int num2 = GetNumInFormationArea(FormationArea.Midfield);
-        int num3 = GetNumInFormationArea(FormationArea.Forward);
+        int numInDefence = GetNumInFormationArea(FormationArea.Defence);
+        int numInMidfield = GetNumInFormationArea(FormationArea.Midfield);
+        int numInForward = GetNumInFormationArea(FormationArea.Forward);
         
         switch(area)
         {
         case FormationArea.Defence:
-            result = Players.GetRange(1, num1);
+            result = Players.GetRange(1, numInDefence);
             break;
         case FormationArea.Midfield:
-            result = Players.GetRange(num1 + 1, num2);
+            result = Players.GetRange(numInDefence + 1, numInMidfield);
             break;
         case FormationArea.Forward:
-            result = Players.GetRange(num1 + num2 + 1, num3);
+            result = Players.GetRange(numInDefence + numInMidfield + 1, numInForward);
             break;
         }
         return result;
