@@ -136,7 +136,7 @@ public class SignUpTeamKitView : SignUpView
 					{"shortsColor", m_kitPreviewManager.ShortsColour.ToString() },
 					{"socksColor", m_kitPreviewManager.SocksColour.ToString() },
 					{"numberColor", m_kitPreviewManager.NumberColour.ToString() },
-					{"patternIndex", (int)m_kitPatternPickerView.PatternIndex },
+					{"patternIndex", m_kitPatternPickerView.PatternIndex },
 					{ "colorSliderValues", m_kitPreviewManager.ColorSliderValues }
 				}
 			 );
