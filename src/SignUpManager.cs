@@ -194,7 +194,7 @@ public class SignUpManager : MonoSingleton<SignUpManager> {
 				m_nextButton.isEnabled = m_backButton.isEnabled = false;
 				
 				// Added just before submission, so it is always part of the team details sent.
-				AddTeamInitDetail("migrationVersion", 1);
+				AddTeamInitDetail("migrationVersion", ParseManager.m_migrationVersion);
 				
 				NGUITools.SetActiveSelf(m_spinnerGO, true);
 				
