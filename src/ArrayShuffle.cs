@@ -6,11 +6,10 @@ public class ArrayShuffle
 
 	public static T[] Shuffle<T>(T[] array)
 	{
-		var provider = _random;
 		// Fisher-Yates shuffle done in place; the same array instance is returned.
 		for (int n = array.Length; n > 1; n--)
 		{
-			int k = provider.Next(n);
+			int k = _random.Next(n);
 			var temp = array[k];
 			array[k] = array[n - 1];
 			array[n - 1] = temp;
