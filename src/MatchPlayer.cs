@@ -284,7 +284,7 @@ public class MatchPlayer : MonoBehaviour
 			angle -= 360F;
 		}
 
-		return Mathf.Clamp(angle, min, max); ;
+		return Mathf.Clamp(angle, min, max);
 	}
 
 	public void UpdatePlayerEndingPhase(float delta_time, bool update_rigidbody = true)
@@ -357,7 +357,7 @@ public class MatchPlayer : MonoBehaviour
 			// When driving the rigidbody, time follows the Animation state once it has started.
 			// Otherwise it is advanced by hand at the phase speed, so the path can be stepped
 			// without playback.
-			m_player_animation_time = update_rigidbody == true && m_current_action_anim_state.time > 0 ? m_current_action_anim_state.time : m_player_animation_time + delta_time * (float)m_current_phase.m_speed;
+			m_player_animation_time = update_rigidbody == true && m_current_action_anim_state.time > 0 ? m_current_action_anim_state.time : m_player_animation_time + delta_time * m_current_phase.m_speed;
 
 			if(postBounceForwards != Vector3.zero)
 			{
@@ -390,28 +390,28 @@ public class MatchPlayer : MonoBehaviour
 
 			// Same rule as actions, except the Animation state time is used even before it becomes
 			// positive.
-			m_player_animation_time = update_rigidbody == true ? m_current_action_anim_state.time : m_player_animation_time + delta_time * (float)m_current_phase.m_speed;
+			m_player_animation_time = update_rigidbody == true ? m_current_action_anim_state.time : m_player_animation_time + delta_time * m_current_phase.m_speed;
 
 			// Normalised time returns the position the player should be along the turn, split into the leg to the mid position and the leg to the target position
 			float normalised_time = Mathf.Min(m_player_animation_time / m_current_action_anim_state.length, 1);
 			// The curve value is doubled so 0..1 covers the start-to-mid leg and 1..2 the
 			// mid-to-target leg. For example, a curve value of 0.75 gives 1.5, which is halfway
 			// from mid to target. At exactly 0 the position is left unchanged.
-			float normalised_time2 = m_current_turn_settings.m_distance_progression.Evaluate(normalised_time) * 2;
-			if(normalised_time2 == 0)
+			float leg_progress = m_current_turn_settings.m_distance_progression.Evaluate(normalised_time) * 2;
+			if(leg_progress == 0)
 			{
 			}
-			else if(normalised_time2 < 1)
+			else if(leg_progress < 1)
 			{
 				Quaternion projected_rotation = Quaternion.LookRotation(m_phase_start_position - m_current_phase.m_mid_position);
 
-				m_player_position = Vector3.Lerp(m_phase_start_position, m_current_phase.m_mid_position, normalised_time2);
+				m_player_position = Vector3.Lerp(m_phase_start_position, m_current_phase.m_mid_position, leg_progress);
 			}
 			else
 			{
 				Quaternion projected_rotation = Quaternion.LookRotation(m_current_phase.m_mid_position - m_current_phase.m_target_position);
 
-				m_player_position = Vector3.Lerp(m_current_phase.m_mid_position, m_current_phase.m_target_position, normalised_time2 - 1);
+				m_player_position = Vector3.Lerp(m_current_phase.m_mid_position, m_current_phase.m_target_position, leg_progress - 1);
 			}
 
 			// While the clip time advances, progress equals the clip's normalised time. Once it
@@ -483,7 +483,7 @@ public class MatchPlayer : MonoBehaviour
 
 			// The next phase starts where this one ended: the idle's own start, the curve's end
 			// point, or the target.
-			if (!SetNextPhase(m_path_phase_idx, m_current_phase.m_phase_type == ANIMATION_PHASE_TYPE.IDLE ? m_phase_start_position : m_current_phase.m_phase_type == ANIMATION_PHASE_TYPE.CURVE_MOVEMENT ? m_current_phase.m_bezier.p3 : m_current_phase.m_target_position))
+			if (!SetNextPhase(m_path_phase_idx, final_phase_position))
 			{
 				// Past the last phase, LateUpdate switches to UpdatePlayerEndingPhase, which runs
 				// while speed stays above zero.
