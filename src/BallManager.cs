@@ -162,8 +162,8 @@ public class BallManager : MonoBehaviour {
 			m_total_timer += Time.deltaTime;
 
 			// Increment our real time total
-			float nameTimeDiff = Time.realtimeSinceStartup - m_old_time;
-			m_total_timer_real_time += nameTimeDiff;
+			float realTimeDiff = Time.realtimeSinceStartup - m_old_time;
+			m_total_timer_real_time += realTimeDiff;
 			m_old_time = Time.realtimeSinceStartup;
 
 			if (m_current_state != null) {
@@ -304,11 +304,8 @@ public class BallManager : MonoBehaviour {
 		}
 		json_path = json_data["physics_states"].Array;
 		m_ball_physics_states = new List<RigidbodyPhysicsState>();
-		int state_i = 0;
 		foreach (JSONValue physics_state in json_path) {
-            RigidbodyPhysicsState rpss = new RigidbodyPhysicsState(physics_state.Obj);
-            m_ball_physics_states.Add(rpss);
-			state_i++;
+            m_ball_physics_states.Add(new RigidbodyPhysicsState(physics_state.Obj));
 		}
 	}
 
