@@ -234,11 +234,11 @@ public class Parabola : MonoBehaviour {
 		Vector3 delta = target - CachedRigidBody.position;
 		delta.y = 0;
 		float dist = delta.magnitude;
-		float speed_y = target.y;
+		float target_height = target.y;
 		// Same minimum-speed formula as CalculateTrajectory. The 0.001 margin keeps the speed
 		// strictly above the threshold.
-		float temp = Mathf.Sqrt(Mathf.Abs(Physics.gravity.y) * (speed_y - height + Mathf.Sqrt((height - speed_y) * (height - speed_y) + dist*dist)));
-		return temp + 0.001f;
+		float min_speed = Mathf.Sqrt(Mathf.Abs(Physics.gravity.y) * (target_height - height + Mathf.Sqrt((height - target_height) * (height - target_height) + dist*dist)));
+		return min_speed + 0.001f;
 	}
 	
 	public Vector3 GetDirection()
@@ -280,23 +280,23 @@ public class Parabola : MonoBehaviour {
 		float a_dist = dist;
 		float b_height = m_target.y;
 		
-		float temp_2 =  a_dist * a_dist;
+		float dist_squared =  a_dist * a_dist;
 		
 		// Minimum launch speed is sqrt(g*(h + sqrt(h² + d²))), where h is the target height minus
 		// the start height. For example, h = 0 and d = 20 gives sqrt(9.81*20), about 14.0.
-		float temp_speed = Mathf.Sqrt(m_gravity * (b_height - start.y + Mathf.Sqrt((start.y - b_height) * (start.y - b_height) + temp_2)));
+		float min_speed = Mathf.Sqrt(m_gravity * (b_height - start.y + Mathf.Sqrt((start.y - b_height) * (start.y - b_height) + dist_squared)));
 		
 		float rot;
-		if((m_speed  - temp_speed)>= 0)
+		if((m_speed  - min_speed)>= 0)
 		{
 			// Solves the launch angle from a quadratic in tan(theta): A*d²*tan² + d*tan + (y0 - yt
 			// + A*d²) = 0, with A = -g/(2v²). So B = A*d², C = d, D = y0 - yt + A*d². For example,
 			// at equal heights with d = 20, v = 20 and g = 9.81, the two roots are about 14.7° and
 			// 75.3°.
 			float A = -m_gravity/(2*m_speed*m_speed);
-			float B = A * temp_2;
+			float B = A * dist_squared;
 			float C = a_dist;
-			float D = start.y - (b_height) + A * temp_2;
+			float D = start.y - (b_height) + A * dist_squared;
 			float discriminant = C * C - 4 * B * D;
 			
 			int sgn_time = 1;
@@ -322,14 +322,14 @@ public class Parabola : MonoBehaviour {
 		{
 			// The 0.001 margin only applies to the returned value. The range check above compares
 			// against the speed without it.
-			temp_speed += 0.001f;
-			Debug.LogWarning("speed is too low! can't reach target! minimum speed = " + temp_speed + " target = " + m_target);
+			min_speed += 0.001f;
+			Debug.LogWarning("speed is too low! can't reach target! minimum speed = " + min_speed + " target = " + m_target);
 			// A negative return carries the minimum speed. When forced, the flight uses a fixed
 			// 45° instead.
 			if(m_force_follow_target == false)
 			{
 				m_hit_time = 0;
-				return -temp_speed;
+				return -min_speed;
 			}
 			else
 			{
@@ -386,11 +386,11 @@ public class Parabola : MonoBehaviour {
 	{
 		Vector3 point = m_start_pos + m_velocity * m_speed * t;
 		point.y -= m_gravity * t * t * 0.5f;
-		float temp = point.y;
+		float height = point.y;
 		// Only the horizontal position is rotated and the height is restored afterwards, so curl
 		// bends the path sideways but never changes its height over time.
 		point = m_start_pos + m_rot_quaternion * (point - m_start_pos);
-		point.y = temp;
+		point.y = height;
 		return point;
 	}
 	
@@ -545,9 +545,7 @@ public class Parabola : MonoBehaviour {
 	}
 	public float GetTimeToHit(float distance)
 	{
-		float tof = distance / m_speed;
-		
-		return tof;
+		return distance / m_speed;
 	}
 	
 	public float GetAverageTimeToHit(float distance, int numOfSamples)
@@ -658,10 +656,10 @@ public class Parabola : MonoBehaviour {
 		
 		Vector3 prev_point_old =  start_old;
 		Vector3 prev_point_rot =  start_old;
-		Vector3 prev_point_temp =  start_old;
+		Vector3 prev_point_final =  start_old;
 
 		Vector3 position_old, position_rot;
-		Vector3 position_temp;
+		Vector3 position_final;
 		
 		float start_x = start_old.x;
 		float start_y = start_old.y;
@@ -686,9 +684,9 @@ public class Parabola : MonoBehaviour {
 			
 			position_rot = start_old + m_rot_quaternion * (position_old - start_old);
 			
-			position_temp.x = position_rot.x;
-			position_temp.y = position_old.y;
-			position_temp.z = position_rot.z;
+			position_final.x = position_rot.x;
+			position_final.y = position_old.y;
+			position_final.z = position_rot.z;
 			
 			if(m_d_draw_normal_parabola)
 			{
@@ -700,12 +698,12 @@ public class Parabola : MonoBehaviour {
 			}
 			if(m_d_draw_final_parabola)
 			{
-				Debug.DrawLine(prev_point_temp, position_temp, Color.yellow);
+				Debug.DrawLine(prev_point_final, position_final, Color.yellow);
 			}
 			
 			prev_point_old = position_old;
 			prev_point_rot = position_rot;
-			prev_point_temp = position_temp;
+			prev_point_final = position_final;
 			i+=resolution;
 		}
 		
