@@ -177,7 +177,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 	/// </summary>
 	public float SkillProgress {
 		get {
-			return Mathf.Clamp(m_skill_level / 100, 0, 1);
+			return Mathf.Clamp(m_skill_level / MAX_SKILL_LEVEL, 0, 1);
 		}
 	}
 
@@ -253,7 +253,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 	
 	public void SetSkill(float skill_level)
 	{
-		m_skill_level = Mathf.Clamp(skill_level,0,100);
+		m_skill_level = Mathf.Clamp(skill_level,0,MAX_SKILL_LEVEL);
 		
 		foreach (GoalieAnimation goalie_animation in m_goalie_animations)
 		{
@@ -462,7 +462,6 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 		Vector3 actual_final_ball_target = m_ball.Target;
 		m_ball_shot_target = m_ball.Target;
 		
-		Vector3 ball_to_player_dir_cached = actual_final_ball_target;
 		ball_path_position_data.Clear();
 		ball_path_position_data = m_ball.GetPathPointsPreceedingTime(m_ball_hit_time,ball_path_analysis_start_offset_distance, ball_path_analysis_window_distance, num_ball_path_points_analysed);
 
@@ -480,7 +479,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 			m_ball_shot_target = path_data.Value;
 			m_ball_hit_time = path_data.Key;
 			
-			m_ball_approach_dir_vec = (ball_to_player_dir_cached - m_ball_shot_target).normalized;
+			m_ball_approach_dir_vec = (actual_final_ball_target - m_ball_shot_target).normalized;
 			m_ball_approach_dir_vec.y = 0;
 			
 			m_ball_hit_time = Time.time + m_ball_hit_time;
@@ -625,8 +624,8 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 		
 		m_dive_start_time = Time.time;
 		
-		Vector3 		distance_to_disatance = m_target_goalie_position - m_tranform.position;
-		float distance = distance_to_disatance.magnitude - WITHIN_RANGE_OF_DIVE_ACTION_OFFSET;
+		Vector3 		to_dive_start = m_target_goalie_position - m_tranform.position;
+		float distance = to_dive_start.magnitude - WITHIN_RANGE_OF_DIVE_ACTION_OFFSET;
 		float time_to_walk_at_full_speed = distance / (ShuffleSpeed * m_current_save.ShuffleSpeedFactor);
 		
 		// a = velocity b = dist
@@ -1029,9 +1028,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 				if (!m_ball.CachedRigidBody.isKinematic)
 					m_ball.CachedRigidBody.isKinematic = true;
 
-				Vector3 offset = m_handBallCatchOffset;
-				
-				m_ball.m_transform_reference.position = m_model_references.m_right_hand_pad.position + m_model_references.m_right_hand_pad.rotation * offset;
+				m_ball.m_transform_reference.position = m_model_references.m_right_hand_pad.position + m_model_references.m_right_hand_pad.rotation * m_handBallCatchOffset;
 
 				m_tranform.rotation = Quaternion.Lerp(m_tranform.rotation, m_target_goalie_rotation, 0.1f);
 			}
@@ -1198,7 +1195,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 		// Allow the goalie to face the direction they will try to dive for this save
 		anim_settings.DivingRight = m_tranform.position.z < m_ball_shot_target_base.z;
 
-		Vector2 vector2 = Vector2.zero;
+		Vector2 movement_vector = Vector2.zero;
 		float magnitude = playerToBallDir.magnitude;
 
 		// Allow the goalie to throw out their hands (don't dive)
@@ -1206,17 +1203,17 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 		if (goalie_anim.m_horizontal_flexibility_range_min == 0 && goalie_anim.m_horizontal_flexibility_range_max == 0)
 		{
 			anim_settings.MovementMagnitudeUsed = anim_settings.MovementMagnitude;
-			vector2 = anim_settings.MovementVector;
+			movement_vector = anim_settings.MovementVector;
 		}
 		else if (magnitude >= anim_settings.MaxFlexMovementMagnitude)
 		{
 			anim_settings.MovementMagnitudeUsed = anim_settings.MaxFlexMovementMagnitude;
-			vector2 = anim_settings.MaxFlexMovementVector;
+			movement_vector = anim_settings.MaxFlexMovementVector;
 		}
 		else if (magnitude <= anim_settings.MinFlexMovementMagnitude)
 		{
 			anim_settings.MovementMagnitudeUsed = anim_settings.MinFlexMovementMagnitude;
-			vector2 = anim_settings.MinFlexMovementVector;
+			movement_vector = anim_settings.MinFlexMovementVector;
 		}
 		else
 		{
@@ -1225,13 +1222,13 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 			
 			// This keeps the vector's length equal to the distance with a fixed sideways offset.
 			// Example: magnitude 1.3 and offset 0.5 give (-0.5, sqrt(1.69 - 0.25)) = (-0.5, 1.2).
-			vector2 = new Vector2(-anim_settings.m_movement_offset_z, Mathf.Sqrt( (magnitude * magnitude) - (anim_settings.m_movement_offset_z * anim_settings.m_movement_offset_z ) )	);
+			movement_vector = new Vector2(-anim_settings.m_movement_offset_z, Mathf.Sqrt( (magnitude * magnitude) - (anim_settings.m_movement_offset_z * anim_settings.m_movement_offset_z ) )	);
 		}
 
 		// Project out the angle of the anim from the animations dive vector.
 		if (!anim_settings.DivingRight)
 		{
-			vector2.y *= -1;
+			movement_vector.y *= -1;
 		}
 		
 		float rotation_angle = 0;
@@ -1239,20 +1236,20 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 		if (goalie_anim.m_ball_approach_angle_offset_restrictions == GK_ANIM_ANGLE_RESTRICTION_TYPE.BALL_DIR_OFFSET && Vector3.Angle(ballToPlayerDir, m_ball_approach_dir_vec) > goalie_anim.m_max_angle)
 		{
 			anim_settings.DiveStartPosition = m_ball_shot_target_base + Quaternion.Euler(0, (anim_settings.DivingRight ? 1 : -1) * goalie_anim.m_max_angle, 0) * m_ball_approach_dir_vec * anim_settings.MovementMagnitudeUsed;
-			anim_settings.DiveRotationAngle = Helper.AngleDiff(vector2, new Vector2(m_ball_shot_target_base.x - anim_settings.DiveStartPosition.x, m_ball_shot_target_base.z - anim_settings.DiveStartPosition.z), false);
+			anim_settings.DiveRotationAngle = Helper.AngleDiff(movement_vector, new Vector2(m_ball_shot_target_base.x - anim_settings.DiveStartPosition.x, m_ball_shot_target_base.z - anim_settings.DiveStartPosition.z), false);
 		}
-		else if (goalie_anim.m_ball_approach_angle_offset_restrictions == GK_ANIM_ANGLE_RESTRICTION_TYPE.MODEL_ROTATION && (rotation_angle = Helper.AngleDiff(playerToBallDir, vector2, false)) > goalie_anim.m_max_angle || rotation_angle < goalie_anim.m_min_angle)
+		else if (goalie_anim.m_ball_approach_angle_offset_restrictions == GK_ANIM_ANGLE_RESTRICTION_TYPE.MODEL_ROTATION && (rotation_angle = Helper.AngleDiff(playerToBallDir, movement_vector, false)) > goalie_anim.m_max_angle || rotation_angle < goalie_anim.m_min_angle)
 		{
 			float angle = rotation_angle > goalie_anim.m_max_angle ? goalie_anim.m_max_angle : goalie_anim.m_min_angle;
 			anim_settings.DiveStartPosition = m_ball_shot_target_base + Quaternion.Euler(0, angle, 0) * (anim_settings.DivingRight ? Vector3.back : Vector3.forward) * anim_settings.MovementMagnitudeUsed;
-			anim_settings.DiveRotationAngle = Helper.AngleDiff(vector2, new Vector2(m_ball_shot_target_base.x - anim_settings.DiveStartPosition.x, m_ball_shot_target_base.z - anim_settings.DiveStartPosition.z), false);
+			anim_settings.DiveRotationAngle = Helper.AngleDiff(movement_vector, new Vector2(m_ball_shot_target_base.x - anim_settings.DiveStartPosition.x, m_ball_shot_target_base.z - anim_settings.DiveStartPosition.z), false);
 		}
 		else
 		{
 			// By default the dive starts on the line from the target back towards the goalie, at
 			// the reach used.
 			anim_settings.DiveStartPosition = m_ball_shot_target_base + ballToPlayerDir * anim_settings.MovementMagnitudeUsed;
-			anim_settings.DiveRotationAngle = Helper.AngleDiff(vector2, playerToBallDir, false);
+			anim_settings.DiveRotationAngle = Helper.AngleDiff(movement_vector, playerToBallDir, false);
 		}
 
 		// Pursue The Harder the closer to shot the shuffle
@@ -1338,7 +1335,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 			{
 				float time_anim_progress = (anim_time - goalie_animation.m_flex_offset_start_time) / (goalie_animation.m_flex_offset_peak_time - goalie_animation.m_flex_offset_start_time);
 				
-				float goalie_skill_progress = goalie_skill / 100;
+				float goalie_skill_progress = goalie_skill / MAX_SKILL_LEVEL;
 				
 				flex.x =  Mathf.Lerp(0, 
 				                     flex_direction == FLEX_DIRECTION.VERTICAL ? 
@@ -1365,7 +1362,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 			{
 				float time_anim_progress = (anim_time - goalie_animation.m_flex_offset_peak_time) / (goalie_animation.m_flex_offset_end_time - goalie_animation.m_flex_offset_peak_time);
 				
-				float goalie_skill_progress = goalie_skill / 100;
+				float goalie_skill_progress = goalie_skill / MAX_SKILL_LEVEL;
 				
 				// Easing must act in reverse
 				flex.x = Mathf.Lerp( ( flex_direction == FLEX_DIRECTION.VERTICAL ? Mathf.Lerp(goalie_animation.m_custom_base_vertical_flex_limits ? goalie_animation.m_base_vertical_flexibility_range_min : 0.0f, 
@@ -1415,7 +1412,7 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 		
 		m_goalie_state = GOALIE_STATE.TRACKING_BALL_IN_PLAY;
 		
-		float skill_progress = m_skill_level / 100;
+		float skill_progress = m_skill_level / MAX_SKILL_LEVEL;
 		if (ConfigData.IsInitialized)
 		{
 			reaction_delay_exponent = ConfigData.GetMC<float>("goalieReactionDelayExponent", 2.5f);
@@ -1519,14 +1516,14 @@ public class Goalie : MonoBehaviour , IEditorPositionCheckable {
 	{
 		public SaveOptionList(List<GoalieAnimation> animations)
 		{
-			int animSettings = 0;
+			int saveOptionCount = 0;
 			
 			foreach (GoalieAnimation ga in animations)
 			{
-				animSettings += ga.m_save_options.Count;
+				saveOptionCount += ga.m_save_options.Count;
 			}
-			anim_idxs = new int[animSettings];
-			save_idxs = new int[animSettings];
+			anim_idxs = new int[saveOptionCount];
+			save_idxs = new int[saveOptionCount];
 			m_goalie_animations_reference = animations;
 		}
 		
