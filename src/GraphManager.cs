@@ -175,7 +175,7 @@ public class GraphManager : MonoBehaviour
 
 		int index = 0;
 
-		float fill_amount = ((float)1 / (float)m_line_resolution);
+		float fill_amount = (1.0f / m_line_resolution);
 
 		for (int i = 0; i < axis_x_resolution; i++)
 		{
@@ -199,7 +199,7 @@ public class GraphManager : MonoBehaviour
 
 		index += axis_y_resolution;
 
-		fill_amount = (float)1 / (float)layer_resolution;
+		fill_amount = 1.0f / layer_resolution;
 
 		// Converts curve units to world height: height 2 and range 1 draw a value of 0.5 at y 1.0.
 		float y_convert = (m_height / m_y_range);
@@ -238,10 +238,10 @@ public class GraphManager : MonoBehaviour
 	public void SetCursorProgress(float cursor_progress, float cursor_span_base = -1f)
 	{
 		// World units per x-axis unit: width 3 and range 1.5 put progress 0.5 at x 1.0.
-		float graph_height_conversion = m_width/m_x_range;
+		float graph_width_conversion = m_width/m_x_range;
 
-		float cursor_pos = cursor_progress * graph_height_conversion;
-		float cursor_span_pos = cursor_span_base * graph_height_conversion;
+		float cursor_pos = cursor_progress * graph_width_conversion;
+		float cursor_span_pos = cursor_span_base * graph_width_conversion;
 
 		ParticleSystem.Particle p;
 		//The spatial resolution is decided by m_height and the line resolution
@@ -249,7 +249,7 @@ public class GraphManager : MonoBehaviour
 
 		cursor_particles = new ParticleSystem.Particle[axis_y_resolution];
 
-		float fill_amount = ((float)1 / (float)m_line_resolution);
+		float fill_amount = (1.0f / m_line_resolution);
 
 		//Only need to do a moving line of the y-res
 		for (int i = 0; i < axis_y_resolution; i++)
