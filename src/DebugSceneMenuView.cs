@@ -105,7 +105,7 @@ public class DebugSceneMenuView : MonoBehaviour
             chanceNameObj.transform.parent = m_chanceNamesGridContainer;
             chanceNameObj.transform.localScale = Vector3.one;
 
-            var button_view = (ChanceNameButtonView)chanceNameObj.GetComponent<ChanceNameButtonView>();
+            var button_view = chanceNameObj.GetComponent<ChanceNameButtonView>();
             button_view.ChanceName = chanceName;
             button_view.ButtonPressedCallback += PlayMatchChance;
 
