@@ -89,7 +89,7 @@ public class FlickTargetPlane : MonoBehaviour
 	private Transform 	m_transform;
 
 	private BoxCollider kick_collider;
-	private Vector3 temp_vec = new Vector3();
+	private Vector3 mapped_point = new Vector3();
 	private FlickKickArea kick_area;
 
 	#endregion
@@ -161,12 +161,12 @@ public class FlickTargetPlane : MonoBehaviour
 			if (kick_collider.bounds.Contains(inputted_target))
 			{
 				Vector3 local_position = kick_collider.transform.InverseTransformPoint(inputted_target);
-				temp_vec = kick_area_mappings[i].TransformPoint(local_position);
+				mapped_point = kick_area_mappings[i].TransformPoint(local_position);
 				kick_area = m_kick_areas[i];
 				
-				inputted_target = new Vector3(kick_area.m_map_x_coords ? temp_vec.x : inputted_target.x,
-											  kick_area.m_map_y_coords ? temp_vec.y : inputted_target.y,
-											  kick_area.m_map_z_coords ? temp_vec.z : inputted_target.z);
+				inputted_target = new Vector3(kick_area.m_map_x_coords ? mapped_point.x : inputted_target.x,
+											  kick_area.m_map_y_coords ? mapped_point.y : inputted_target.y,
+											  kick_area.m_map_z_coords ? mapped_point.z : inputted_target.z);
 			}
 		}
 
@@ -181,7 +181,7 @@ public class FlickTargetPlane : MonoBehaviour
 		{
 			Vector3 position = transform.position;
 			Quaternion rotation = transform.rotation;
-			Matrix4x4 temp = Gizmos.matrix;
+			Matrix4x4 previous_matrix = Gizmos.matrix;
 			Gizmos.matrix = Matrix4x4.TRS(position, rotation, transform.lossyScale);
 			
 			foreach (FlickKickArea kick_area in m_kick_areas)
@@ -193,7 +193,7 @@ public class FlickTargetPlane : MonoBehaviour
 				Gizmos.DrawWireCube(kick_area.m_mapped_to_center, new Vector3(kick_area.m_mapped_to_size.x, kick_area.m_mapped_to_size.y, 0.01f));
 			}
 			
-			Gizmos.matrix = temp;
+			Gizmos.matrix = previous_matrix;
 		}
 	}
 
