@@ -76,14 +76,14 @@ public class MainMenuManager : MonoSingleton<MainMenuManager> {
 			// A request for the screen already shown is ignored, as is any request while the
 			// fitness view is swapping. Neither fires the event nor toggles anything.
 			if (value != m_currentScreen && !m_fitnessView.IsSwapping) {
-				MainMenuScreens tempScreen = m_currentScreen;
+				MainMenuScreens previousScreen = m_currentScreen;
 				m_currentScreen = value;
 
 				// Invoke the main menu screen changed event handler.
 				if (MainMenuScreenChanged != null) {
 					// Handlers get the old screen first and the new one second, and they run
 					// before the screens are toggled.
-					MainMenuScreenChanged.Invoke(tempScreen, value);
+					MainMenuScreenChanged.Invoke(previousScreen, value);
 				}
 
 				ToggleScreen(value);
