@@ -135,7 +135,6 @@ public class PlayerModelTeamView : MonoBehaviour
         {
             m_3DPlayerViews[i].SetToIdleAnimation();
             int[] formAsArr = m_teamID == TeamManager.TeamID.Active ? TeamManager.ActiveTeam.GetCurrentFormationAsArray() : TeamManager.PassiveTeam.GetCurrentFormationAsArray();
-            Player p = t.MatchDayPlayers[i];
             if(i == 0)
             {
                 PositionPlayer( m_3DPlayerViews[i].CachedTransform, Player.PlayerPosition.Goalkeeper );
@@ -534,11 +533,11 @@ public class PlayerModelTeamView : MonoBehaviour
         Vector3 direction = (ballEndingPos - ballStartingPos).normalized;
         m_ballTransform.position = ballStartingPos;
         m_ballTransform.rotation = Quaternion.AngleAxis(Time.fixedTime, originalRight);
-        bool lob1 = Vector3.Magnitude(nextNextPlayerTransform.position - nextPlayerTransform.position) > minimumLobDistance;
-        if(lob1)
+        bool nextLob = Vector3.Magnitude(nextNextPlayerTransform.position - nextPlayerTransform.position) > minimumLobDistance;
+        if(nextLob)
             m_nextNextPlayer.StartAction(MainMenu3DPlayerView.Action.Wave, nextPlayerTransform.position, 0.5f, 1, 0, false );
 
-        bool collided1 = CollisionDetection(m_nextPlayer, m_nextNextPlayer);
+        bool nextCollided = CollisionDetection(m_nextPlayer, m_nextNextPlayer);
 
         startingTime = Time.fixedTime;
         while(true)
@@ -561,7 +560,7 @@ public class PlayerModelTeamView : MonoBehaviour
                     {
                         toTrap = false;
                         if(m_nextPlayerIndex != 0)
-                            m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Pass, nextNextPlayerTransform.position, nextPlayerTurningDuration, 1, 0, lob1 || collided1 );
+                            m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Pass, nextNextPlayerTransform.position, nextPlayerTurningDuration, 1, 0, nextLob || nextCollided );
                         else
                             m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Catch, currentPlayerTransform.position, nextPlayerTurningDuration, 1, 0, false, m_ballTransform );
                     }
@@ -570,7 +569,7 @@ public class PlayerModelTeamView : MonoBehaviour
                 {
                     toTrap = false;
                     if(m_nextPlayerIndex != 0)
-                        m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Pass, nextNextPlayerTransform.position, totalTime - nextPlayerPassingDuration, 1, 0, lob1 || collided1 );
+                        m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Pass, nextNextPlayerTransform.position, totalTime - nextPlayerPassingDuration, 1, 0, nextLob || nextCollided );
                     else
                         m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Catch, currentPlayerTransform.position, totalTime - 0.2f, nextPlayerPassingDuration, 0, false, m_ballTransform );
                 }
@@ -578,7 +577,7 @@ public class PlayerModelTeamView : MonoBehaviour
                 {
                     toTrap = false;
                     if(m_nextPlayerIndex != 0)
-                        m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Pass, nextNextPlayerTransform.position, 0, 1, nextPlayerPassingDuration - totalTime, lob1 || collided1 );
+                        m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Pass, nextNextPlayerTransform.position, 0, 1, nextPlayerPassingDuration - totalTime, nextLob || nextCollided );
                     else
                         m_nextPlayer.StartAction(MainMenu3DPlayerView.Action.Catch, currentPlayerTransform.position, 0, 1, nextPlayerPassingDuration - totalTime, false, m_ballTransform );
                 }
