@@ -34,7 +34,7 @@ public class KitSetupScreenView : MonoBehaviour
     private int m_pattern_idx;
 
 
-    private PlayerModelReferences m_captionModelRefs = null;
+    private PlayerModelReferences m_captainModelRefs = null;
     private Quaternion m_defaultModelRotation;
     private Quaternion m_currentModelRotation;
 
@@ -57,15 +57,15 @@ public class KitSetupScreenView : MonoBehaviour
     {
         // The captain model is loaded once and reused while this view lives. A team without a
         // captain shows a random outfield player instead.
-        if (m_captionModelRefs == null)
+        if (m_captainModelRefs == null)
         {
-            m_captionModelRefs = PlayerManager.LoadMatchPlayer(TeamManager.ActiveTeam.Captain != null ? TeamManager.ActiveTeam.Captain.PlayerModelID : TeamManager.ActiveTeam.RandomOutfieldPlayer.PlayerModelID);
-            m_captionModelRefs.m_model_base_transform.position = new Vector3(10f, 0.0f, 0.0f);
-            m_captionModelRefs.m_model_base_transform.rotation = Quaternion.Euler(0.0f, -40.0f, 0.0f);
+            m_captainModelRefs = PlayerManager.LoadMatchPlayer(TeamManager.ActiveTeam.Captain != null ? TeamManager.ActiveTeam.Captain.PlayerModelID : TeamManager.ActiveTeam.RandomOutfieldPlayer.PlayerModelID);
+            m_captainModelRefs.m_model_base_transform.position = new Vector3(10f, 0.0f, 0.0f);
+            m_captainModelRefs.m_model_base_transform.rotation = Quaternion.Euler(0.0f, -40.0f, 0.0f);
             // Parenting after the world rotation is set keeps that -40° pose, and the local
             // rotation read next becomes the rest pose for later turns.
-            m_captionModelRefs.m_model_base_transform.parent = transform;
-            m_defaultModelRotation = m_currentModelRotation = m_captionModelRefs.m_model_base_transform.localRotation;
+            m_captainModelRefs.m_model_base_transform.parent = transform;
+            m_defaultModelRotation = m_currentModelRotation = m_captainModelRefs.m_model_base_transform.localRotation;
         }
 
         m_pattern_idx = TeamManager.ActiveTeam.KitPatternIndex;
@@ -234,12 +234,12 @@ public class KitSetupScreenView : MonoBehaviour
 
     private IEnumerator RotateModelToTargetRotation(float duration)
     {
-        if (m_currentModelRotation == m_captionModelRefs.m_model_base_transform.localRotation)
+        if (m_currentModelRotation == m_captainModelRefs.m_model_base_transform.localRotation)
         {
             yield break;
         }
 
-        Quaternion startRotation = m_captionModelRefs.m_model_base_transform.localRotation;
+        Quaternion startRotation = m_captainModelRefs.m_model_base_transform.localRotation;
         Quaternion targetRotation = m_currentModelRotation;
         float timer = 0.0f;
 
@@ -248,13 +248,13 @@ public class KitSetupScreenView : MonoBehaviour
             // RealTime.deltaTime is NGUI's unscaled time, so the turn still plays when
             // Time.timeScale is zero.
             timer += RealTime.deltaTime;
-            m_captionModelRefs.m_model_base_transform.localRotation = Quaternion.Lerp(startRotation, targetRotation, Helper.GetEaseProgress(EasingEquation.SineEaseOut, timer / duration));
+            m_captainModelRefs.m_model_base_transform.localRotation = Quaternion.Lerp(startRotation, targetRotation, Helper.GetEaseProgress(EasingEquation.SineEaseOut, timer / duration));
             yield return false;
         }
 
         // Assigned after the loop so the model ends exactly on the target whatever progress the
         // last step reached.
-        m_captionModelRefs.m_model_base_transform.localRotation = targetRotation;
+        m_captainModelRefs.m_model_base_transform.localRotation = targetRotation;
     }
     #endregion
 
@@ -283,7 +283,7 @@ public class KitSetupScreenView : MonoBehaviour
         // The reset is instant here, with no eased turn back.
         if (m_currentModelRotation != m_defaultModelRotation)
         {
-            m_captionModelRefs.m_model_base_transform.localRotation = m_defaultModelRotation;
+            m_captainModelRefs.m_model_base_transform.localRotation = m_defaultModelRotation;
         }
 
         NGUITools.SetActiveSelf(m_patternPicker, false);
