@@ -28,7 +28,7 @@ public class KitPatternPickerView : MonoBehaviour
             // Listeners are told on every assignment. Stepping back from 0 reports -1 and then the
             // wrapped last index.
             if (PatternIndexChanged != null)
-                PatternIndexChanged((int)value);
+                PatternIndexChanged(value);
         }
     }
     public Action<int> PatternIndexChanged { get; set; }
