@@ -261,7 +261,7 @@ public class TeamInfoEditorView : MonoBehaviour
     private void HandlePatternIndexChanged(int currentPattern)
     {
         // Pattern 6 removes the secondary shirt colour step from the section selector.
-        m_kitSectionSelectorView.SkipSecondaryShirtColor = currentPattern == 6;
+        m_kitSectionSelectorView.SkipSecondaryShirtColor = currentPattern == (int)KitManager.KIT_PATTERN.PATTERN_NONE;
     }
 
     /// <summary>
