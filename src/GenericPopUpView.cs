@@ -39,9 +39,8 @@ public class GenericPopUpView : MonoSingleton<GenericPopUpView>
     {
         if (MainMenuManager.IsInitialized)
         {
-            var mainMenuManager = MainMenuManager.Instance;
             // Any main menu screen change closes the dialog instantly.
-            mainMenuManager.MainMenuScreenChanged += HandleMainMenuScreenChanged;
+            MainMenuManager.Instance.MainMenuScreenChanged += HandleMainMenuScreenChanged;
         }
     }
 
@@ -49,8 +48,7 @@ public class GenericPopUpView : MonoSingleton<GenericPopUpView>
     {
         if (MainMenuManager.IsInitialized)
         {
-            var mainMenuManager = MainMenuManager.Instance;
-            mainMenuManager.MainMenuScreenChanged -= HandleMainMenuScreenChanged;
+            MainMenuManager.Instance.MainMenuScreenChanged -= HandleMainMenuScreenChanged;
         }
     }
 
