@@ -35,7 +35,7 @@ public class TutorialChanceViewManager : MonoBehaviour {
 		CrowdSoundManager.isMute = true;
 		
 		// Each round allows three attempts before the stats screen.
-		m_stats.maxAttempts = 3;
+		m_stats.maxAttempts = GameData.TUTORIAL_DEFAULT_ATTEMPTS;
 		
 		var flick_controller = m_matchChanceManager.m_flick_controller;
 		
@@ -68,7 +68,7 @@ public class TutorialChanceViewManager : MonoBehaviour {
 	}
 	
 	public void IncreaseAttempts() {
-		m_stats.maxAttempts += 3;
+		m_stats.maxAttempts += GameData.TUTORIAL_DEFAULT_ATTEMPTS;
 	}
 	
 	private void OnShotLeadIn() {
@@ -148,7 +148,7 @@ public class TutorialChanceViewManager : MonoBehaviour {
 			m_goalieSkill -= 15.0f;
 		}
 		
-		m_goalieSkill = Mathf.Clamp(m_goalieSkill, 0, 100);
+		m_goalieSkill = Mathf.Clamp(m_goalieSkill, 0, Goalie.MAX_SKILL_LEVEL);
 		
 		Debug.Log("set goalie skill to "+m_goalieSkill);
 		Goalie.Instance.SetSkill(m_goalieSkill);
