@@ -16,7 +16,7 @@ public class TutorialTriggerConfirmation : TutorialCustomTrigger
 #endregion
 
 #region Private variables
-	protected option selectedOption = new option();
+	protected option selectedOption = option.NONE;
 #endregion
 
 #region Inspector variables
