@@ -33,8 +33,7 @@ namespace UnityEngine {
 
 		// min..max, both ends included.
 		public static float Range(float min, float max) {
-			float t = value;
-			return min + (max - min) * t;
+			return min + (max - min) * value;
 		}
 		// min up to max excluded; min when max <= min.
 		public static int Range(int min, int max) {
