@@ -27,10 +27,9 @@ namespace EveryplayMiniJSON {
 				sb.Append((bool)obj ? "true" : "false");
 			}
 			else if (obj is IDictionary) {
-				IDictionary dict = (IDictionary)obj;
 				sb.Append('{');
 				bool first = true;
-				foreach (DictionaryEntry entry in dict) {
+				foreach (DictionaryEntry entry in (IDictionary)obj) {
 					if (!first) sb.Append(',');
 					first = false;
 					JSONValue.WriteString(entry.Key.ToString(), sb);
