@@ -60,42 +60,42 @@ namespace Parse {
 		}
 
 		static Dictionary<string, object> NeedTeam(Dictionary<string, object> user) {
-			var team = ParseServer.Get(F(NeedUser(user), "team"));
+			var team = ParseServer.Get(Field(NeedUser(user), "team"));
 			if (team == null) {
 				throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "This user has no team.");
 			}
 			return team;
 		}
 
-		static object F(Dictionary<string, object> row, string key) {
+		static object Field(Dictionary<string, object> row, string key) {
 			object value;
 			return row != null && row.TryGetValue(key, out value) ? value : null;
 		}
 
-		static long L(Dictionary<string, object> row, string key) {
-			object value = F(row, key);
+		static long LongField(Dictionary<string, object> row, string key) {
+			object value = Field(row, key);
 			return ParseWire.IsNumber(value) ? Convert.ToInt64(value, CultureInfo.InvariantCulture) : 0;
 		}
 
-		static string S(Dictionary<string, object> row, string key) {
-			return F(row, key) as string;
+		static string StringField(Dictionary<string, object> row, string key) {
+			return Field(row, key) as string;
 		}
 
-		static Dictionary<string, object> Sub(Dictionary<string, object> row, string key) {
-			return F(row, key) as Dictionary<string, object>;
+		static Dictionary<string, object> ObjectField(Dictionary<string, object> row, string key) {
+			return Field(row, key) as Dictionary<string, object>;
 		}
 
-		static string Id(Dictionary<string, object> row) {
+		static string IdOf(Dictionary<string, object> row) {
 			return (string)row["objectId"];
 		}
 
-		static Dictionary<string, object> Ptr(string className, Dictionary<string, object> row) {
+		static Dictionary<string, object> Pointer(string className, Dictionary<string, object> row) {
 			return ParseServer.PointerTo(className, row);
 		}
 
 		static bool PointsTo(object pointer, Dictionary<string, object> row) {
 			var p = pointer as Dictionary<string, object>;
-			return p != null && row != null && p.ContainsKey("objectId") && p["objectId"] as string == Id(row);
+			return p != null && row != null && p.ContainsKey("objectId") && p["objectId"] as string == IdOf(row);
 		}
 
 		static int StableHash(string text) {
@@ -109,7 +109,7 @@ namespace Parse {
 		}
 
 		static List<Dictionary<string, object>> PlayersOf(Dictionary<string, object> team) {
-			var players = F(team, "players") as List<object>;
+			var players = Field(team, "players") as List<object>;
 			if (players == null) {
 				return new List<Dictionary<string, object>>();
 			}
@@ -124,7 +124,7 @@ namespace Parse {
 		static Dictionary<string, object> NewTeamChanceStats() {
 			var stats = new Dictionary<string, object>();
 			foreach (var chance in ParseServer.Rows("MatchChance")) {
-				string name = S(chance, "name");
+				string name = StringField(chance, "name");
 				if (name != null) {
 					stats[name] = new Dictionary<string, object> { { "timesPlayed", 0L }, { "timesConverted", 0L } };
 				}
@@ -139,29 +139,29 @@ namespace Parse {
 
 		// Computer teams and other users' teams, nearest reputation first.
 		static List<Dictionary<string, object>> Opponents(Dictionary<string, object> team, bool computerOnly) {
-			long reputation = L(team, "reputation");
+			long reputation = LongField(team, "reputation");
 			return ParseServer.Rows("Team")
-				.Where(t => Id(t) != Id(team) && PlayersOf(t).Count >= 11 && (!computerOnly || F(t, "user") == null))
-				.OrderBy(t => Math.Abs(L(t, "reputation") - reputation))
-				.ThenBy(t => Id(t), StringComparer.Ordinal)
+				.Where(t => IdOf(t) != IdOf(team) && PlayersOf(t).Count >= 11 && (!computerOnly || Field(t, "user") == null))
+				.OrderBy(t => Math.Abs(LongField(t, "reputation") - reputation))
+				.ThenBy(t => IdOf(t), StringComparer.Ordinal)
 				.ToList();
 		}
 		#endregion
 
 		#region functions
 		static object InitialiseUser(Dictionary<string, object> p, Dictionary<string, object> user) {
-			if (ParseServer.Get(F(user, "team")) != null) {
+			if (ParseServer.Get(Field(user, "team")) != null) {
 				throw Fail("This user already has a team.");
 			}
-			string teamName = S(p, "teamName");
-			var badge = Sub(p, "badge");
-			var kit = Sub(p, "kit");
-			var captain = Sub(p, "captain");
+			string teamName = StringField(p, "teamName");
+			var badge = ObjectField(p, "badge");
+			var kit = ObjectField(p, "kit");
+			var captain = ObjectField(p, "captain");
 			if (string.IsNullOrEmpty(teamName) || badge == null || kit == null || captain == null) {
 				throw Fail("A team needs teamName, badge, kit and captain.");
 			}
 			DateTime now = ParseServer.Now;
-			var random = new Random(StableHash(Id(user)));
+			var random = new Random(StableHash(IdOf(user)));
 			var team = ParseServer.Insert("Team", new Dictionary<string, object> {
 				{ "name", teamName },
 				{ "badge", ParseWire.Copy(badge) },
@@ -171,26 +171,26 @@ namespace Parse {
 				{ "reputation", ParseServerSettings.Number(100, "startingReputation") },
 				{ "formationv2", "4-4-2" },
 				{ "matchChanceStats", NewTeamChanceStats() },
-				{ "user", Ptr("_User", user) }
+				{ "user", Pointer("_User", user) }
 			});
 			var players = new List<object>();
 			for (int i = 0; i < SquadSize; i++) {
-				players.Add(Ptr("Player", NewSquadPlayer(random, team, i, now, S(captain, "name"), S(captain, "model"))));
+				players.Add(Pointer("Player", NewSquadPlayer(random, team, i, now, StringField(captain, "name"), StringField(captain, "model"))));
 			}
 			team["players"] = players;
 			ParseServer.Changed(team);
 
-			user["team"] = Ptr("Team", team);
-			user["migrationVersion"] = L(p, "migrationVersion");
+			user["team"] = Pointer("Team", team);
+			user["migrationVersion"] = LongField(p, "migrationVersion");
 			ParseServer.Changed(user);
 
 			ParseServer.Insert("Message", new Dictionary<string, object> {
-				{ "user", Ptr("_User", user) },
+				{ "user", Pointer("_User", user) },
 				{ "visible", ParseWire.Date(now) },
 				{ "message", "Welcome to the league, {{teamName}}! Captain {{captainName}} leads your squad, and here are {{coins}} coins and {{diamonds}} diamonds to get you started." },
 				{ "parameters", new Dictionary<string, object> {
 					{ "teamName", teamName },
-					{ "captainName", S(captain, "name") ?? "" },
+					{ "captainName", StringField(captain, "name") ?? "" },
 					{ "coins", team["coins"] },
 					{ "diamonds", team["diamonds"] }
 				} }
@@ -225,35 +225,35 @@ namespace Parse {
 				{ "currency", "coins" },
 				{ "price", 0L },
 				{ "value", PlayerValue(skill, age) },
-				{ "history", Ptr("PlayerHistory", history) },
-				{ "team", Ptr("Team", team) }
+				{ "history", Pointer("PlayerHistory", history) },
+				{ "team", Pointer("Team", team) }
 			});
 		}
 
 		// The next cup tie: against a computer team, playable from an hour ago for two days.
 		static void CreateCupFixture(Dictionary<string, object> team, long round, DateTime now, Dictionary<string, object> lastOpponent) {
-			var opponents = Opponents(team, true).Where(t => lastOpponent == null || Id(t) != Id(lastOpponent)).ToList();
+			var opponents = Opponents(team, true).Where(t => lastOpponent == null || IdOf(t) != IdOf(lastOpponent)).ToList();
 			if (opponents.Count == 0) {
 				return;
 			}
 			var opponent = opponents[(int)(round % opponents.Count)];
-			var cup = ParseServer.Rows("CompetitionType").FirstOrDefault(t => S(t, "name") == "Cup")
+			var cup = ParseServer.Rows("CompetitionType").FirstOrDefault(t => StringField(t, "name") == "Cup")
 				?? ParseServer.Insert("CompetitionType", new Dictionary<string, object> { { "name", "Cup" } });
 			var competition = ParseServer.Insert("Competition", new Dictionary<string, object> {
-				{ "type", Ptr("CompetitionType", cup) },
+				{ "type", Pointer("CompetitionType", cup) },
 				{ "currentRound", round }
 			});
 			ParseServer.Insert("Fixture", new Dictionary<string, object> {
-				{ "home", Ptr("Team", team) },
-				{ "away", Ptr("Team", opponent) },
+				{ "home", Pointer("Team", team) },
+				{ "away", Pointer("Team", opponent) },
 				{ "start", ParseWire.Date(now.AddHours(-1)) },
 				{ "finish", ParseWire.Date(now.AddHours(48)) },
-				{ "competition", Ptr("Competition", competition) }
+				{ "competition", Pointer("Competition", competition) }
 			});
 		}
 
 		static object MigrateUser(Dictionary<string, object> p, Dictionary<string, object> user) {
-			long version = Math.Max(L(user, "migrationVersion"), L(p, "migrationVersion"));
+			long version = Math.Max(LongField(user, "migrationVersion"), LongField(p, "migrationVersion"));
 			user["migrationVersion"] = version;
 			ParseServer.Changed(user);
 			return new Dictionary<string, object> { { "migrationVersion", version } };
@@ -264,52 +264,52 @@ namespace Parse {
 			if (opponents.Count == 0) {
 				throw Fail("There is no other team to play.");
 			}
-			var current = ParseServer.Get(F(team, "opposition"));
+			var current = ParseServer.Get(Field(team, "opposition"));
 			int next = 0;
 			if (current != null) {
 				// Replacing an opposition costs the NewOpposition price.
 				long price = ParseServerSettings.Number(0, "transaction", "items", "NewOpposition", "price", "coins");
-				if (L(team, "coins") < price) {
+				if (LongField(team, "coins") < price) {
 					throw Fail("Not enough coins for a new opposition.");
 				}
-				team["coins"] = L(team, "coins") - price;
-				int index = opponents.FindIndex(t => Id(t) == Id(current));
+				team["coins"] = LongField(team, "coins") - price;
+				int index = opponents.FindIndex(t => IdOf(t) == IdOf(current));
 				next = (index + 1) % opponents.Count;
 			}
 			var opponent = opponents[next];
-			team["opposition"] = Ptr("Team", opponent);
+			team["opposition"] = Pointer("Team", opponent);
 			ParseServer.Changed(team);
 			return ParseServerQuery.Expand("Team", opponent, new[] { "players", "players.history" });
 		}
 
 		static object TransferPlayer(Dictionary<string, object> p, Dictionary<string, object> buyer) {
-			var player = ParseServer.Get("Player", S(p, "playerID"));
+			var player = ParseServer.Get("Player", StringField(p, "playerID"));
 			if (player == null) {
 				throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "Player not found.");
 			}
-			long price = L(player, "price");
+			long price = LongField(player, "price");
 			if (price <= 0) {
 				throw Fail("This player is not for sale.");
 			}
-			if (PointsTo(F(player, "team"), buyer)) {
+			if (PointsTo(Field(player, "team"), buyer)) {
 				throw Fail("This player is already in the team.");
 			}
-			string currency = S(player, "currency") == "diamonds" ? "diamonds" : "coins";
-			if (L(buyer, currency) < price) {
+			string currency = StringField(player, "currency") == "diamonds" ? "diamonds" : "coins";
+			if (LongField(buyer, currency) < price) {
 				throw Fail("Not enough " + currency + " to buy this player.");
 			}
 			var buyerPlayers = PlayersOf(buyer);
 			if (buyerPlayers.Count >= ParseServerSettings.Number(25, "team", "maxPlayers")) {
 				throw Fail("The squad is full.");
 			}
-			buyer[currency] = L(buyer, currency) - price;
-			var seller = ParseServer.Get(F(player, "team"));
+			buyer[currency] = LongField(buyer, currency) - price;
+			var seller = ParseServer.Get(Field(player, "team"));
 			if (seller != null) {
-				seller[currency] = L(seller, currency) + price;
+				seller[currency] = LongField(seller, currency) + price;
 				seller["players"] = ((List<object>)seller["players"]).Where(pointer => !PointsTo(pointer, player)).ToList();
 				int index = 0;
-				foreach (var remaining in PlayersOf(seller).OrderBy(r => L(r, "teamIndex"))) {
-					if (L(remaining, "teamIndex") != index) {
+				foreach (var remaining in PlayersOf(seller).OrderBy(r => LongField(r, "teamIndex"))) {
+					if (LongField(remaining, "teamIndex") != index) {
 						remaining["teamIndex"] = (long)index;
 						ParseServer.Changed(remaining);
 					}
@@ -317,51 +317,51 @@ namespace Parse {
 				}
 				ParseServer.Changed(seller);
 			}
-			var players = F(buyer, "players") as List<object> ?? new List<object>();
-			players.Add(Ptr("Player", player));
+			var players = Field(buyer, "players") as List<object> ?? new List<object>();
+			players.Add(Pointer("Player", player));
 			buyer["players"] = players;
-			player["team"] = Ptr("Team", buyer);
+			player["team"] = Pointer("Team", buyer);
 			player["teamIndex"] = (long)buyerPlayers.Count;
 			player["price"] = 0L;
 			player["specialStatus"] = "None";
 			ParseServer.Changed(player);
 			ParseServer.Changed(buyer);
 			return new Dictionary<string, object> {
-				{ "player", Id(player) },
+				{ "player", IdOf(player) },
 				{ "coins", buyer["coins"] },
 				{ "diamonds", buyer["diamonds"] }
 			};
 		}
 
 		static object BuyCoins(Dictionary<string, object> p, Dictionary<string, object> team) {
-			string bundle = S(p, "bundle");
+			string bundle = StringField(p, "bundle");
 			if (bundle == null || !bundle.Contains("Coins")
 				|| ParseServerSettings.Number(-1, "transaction", "items", bundle, "data", "coins") < 0) {
 				throw Fail("Unknown coin bundle: " + bundle);
 			}
 			long price = ParseServerSettings.Number(0, "transaction", "items", bundle, "price", "diamonds");
 			long coins = ParseServerSettings.Number(0, "transaction", "items", bundle, "data", "coins");
-			if (L(team, "diamonds") < price) {
+			if (LongField(team, "diamonds") < price) {
 				throw Fail("Not enough diamonds for this bundle.");
 			}
-			team["diamonds"] = L(team, "diamonds") - price;
-			team["coins"] = L(team, "coins") + coins;
+			team["diamonds"] = LongField(team, "diamonds") - price;
+			team["coins"] = LongField(team, "coins") + coins;
 			ParseServer.Changed(team);
 			return TeamForClient(team);
 		}
 
 		static object ResolveMatchResult(Dictionary<string, object> p, Dictionary<string, object> team) {
-			var opposition = ParseServer.Get("Team", S(p, "oppositionID"));
-			if (opposition == null || Id(opposition) == Id(team)) {
+			var opposition = ParseServer.Get("Team", StringField(p, "oppositionID"));
+			if (opposition == null || IdOf(opposition) == IdOf(team)) {
 				throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "Opposition not found.");
 			}
-			var details = Sub(p, "details");
+			var details = ObjectField(p, "details");
 			if (details == null) {
 				throw Fail("Match details are needed.");
 			}
 			var answer = ResolveMatch(team, opposition, details, null);
 			// A ladder opposition is played once; the next challenge picks a new one.
-			if (PointsTo(F(team, "opposition"), opposition)) {
+			if (PointsTo(Field(team, "opposition"), opposition)) {
 				team.Remove("opposition");
 				ParseServer.Changed(team);
 			}
@@ -369,43 +369,43 @@ namespace Parse {
 		}
 
 		static object ResolveFixture(Dictionary<string, object> p, Dictionary<string, object> team) {
-			var fixture = ParseServer.Get("Fixture", S(p, "fixture"));
+			var fixture = ParseServer.Get("Fixture", StringField(p, "fixture"));
 			if (fixture == null) {
 				throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "Fixture not found.");
 			}
-			if (!PointsTo(F(fixture, "home"), team)) {
+			if (!PointsTo(Field(fixture, "home"), team)) {
 				throw Fail("This fixture is not the team's home fixture.");
 			}
-			if (F(fixture, "result") != null) {
+			if (Field(fixture, "result") != null) {
 				throw Fail("This fixture already has a result.");
 			}
-			var opposition = ParseServer.Get(F(fixture, "away"));
+			var opposition = ParseServer.Get(Field(fixture, "away"));
 			if (opposition == null) {
 				throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "Opposition not found.");
 			}
-			var details = Sub(p, "details");
+			var details = ObjectField(p, "details");
 			if (details == null) {
 				throw Fail("Match details are needed.");
 			}
-			var competition = ParseServer.Get(F(fixture, "competition"));
-			var type = ParseServer.Get(F(competition, "type"));
+			var competition = ParseServer.Get(Field(fixture, "competition"));
+			var type = ParseServer.Get(Field(competition, "type"));
 			var answer = ResolveMatch(team, opposition, details, type);
 			fixture["result"] = answer["matchResult"];
 			ParseServer.Changed(fixture);
 			// A cup win brings the next round's tie.
-			if (type != null && S(type, "name") == "Cup" && L(details, "activeScore") > L(details, "passiveScore")) {
-				CreateCupFixture(team, L(competition, "currentRound") + 1, ParseServer.Now, opposition);
+			if (type != null && StringField(type, "name") == "Cup" && LongField(details, "activeScore") > LongField(details, "passiveScore")) {
+				CreateCupFixture(team, LongField(competition, "currentRound") + 1, ParseServer.Now, opposition);
 			}
 			return answer;
 		}
 
 		static object SimulateIncompleteMatch(Dictionary<string, object> team) {
-			var incomplete = Sub(team, "incompleteMatch");
+			var incomplete = ObjectField(team, "incompleteMatch");
 			if (incomplete == null) {
 				return new Dictionary<string, object>();
 			}
-			var details = Sub(incomplete, "details");
-			var opposition = ParseServer.Get(F(team, "opposition"));
+			var details = ObjectField(incomplete, "details");
+			var opposition = ParseServer.Get(Field(team, "opposition"));
 			team.Remove("incompleteMatch");
 			object answer = new Dictionary<string, object>();
 			// The saved score stands for the minutes that were left.
@@ -418,30 +418,30 @@ namespace Parse {
 		}
 
 		static Dictionary<string, object> ResolveMatch(Dictionary<string, object> team, Dictionary<string, object> opposition, Dictionary<string, object> details, Dictionary<string, object> competitionType) {
-			long activeScore = L(details, "activeScore");
-			long passiveScore = L(details, "passiveScore");
+			long activeScore = LongField(details, "activeScore");
+			long passiveScore = LongField(details, "passiveScore");
 			string outcome = activeScore > passiveScore ? "win" : activeScore == passiveScore ? "draw" : "loss";
 			string passiveOutcome = outcome == "win" ? "loss" : outcome == "loss" ? "win" : "draw";
 			var fields = new Dictionary<string, object> {
-				{ "homeTeam", Ptr("Team", team) },
-				{ "awayTeam", Ptr("Team", opposition) },
+				{ "homeTeam", Pointer("Team", team) },
+				{ "awayTeam", Pointer("Team", opposition) },
 				{ "homeTeamScore", activeScore },
 				{ "awayTeamScore", passiveScore },
-				{ "midfieldScore", L(details, "midfieldScore") }
+				{ "midfieldScore", LongField(details, "midfieldScore") }
 			};
 			if (competitionType != null) {
-				fields["competition"] = Ptr("CompetitionType", competitionType);
+				fields["competition"] = Pointer("CompetitionType", competitionType);
 			}
 			var result = ParseServer.Insert("MatchResult", fields);
 
 			var activePrize = ApplyPrize(team, outcome);
 			var passivePrize = ApplyPrize(opposition, passiveOutcome);
-			UpdateHistories(team, Sub(details, "activeScorers"), passiveScore == 0);
-			UpdateHistories(opposition, Sub(details, "passiveScorers"), activeScore == 0);
+			UpdateHistories(team, ObjectField(details, "activeScorers"), passiveScore == 0);
+			UpdateHistories(opposition, ObjectField(details, "passiveScorers"), activeScore == 0);
 
-			var chanceStats = Sub(details, "matchChanceStats");
+			var chanceStats = ObjectField(details, "matchChanceStats");
 			if (chanceStats != null) {
-				var stats = Sub(team, "matchChanceStats") ?? new Dictionary<string, object>();
+				var stats = ObjectField(team, "matchChanceStats") ?? new Dictionary<string, object>();
 				foreach (var entry in chanceStats) {
 					stats[entry.Key] = ParseWire.Copy(entry.Value);
 				}
@@ -451,7 +451,7 @@ namespace Parse {
 			ParseServer.Changed(opposition);
 			return new Dictionary<string, object> {
 				{ "prize", new Dictionary<string, object> { { "active", activePrize }, { "passive", passivePrize } } },
-				{ "matchResult", Ptr("MatchResult", result) }
+				{ "matchResult", Pointer("MatchResult", result) }
 			};
 		}
 
@@ -459,8 +459,8 @@ namespace Parse {
 		static List<object> ApplyPrize(Dictionary<string, object> team, string outcome) {
 			long reputation = ParseServerSettings.Number(0, "matchPrizes", outcome, "reputation");
 			long coins = ParseServerSettings.Number(0, "matchPrizes", outcome, "coins");
-			team["reputation"] = Math.Max(0, L(team, "reputation") + reputation);
-			team["coins"] = Math.Max(0, L(team, "coins") + coins);
+			team["reputation"] = Math.Max(0, LongField(team, "reputation") + reputation);
+			team["coins"] = Math.Max(0, LongField(team, "coins") + coins);
 			return new List<object> {
 				new Dictionary<string, object> { { "type", "reputation" }, { "details", new Dictionary<string, object> { { "reputation", reputation } } } },
 				new Dictionary<string, object> { { "type", "coins" }, { "details", new Dictionary<string, object> { { "coins", coins } } } }
@@ -470,23 +470,23 @@ namespace Parse {
 		// The eleven played; goals go to their scorers, clean sheets to keepers and defenders.
 		static void UpdateHistories(Dictionary<string, object> team, Dictionary<string, object> scorers, bool cleanSheet) {
 			foreach (var player in PlayersOf(team)) {
-				long goals = scorers != null ? L(scorers, Id(player)) : 0;
-				bool played = L(player, "teamIndex") < 11;
+				long goals = scorers != null ? LongField(scorers, IdOf(player)) : 0;
+				bool played = LongField(player, "teamIndex") < 11;
 				if (!played && goals == 0) {
 					continue;
 				}
-				var history = ParseServer.Get(F(player, "history"));
+				var history = ParseServer.Get(Field(player, "history"));
 				if (history == null) {
 					history = ParseServer.Insert("PlayerHistory", new Dictionary<string, object>());
-					player["history"] = Ptr("PlayerHistory", history);
+					player["history"] = Pointer("PlayerHistory", history);
 					ParseServer.Changed(player);
 				}
-				history["activeScore"] = L(history, "activeScore") + goals;
+				history["activeScore"] = LongField(history, "activeScore") + goals;
 				if (played) {
-					history["activePlayed"] = L(history, "activePlayed") + 1;
-					string position = S(player, "position");
+					history["activePlayed"] = LongField(history, "activePlayed") + 1;
+					string position = StringField(player, "position");
 					if (cleanSheet && (position == "Goalkeeper" || position == "Defence")) {
-						history["activeCleanSheets"] = L(history, "activeCleanSheets") + 1;
+						history["activeCleanSheets"] = LongField(history, "activeCleanSheets") + 1;
 					}
 				}
 				ParseServer.Changed(history);
@@ -494,49 +494,49 @@ namespace Parse {
 		}
 
 		static object DeleteMessages(Dictionary<string, object> p, Dictionary<string, object> user) {
-			object date = F(p, "date");
+			object date = Field(p, "date");
 			if (ParseWire.TypeOf(date) != "Date") {
 				throw Fail("A date is needed.");
 			}
 			DateTime before = ParseWire.ParseIso((string)((Dictionary<string, object>)date)["iso"]);
 			var old = ParseServer.Rows("Message")
-				.Where(m => PointsTo(F(m, "user"), user) && ParseWire.ParseIso((string)Sub(m, "createdAt")["iso"]) < before)
+				.Where(m => PointsTo(Field(m, "user"), user) && ParseWire.ParseIso((string)ObjectField(m, "createdAt")["iso"]) < before)
 				.ToList();
 			foreach (var message in old) {
-				ParseServer.Remove("Message", Id(message));
+				ParseServer.Remove("Message", IdOf(message));
 			}
 			return new Dictionary<string, object> { { "deleted", (long)old.Count } };
 		}
 
 		static object DeleteUser(Dictionary<string, object> p, Dictionary<string, object> user) {
-			var team = ParseServer.Get("Team", S(p, "activeTeamObjectID"));
+			var team = ParseServer.Get("Team", StringField(p, "activeTeamObjectID"));
 			if (team != null) {
-				if (!PointsTo(F(team, "user"), user)) {
+				if (!PointsTo(Field(team, "user"), user)) {
 					throw Fail("This team belongs to another user.");
 				}
 				foreach (var player in PlayersOf(team)) {
-					var history = ParseServer.Get(F(player, "history"));
+					var history = ParseServer.Get(Field(player, "history"));
 					if (history != null) {
-						ParseServer.Remove("PlayerHistory", Id(history));
+						ParseServer.Remove("PlayerHistory", IdOf(history));
 					}
-					ParseServer.Remove("Player", Id(player));
+					ParseServer.Remove("Player", IdOf(player));
 				}
-				foreach (var fixture in ParseServer.Rows("Fixture").Where(f => PointsTo(F(f, "home"), team)).ToList()) {
-					ParseServer.Remove("Fixture", Id(fixture));
+				foreach (var fixture in ParseServer.Rows("Fixture").Where(f => PointsTo(Field(f, "home"), team)).ToList()) {
+					ParseServer.Remove("Fixture", IdOf(fixture));
 				}
-				foreach (var other in ParseServer.Rows("Team").Where(t => PointsTo(F(t, "opposition"), team)).ToList()) {
+				foreach (var other in ParseServer.Rows("Team").Where(t => PointsTo(Field(t, "opposition"), team)).ToList()) {
 					other.Remove("opposition");
 					ParseServer.Changed(other);
 				}
-				ParseServer.Remove("Team", Id(team));
+				ParseServer.Remove("Team", IdOf(team));
 			}
 			foreach (string className in new[] { "Identity", "Message", "_Session" }) {
-				foreach (var row in ParseServer.Rows(className).Where(r => PointsTo(F(r, "user"), user)).ToList()) {
-					ParseServer.Remove(className, Id(row));
+				foreach (var row in ParseServer.Rows(className).Where(r => PointsTo(Field(r, "user"), user)).ToList()) {
+					ParseServer.Remove(className, IdOf(row));
 				}
 			}
-			ParseServer.Remove("_User", Id(user));
-			return "Deleted user " + S(user, "username");
+			ParseServer.Remove("_User", IdOf(user));
+			return "Deleted user " + StringField(user, "username");
 		}
 		#endregion
 	}
