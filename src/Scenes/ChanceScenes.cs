@@ -423,7 +423,7 @@ public static class ChanceScenes {
 	}
 
 	static PlayerModelReferences Model(string id) {
-		return ((GameObject)Object.Instantiate(Resources.Load<GameObject>("players match/" + id))).GetComponent<PlayerModelReferences>();
+		return Object.Instantiate(Resources.Load<GameObject>("players match/" + id)).GetComponent<PlayerModelReferences>();
 	}
 
 	/// <summary>
