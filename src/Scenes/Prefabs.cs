@@ -9,9 +9,8 @@ using UnityEngine;
 public static class Prefabs {
 	public static void RegisterAll() {
 		foreach (string id in PlayerIDs()) {
-			string playerID = id;
-			Engine.RegisterPrefab("players FE/" + playerID, () => FrontEndPlayer(playerID));
-			Engine.RegisterPrefab("players match/" + playerID, () => MatchPlayer(playerID));
+			Engine.RegisterPrefab("players FE/" + id, () => FrontEndPlayer(id));
+			Engine.RegisterPrefab("players match/" + id, () => MatchPlayer(id));
 		}
 		HubListsScene.RegisterPrefabs();
 		SquadTransferScene.RegisterPrefabs();
