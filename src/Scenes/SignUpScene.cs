@@ -166,7 +166,7 @@ public static class SignUpScene {
 			thumbnails[i] = SceneBuilder.Add<KitPatternThumbnailView>("Pattern" + (i + 1), centerOnChild.transform);
 			thumbnails[i].transform.localPosition = new Vector3(i * 250f, 0f, 0f);
 			SceneBuilder.Set(thumbnails[i], "m_primaryColorSprites", new UISprite[] { SceneBuilder.Add<UISprite>("Shirt", thumbnails[i].transform) });
-			SceneBuilder.Set(thumbnails[i], "m_secondaryColorSprites", i < 6 ? new UISprite[] { SceneBuilder.Add<UISprite>("Pattern", thumbnails[i].transform) } : new UISprite[0]);
+			SceneBuilder.Set(thumbnails[i], "m_secondaryColorSprites", i < (int)KitManager.KIT_PATTERN.PATTERN_NONE ? new UISprite[] { SceneBuilder.Add<UISprite>("Pattern", thumbnails[i].transform) } : new UISprite[0]);
 		}
 
 		SceneBuilder.Set(picker, "m_previousPatternButton", SceneBuilder.Button("m_previousPatternButton", picker.transform, "<"));
