@@ -17,7 +17,7 @@ public class MatchResultHistoryView : HubListView {
 			if (isSuccessful && fetchedMatchResults != null && fetchedMatchResults.Count != 0) {
 				NGUITools.SetActiveSelf(m_statusLabel.cachedGameObject, false);
 				for (int i = 0; i < fetchedMatchResults.Count; i++) {
-					MatchResultEntryView newEntry = ((GameObject)Instantiate(m_entryViewPrefab)).GetComponent<MatchResultEntryView>();
+					MatchResultEntryView newEntry = Instantiate(m_entryViewPrefab).GetComponent<MatchResultEntryView>();
 					AddToGrid(newEntry.transform);
 					newEntry.Init(fetchedMatchResults[i]);
 				}

@@ -22,7 +22,7 @@ public class MessagesView : HubListView
                 {
                     if (messages[i].ContainsKey("message"))
                     {
-                        var msgEntryGO = ((GameObject)Instantiate(m_entryViewPrefab)).GetComponent<MessageEntryView>();
+                        var msgEntryGO = Instantiate(m_entryViewPrefab).GetComponent<MessageEntryView>();
                         AddToGrid(msgEntryGO.transform);
                         msgEntryGO.Init(messages[i]);
                     }

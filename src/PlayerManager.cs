@@ -76,7 +76,7 @@ public class PlayerManager : MonoSingleton<PlayerManager>
             playerModelResource = Resources.Load<GameObject>(rescourcePath);
             Debug.LogWarning("No player model id supplied, randomly selected " + rescourcePath + " instead");
         }
-        return ((GameObject)GameObject.Instantiate(playerModelResource)).GetComponent<PlayerModelReferences>();
+        return GameObject.Instantiate(playerModelResource).GetComponent<PlayerModelReferences>();
     }
     
     public static MainMenu3DPlayerView LoadFrontEndPlayer(string id)
@@ -89,7 +89,7 @@ public class PlayerManager : MonoSingleton<PlayerManager>
             playerModelResource = Resources.Load<GameObject>(frontEndPlayersPath + Instance.m_playerIDs[UnityEngine.Random.Range(0, Instance.m_playerIDs.Length)]);
         }
 
-        return  ((GameObject)GameObject.Instantiate(playerModelResource)).GetComponent<MainMenu3DPlayerView>();
+        return  GameObject.Instantiate(playerModelResource).GetComponent<MainMenu3DPlayerView>();
     }
 
 

@@ -57,7 +57,7 @@ public class SquadView : HubListView
 	{
 		for( int i = 0 ; i < TeamManager.ActiveTeam.Players.Count ; ++i )
 		{
-			var newEntryView = ( (GameObject)Instantiate( m_entryViewPrefab ) ).GetComponent<SquadEntryView>();
+			var newEntryView = Instantiate( m_entryViewPrefab ).GetComponent<SquadEntryView>();
 			AddToGrid( newEntryView.transform );
 			newEntryView.Init( TeamManager.ActiveTeam.Players[i], m_mainMenuAreaTrans );
 			m_squadEntriesViews.Add( newEntryView );

@@ -138,7 +138,7 @@ public class TransferMarketPlayersView : HubListView
 			//use player list to populate table
 			for (int i = 0; i < queriedPlayersList.Count; i++)
 			{
-				var entryObj = Instantiate(m_entryViewPrefab) as GameObject;
+				var entryObj = Instantiate(m_entryViewPrefab);
 				var entry = entryObj.GetComponent<TransferMarketPlayerEntryView>();
 				AddToGrid(entry.transform);
 				m_playerEntries.Add(entry);
