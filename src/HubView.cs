@@ -81,7 +81,7 @@ public class HubView : MonoBehaviour
 
             buttonIndicator.defaultColor = m_selectedViewButtonColor;
 
-            (m_SelecteViewGradientTrans).transform.localPosition = new Vector3(buttonPos.x, 305.0f, buttonPos.z);
+            m_SelecteViewGradientTrans.transform.localPosition = new Vector3(buttonPos.x, 305.0f, buttonPos.z);
 
             // Activating the view fires its OnEnable, which for FixturesView starts a fresh fetch.
             NGUITools.SetActiveSelf(hubListToActivate.gameObject, true);

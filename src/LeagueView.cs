@@ -148,7 +148,7 @@ public class LeagueView : HubListView
                 Debug.Log("Parse: Successfully got number of teams with more rep than active team");
 
                 // Calculate the nearest bucket index.
-                int nearestBucketIndex = (int)(Mathf.Floor(t1.Result / (float)m_bucketSize) * (float)m_bucketSize);
+                int nearestBucketIndex = (int)(Mathf.Floor(t1.Result / (float)m_bucketSize) * m_bucketSize);
 
                 /// When the count is a whole number of buckets (e.g. 100) the active team is the last
                 /// of the previous bucket (teams 50 - 100), so that bucket is the one skipped to.

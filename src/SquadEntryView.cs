@@ -77,7 +77,7 @@ public class SquadEntryView : MonoBehaviour
 				fillAmount = 0;
 			}
 
-			float prog = ( (float)fillAmount ) / 20.0f;
+			float prog = fillAmount / 20.0f;
 			
 			m_starSprites[i].fillAmount = prog;
 		}
