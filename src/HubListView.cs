@@ -34,9 +34,9 @@ public class HubListView : MonoBehaviour
     {
         m_scrollView.ResetPosition();
 
-        foreach (GameObject obj in m_entryViewGOs)
+        foreach (GameObject entryViewGO in m_entryViewGOs)
         {
-            NGUITools.Destroy(obj);
+            NGUITools.Destroy(entryViewGO);
         }
         m_entryViewGOs.Clear();
     }

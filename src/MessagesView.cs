@@ -22,9 +22,9 @@ public class MessagesView : HubListView
                 {
                     if (messages[i].ContainsKey("message"))
                     {
-                        var msgEntryGO = Instantiate(m_entryViewPrefab).GetComponent<MessageEntryView>();
-                        AddToGrid(msgEntryGO.transform);
-                        msgEntryGO.Init(messages[i]);
+                        var msgEntryView = Instantiate(m_entryViewPrefab).GetComponent<MessageEntryView>();
+                        AddToGrid(msgEntryView.transform);
+                        msgEntryView.Init(messages[i]);
                     }
                 }
             }
