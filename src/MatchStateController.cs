@@ -455,10 +455,10 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 	
 	private void ProcessPassiveChance(MatchStateManager.MatchChanceCard matchChanceCard)
 	{
-        KeyValuePair<string, float> nextChanceForActiveTeam = MonoSingleton<MatchChanceOrganizer>.Instance.GetNextChanceByDifficultyTier(
+        KeyValuePair<string, float> nextChanceForPassiveTeam = MonoSingleton<MatchChanceOrganizer>.Instance.GetNextChanceByDifficultyTier(
 																	matchChanceCard.m_difficultyIndex, 
 																	MatchChanceOrganizer.ChanceTableType.PassiveTeam);
-        JSONObject matchChanceDetails = GameData.Instance.GetMatchChanceDataByName(nextChanceForActiveTeam.Key);
+        JSONObject matchChanceDetails = GameData.Instance.GetMatchChanceDataByName(nextChanceForPassiveTeam.Key);
 
 		int playerPosition = 1;
 		int supportingPlayerPosition = 1;
@@ -485,7 +485,7 @@ public class MatchStateController : MonoSingleton<MatchStateController>
 		
 		// The chance value is read as a percentage; a value of 30 queues the goal about 30% of the
 		// time.
-		if (Random.Range(0, 100f) <= nextChanceForActiveTeam.Value)
+		if (Random.Range(0, 100f) <= nextChanceForPassiveTeam.Value)
 		{
 			ToTriggerChance(ChanceToTrigger.Passive);
 		}
