@@ -145,7 +145,7 @@ public class ScoreboardVideoView : MonoBehaviour
 	
 	/// <summary>
 	/// Shots under 70 MPH pick a random normal set. Faster shots pick a high-speed set whose last
-	/// phase's text effect shows the speed. Three args (team name and two scores) add two strings
+	/// phase's text effect shows the speed. Three args (scorer name and two scores) add two strings
 	/// after the video.
 	/// </summary>
 	public void Play(ScoreboardEvent scoreboardEvent, int FPS = 15, params object[] args)
@@ -177,14 +177,14 @@ public class ScoreboardVideoView : MonoBehaviour
 				}
 				
 				if (args.Length == 3) {
-					string teamName = args[0] as string;
-					int teamBallPos = (int)args[1];
-					int team2BallPos = (int)args[2];
+					string scorerName = args[0] as string;
+					int activeTeamScore = (int)args[1];
+					int passiveTeamScore = (int)args[2];
 					
-					if (teamName != null)
+					if (scorerName != null)
 					{
-						m_customStrings.Add (teamName);
-						m_customStrings.Add (teamBallPos + "  -  " + team2BallPos);
+						m_customStrings.Add (scorerName);
+						m_customStrings.Add (activeTeamScore + "  -  " + passiveTeamScore);
 					}
 				}
 			break;
