@@ -59,7 +59,7 @@ public class MatchEventView : MonoBehaviour {
 		yield break;
 	}
 	
-	private IEnumerator PopUpUI1(string str, Vector3 position) {
+	private IEnumerator PopUpLabel(string str, Vector3 position) {
 		
 		// Initial Values
 		NGUITools.SetActiveSelf(m_eventUI.cachedGameObject, true);
@@ -100,15 +100,15 @@ public class MatchEventView : MonoBehaviour {
 		switch (matchEvent) {
 		case MatchStateController.MatchEvent.GoalScored:
 			StopAllCoroutines();
-			StartCoroutine(PopUpUI1("GOAL", position));
+			StartCoroutine(PopUpLabel("GOAL", position));
 			break;
 		case MatchStateController.MatchEvent.PossessionGained:
 			StopAllCoroutines();
-			StartCoroutine(PopUpUI1("Possession Gained", position));
+			StartCoroutine(PopUpLabel("Possession Gained", position));
 			break;
 		case MatchStateController.MatchEvent.PossessionLost:
 			StopAllCoroutines();
-			StartCoroutine(PopUpUI1("Possession Lost", position));
+			StartCoroutine(PopUpLabel("Possession Lost", position));
 			break;
 		}
 	}
