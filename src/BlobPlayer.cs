@@ -55,7 +55,7 @@ public class BlobPlayer : MonoBehaviour {
 
         // The shadow gets the player's parent, not the player, as its parent. FollowObject then
         // moves it to track this transform.
-        m_shadow = Instantiate(m_shadow_prefab) as FollowObject;
+        m_shadow = Instantiate(m_shadow_prefab);
         m_shadow.m_target = m_transform;
         m_shadow.Offset = Vector3.zero;
 		m_shadow.transform.parent = m_transform.parent;

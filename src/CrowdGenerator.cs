@@ -34,7 +34,7 @@ public class CrowdGenerator : MonoBehaviour {
 					Vector3 start_position = col_start_position;
 					for (int row = block.n_rows; row > 0; --row) {
 						for (int col = block.n_cols; col > 0; --col) {
-							GameObject flash = (GameObject)GameObject.Instantiate(this.m_camera_flash);
+							GameObject flash = GameObject.Instantiate(this.m_camera_flash);
 							flash.transform.position = start_position;
 							start_position += col_offset;
 						}

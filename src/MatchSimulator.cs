@@ -176,7 +176,7 @@ public class MatchSimulator : MonoBehaviour
 
         for (int i = 0; i < 22; ++i)
         {
-            bp = Instantiate(m_blob_player_prefab) as BlobPlayer;
+            bp = Instantiate(m_blob_player_prefab);
             bp.CachedTransform.parent = blob_player_parent;
             // Slots 0 and 11 take the yellow kit. Slots 1-10 use the active kit and 12-21 the
             // passive kit.
@@ -565,7 +565,7 @@ public class MatchSimulator : MonoBehaviour
 
 
                 if (j == 0)
-                    m_custom_frames[j].m_player_positions[i] = (Vector3)player_positions[i] + (direction * m_speedForWandering);
+                    m_custom_frames[j].m_player_positions[i] = player_positions[i] + (direction * m_speedForWandering);
 
 
                 else //if position hasnt steped outside, use previous position to calculate new position
@@ -579,7 +579,7 @@ public class MatchSimulator : MonoBehaviour
                 if (j == 0)
                 {
                     //Use players actual position to calculate next direction and transition
-                    m_custom_frames[j].m_player_positions[i] = (Vector3)player_positions[i] + (distance * direction);
+                    m_custom_frames[j].m_player_positions[i] = player_positions[i] + (distance * direction);
                     direction = (random - m_custom_frames[j].m_player_positions[i]).normalized;
                 }
                 else

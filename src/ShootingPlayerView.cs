@@ -98,7 +98,7 @@ public class ShootingPlayerView : MonoBehaviour {
 				} else if (starSkill <= 0) {
 					starSkill = 0;
 				}
-				float fillAmount = (float)starSkill / 20f;
+				float fillAmount = starSkill / 20f;
 				m_starSprites[i].fillAmount = fillAmount;
 			}
 		}

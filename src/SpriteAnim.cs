@@ -78,7 +78,7 @@ public class SpriteAnim : MonoBehaviour {
 		currAnim = 0;
 		currFrame = 0;
 		// With fps 0 the interval is infinite and the frame never advances.
-		fpsTime = 1f / (float)fps;
+		fpsTime = 1f / fps;
 		frameTimer = fpsTime;
 		
 		if(anims.Length == 0)
