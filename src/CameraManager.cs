@@ -23,8 +23,8 @@ public class CameraManager : MonoSingleton<CameraManager> {
 	public static void SetPlayerCameraReference(Camera player_camera)
     {
 		// Slot 0 holds the player camera. Both its Camera and its GameObject are replaced.
-		Instance.m_cameras [0] = player_camera;
-		Instance.m_camerasGOs[0] = player_camera.gameObject;
+		Instance.m_cameras [(int)CameraType.FirstPersonPlayer] = player_camera;
+		Instance.m_camerasGOs[(int)CameraType.FirstPersonPlayer] = player_camera.gameObject;
 	}
 
 	public static void SetActionCameraReference(Camera player_camera) {

@@ -80,7 +80,7 @@ public class MatchSimulator : MonoBehaviour
     private Transform[] m_players;
     private Transform[] m_pitchZones;
 
-    private float m_time_frame_factor = 1.5f; // This is the denominator of the factor that will be multiplied against the frame speed
+    private float m_time_frame_factor = TIME_FRAME_FACTOR; // This is the denominator of the factor that will be multiplied against the frame speed
 
     private int m_frame_idx;
     private float m_timer;
@@ -339,7 +339,7 @@ public class MatchSimulator : MonoBehaviour
                 else if (m_currentBallArea == MatchStateController.PitchArea.Center)//Changes to another section other than center possession
                 {
                     m_current_possession = 0;//Centre possession
-                    SetupPhase((PHASE_IDX)(8 + UnityEngine.Random.Range(0, MIDFIELD_PHASE_COUNT)), -1.0f);
+                    SetupPhase(PHASE_IDX.PHASE_IDX_MIDFIELD1 + UnityEngine.Random.Range(0, MIDFIELD_PHASE_COUNT), -1.0f);
                 }
                 else if (m_currentBallArea == MatchStateController.PitchArea.Left)//possession went to left
                 {
@@ -816,7 +816,7 @@ public class MatchSimulator : MonoBehaviour
         // m_phase_transition_time_factor.
         if(UpdatePhase(delta, false))
         {
-            if(m_current_phase == m_phases[6])
+            if(m_current_phase == m_phases[(int)PHASE_IDX.PHASE_IDX_MATCHEND])
             {
                 StopSim();
                 return;
@@ -824,7 +824,7 @@ public class MatchSimulator : MonoBehaviour
 
             if (m_currentBallArea == MatchStateController.PitchArea.Center)
             {
-                SetupPhase((PHASE_IDX)(8 + UnityEngine.Random.Range(0, MIDFIELD_PHASE_COUNT)), -1.0f);
+                SetupPhase(PHASE_IDX.PHASE_IDX_MIDFIELD1 + UnityEngine.Random.Range(0, MIDFIELD_PHASE_COUNT), -1.0f);
             }
             else
                 SetupPhase((UnityEngine.Random.value < 0.5f) ? PHASE_IDX.PHASE_IDX_INBUILD_LEFT1 : PHASE_IDX.PHASE_IDX_INBUILD_RIGHT1, -1.0f);

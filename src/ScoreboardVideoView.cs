@@ -297,7 +297,7 @@ public class ScoreboardVideoView : MonoBehaviour
 
 				// Subtracting rather than zeroing keeps leftover time, so a slow frame does not
 				// delay later strings.
-				m_customStringTimer -= 1f;
+				m_customStringTimer -= CUSTOM_STRING_TIME;
 				++m_currentCustomStringIndex;
 				if (m_currentCustomStringIndex >= m_customStrings.Count) {
 					Stop();
