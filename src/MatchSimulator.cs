@@ -80,7 +80,7 @@ public class MatchSimulator : MonoBehaviour
     private Transform[] m_players;
     private Transform[] m_pitchZones;
 
-    private float m_time_frame_factor = 1.5f; // This is the denominator of the factor that will be multiplied against the frame speed
+    private float m_time_frame_factor = TIME_FRAME_FACTOR; // This is the denominator of the factor that will be multiplied against the frame speed
 
     private int m_frame_idx;
     private float m_timer;
@@ -176,7 +176,7 @@ public class MatchSimulator : MonoBehaviour
 
         for (int i = 0; i < 22; ++i)
         {
-            bp = Instantiate(m_blob_player_prefab) as BlobPlayer;
+            bp = Instantiate(m_blob_player_prefab);
             bp.CachedTransform.parent = blob_player_parent;
             // Slots 0 and 11 take the yellow kit. Slots 1-10 use the active kit and 12-21 the
             // passive kit.
@@ -339,7 +339,7 @@ public class MatchSimulator : MonoBehaviour
                 else if (m_currentBallArea == MatchStateController.PitchArea.Center)//Changes to another section other than center possession
                 {
                     m_current_possession = 0;//Centre possession
-                    SetupPhase((PHASE_IDX)(8 + UnityEngine.Random.Range(0, MIDFIELD_PHASE_COUNT)), -1.0f);
+                    SetupPhase(PHASE_IDX.PHASE_IDX_MIDFIELD1 + UnityEngine.Random.Range(0, MIDFIELD_PHASE_COUNT), -1.0f);
                 }
                 else if (m_currentBallArea == MatchStateController.PitchArea.Left)//possession went to left
                 {
@@ -565,7 +565,7 @@ public class MatchSimulator : MonoBehaviour
 
 
                 if (j == 0)
-                    m_custom_frames[j].m_player_positions[i] = (Vector3)player_positions[i] + (direction * m_speedForWandering);
+                    m_custom_frames[j].m_player_positions[i] = player_positions[i] + (direction * m_speedForWandering);
 
 
                 else //if position hasnt steped outside, use previous position to calculate new position
@@ -579,7 +579,7 @@ public class MatchSimulator : MonoBehaviour
                 if (j == 0)
                 {
                     //Use players actual position to calculate next direction and transition
-                    m_custom_frames[j].m_player_positions[i] = (Vector3)player_positions[i] + (distance * direction);
+                    m_custom_frames[j].m_player_positions[i] = player_positions[i] + (distance * direction);
                     direction = (random - m_custom_frames[j].m_player_positions[i]).normalized;
                 }
                 else
@@ -816,7 +816,7 @@ public class MatchSimulator : MonoBehaviour
         // m_phase_transition_time_factor.
         if(UpdatePhase(delta, false))
         {
-            if(m_current_phase == m_phases[6])
+            if(m_current_phase == m_phases[(int)PHASE_IDX.PHASE_IDX_MATCHEND])
             {
                 StopSim();
                 return;
@@ -824,7 +824,7 @@ public class MatchSimulator : MonoBehaviour
 
             if (m_currentBallArea == MatchStateController.PitchArea.Center)
             {
-                SetupPhase((PHASE_IDX)(8 + UnityEngine.Random.Range(0, MIDFIELD_PHASE_COUNT)), -1.0f);
+                SetupPhase(PHASE_IDX.PHASE_IDX_MIDFIELD1 + UnityEngine.Random.Range(0, MIDFIELD_PHASE_COUNT), -1.0f);
             }
             else
                 SetupPhase((UnityEngine.Random.value < 0.5f) ? PHASE_IDX.PHASE_IDX_INBUILD_LEFT1 : PHASE_IDX.PHASE_IDX_INBUILD_RIGHT1, -1.0f);
