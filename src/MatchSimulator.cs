@@ -30,7 +30,7 @@ public class MatchSimulator : MonoBehaviour
     /// </summary>
     private const float TIME_FRAME_FACTOR = 1.5f;
 
-    /// ---PUBLIC2 DEBUG FIELDS--- ///
+    /// ---PUBLIC DEBUG FIELDS--- ///
     public bool m_debug_simulation_speed;
 
     /// Frame individual settings
@@ -68,7 +68,7 @@ public class MatchSimulator : MonoBehaviour
     public Color m_home_kit_colour = Color.white;
     public Color m_away_kit_colour = Color.white;
 
-    /// ---PUBLIC2 HIDDEN FIELDS --- ///
+    /// ---PUBLIC HIDDEN FIELDS --- ///
 
     [HideInInspector]
     public GUIStyle m_primary_team_label_styles;
