@@ -129,9 +129,9 @@ public class AppHandler : MonoBehaviour {
 		string targetVersionId = ConfigData.GetConfigData<string>("versionID", string.Empty);
 		bool isMaintenanceModeEnabled = ConfigData.GetConfigData<bool>("isMaintenanceModeEnabled", false);
 
-		string currentVersionIOS = BundleVersionUtil.BundleVersion;
+		string currentVersion = BundleVersionUtil.BundleVersion;
 		// Both versions are compared part by part as numbers, e.g. "2.7.9" is older than "2.10".
-		bool isVersionValid = ((new Version(currentVersionIOS) >= new Version(targetVersionId)) == true);
+		bool isVersionValid = ((new Version(currentVersion) >= new Version(targetVersionId)) == true);
 
 		if ((isVersionValid == false) || (isMaintenanceModeEnabled == true))
 		{
