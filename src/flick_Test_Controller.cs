@@ -65,7 +65,7 @@ public class FlickTestController : MonoBehaviour
         m_balls = new SoccerBall[NUM_BALLS_IN_SCENE];
         for (int i = 0; i < NUM_BALLS_IN_SCENE; ++i)
         {
-            m_balls[i] = (SoccerBall)Instantiate(m_ball_prefab);
+            m_balls[i] = Instantiate(m_ball_prefab);
         }
         m_flick_controller.m_OnShootEvent += ShotFired;
         m_flick_controller.m_OnShootTimerEnded += OnShootTimerEnded;
