@@ -30,7 +30,7 @@ public class GUITexture_Crop : MonoBehaviour {
         }
         baseTexture = (Texture2D)guiTexture.texture;
         // Copied so that Resize and SetPixels never alter the shared base texture.
-        newTexture = (Texture2D)Instantiate(baseTexture);
+        newTexture = Instantiate(baseTexture);
         guiTexture.texture = newTexture;
     }
 
